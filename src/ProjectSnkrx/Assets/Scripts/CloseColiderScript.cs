@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CloseColiderScript : MonoBehaviour {
+
+    private void OnTriggerEnter2D(Collider2D obj) {
+        if(GameStatus.nowKnifeLeft < OGTuner.stageParam[TechMgr.Datastore.GameDb.nowStageOrder].knifeLeft && !GameStatus.isFail && obj.transform.parent.gameObject.layer == 10) {
+			GameScene.model.StopCoroutine("ShowRiskyText");
+			GameScene.model.StartCoroutine("ShowRiskyText");
+        }
+    }
+}
