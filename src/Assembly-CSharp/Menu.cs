@@ -192,8 +192,8 @@ public class Menu : MonoBehaviour {
         GameScene.model.nowStageOrder += 1;
         int sn = TechMgr.Datastore.GameDb.nowStageOrder;
         stageNumberObj.GetComponent<Text>().text = (sn + 1).ToString();
-        GameScene.model.StopCoroutine("StageChangeIE");
-        GameScene.model.StartCoroutine("StageChangeIE", false);
+        GameScene.model.StopCoroutine("NewStage");
+        GameScene.model.StartCoroutine("NewStage", false);
         StartCoroutine("JumpStage", isNext);
         GameStatus.isMenuSwitchStage = true;
       }
@@ -208,8 +208,8 @@ public class Menu : MonoBehaviour {
         GameScene.model.nowStageOrder -= 1;
         int sn = TechMgr.Datastore.GameDb.nowStageOrder;
         stageNumberObj.GetComponent<Text>().text = (sn + 1).ToString();
-        GameScene.model.StopCoroutine("StageChangeIE");
-        GameScene.model.StartCoroutine("StageChangeIE", false);
+        GameScene.model.StopCoroutine("NewStage");
+        GameScene.model.StartCoroutine("NewStage", false);
         StartCoroutine("JumpStage", isNext);
         GameStatus.isMenuSwitchStage = true;
       }
@@ -247,8 +247,8 @@ public class Menu : MonoBehaviour {
 
       int sn = TechMgr.Datastore.GameDb.nowStageOrder;
       stageNumberObj.GetComponent<Text>().text = (sn + 1).ToString();
-      GameScene.model.StopCoroutine("StageChangeIE");
-      GameScene.model.StartCoroutine("StageChangeIE", false);
+      GameScene.model.StopCoroutine("NewStage");
+      GameScene.model.StartCoroutine("NewStage", false);
 
       yield return WaitFor.s0_05;
     }
@@ -282,8 +282,8 @@ public class Menu : MonoBehaviour {
 
     int sn2 = TechMgr.Datastore.GameDb.nowStageOrder;
     stageNumberObj.GetComponent<Text>().text = (sn2 + 1).ToString();
-    GameScene.model.StopCoroutine("StageChangeIE");
-    GameScene.model.StartCoroutine("StageChangeIE", false);
+    GameScene.model.StopCoroutine("NewStage");
+    GameScene.model.StartCoroutine("NewStage", false);
 
     yield return WaitFor.s0_02;
   }
@@ -338,7 +338,7 @@ public class Menu : MonoBehaviour {
 
 
   void OnHomeBtnDown() {
-    GameScene.model.StartCoroutine("StageChangeIE", false);
+    GameScene.model.StartCoroutine("NewStage", false);
     GameStatus.isMenuCallHome = true;
     instance.transform.position = new Vector3(550, instance.transform.position.y, instance.transform.position.z);
     optionPanel.transform.localPosition = new Vector3(200, optionPanel.transform.localPosition.y, optionPanel.transform.localPosition.z);
@@ -381,7 +381,7 @@ public class Menu : MonoBehaviour {
 
     yield return WaitFor.EndOfFrame;
 
-    GameScene.model.StartCoroutine("VideoRewarded_Coin", OGTuner.globalParam.FBRewardCoins);
+    GameScene.model.StartCoroutine("ShowVideoCoin", OGTuner.globalParam.FBRewardCoins);
 
     TechMgr.Datastore.GameDb.isAlreadyGetFBReward = true;
 
@@ -462,8 +462,8 @@ public class Menu : MonoBehaviour {
             Scenes.ScreenLock(true);
             LeanTween.delayedCall(0.5f, ()=>{
               GameStatus.isSkipping = true;
-              GameScene.model.StopCoroutine("StageChangeIE");
-              GameScene.model.StartCoroutine("StageChangeIE", true);
+              GameScene.model.StopCoroutine("NewStage");
+              GameScene.model.StartCoroutine("NewStage", true);
             });
 
             if(GameStatus.stageDataList[GameScene.model.nowStageOrder].skipOnAttempt == -1) {
@@ -478,12 +478,12 @@ public class Menu : MonoBehaviour {
       });
     }
     else {
-      GameScene.model.StopCoroutine("StageChangeIE");
+      GameScene.model.StopCoroutine("NewStage");
       GameStatus.isSkipping = true;
 
       OnCancel(false);
       LeanTween.delayedCall(0.6f, ()=>{
-        GameScene.model.StartCoroutine("StageChangeIE", true);
+        GameScene.model.StartCoroutine("NewStage", true);
       });
     }
   }

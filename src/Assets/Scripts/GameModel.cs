@@ -209,7 +209,7 @@ public partial class GameModel : MonoBehaviour
                 GameScene.view.successBgGroup.obj0.SetActive(false);
             }
 
-            StopCoroutine("ShowRiskyText");
+            StopCoroutine("ButtonActionCoroutine");
             GameScene.view.closeText.text = string.Empty;
 
             if (TechMgr.Datastore.GameDb.nowStageOrder == 999)
@@ -226,13 +226,13 @@ public partial class GameModel : MonoBehaviour
 
             if (nowStageOrder >= TechMgr.Remote.Config.ShareShowFromStageNum - 1 && failCount > TechMgr.Datastore.GameDb.ShareShowFailCount && GameStatus.canShare == true)
             {
-                yield return StartCoroutine("TakePhoto");
+                yield return StartCoroutine("ShowSharePhoto");
                 TechMgr.Datastore.GameDb.ShareShowFailCount += 3;
 
-                StartCoroutine("ShareTimer");
+                StartCoroutine("disableShareCoroutine");
             }
 
-            StartCoroutine("StageChangeIE", true);
+            StartCoroutine("NewStage", true);
         }
     }
 
@@ -369,7 +369,7 @@ public partial class GameModel : MonoBehaviour
         Scenes.ScreenLock(false);
         GameStatus.stayInScene = StayInScene.Fail;
 
-        StopCoroutine("ShowRiskyText");
+        StopCoroutine("ButtonActionCoroutine");
         GameScene.view.closeText.text = string.Empty;
 
         if (nowParam.timer == 0 && nowParam.extraKnifeTime <= 0 && nowParam.knifeLeft > 2 && GameStatus.nowKnifePoked == nowParam.knifeLeft && nowStageOrder > 5 && GameStatus.canRevive && TechMgr.Ad.HasVideo())

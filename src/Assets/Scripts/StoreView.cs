@@ -618,6 +618,10 @@ public class StoreView : MonoBehaviour
         public int price;
         public bool isSold;
         public string tag;
+        public bool IsNeedRate;
+        public int knifeCount;
+        public string upPosition;
+        public string downDastance;
     }
 
     #endregion

@@ -96,7 +96,7 @@ public class Target : MonoBehaviour
 
             if (GameStatus.nowKnifePoked == nowParam.knifeLeft)
             {
-                GameScene.model.StartCoroutine("Success", true);
+                GameScene.model.StartCoroutine("SuccessIE", true);
             }
 
             if(TechMgr.Datastore.GameDb.highestStageOrderStay >= OGTuner.globalParam.GiftShowFromStageNum + 1)

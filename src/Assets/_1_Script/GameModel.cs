@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using Stores;
-using Helpers;
 using LitJson;
 
 public partial class GameModel : MonoBehaviour
@@ -173,6 +171,59 @@ public partial class GameModel : MonoBehaviour
         yield return new WaitUntil(() => isShottingStaticKnife == false);
     }
 
+    IEnumerator ShowStageNumPanel()
+    {
+        if (isFruitChange || GameStatus.isHomeShowing)
+        {
+            yield break;// the numbers only scroll when the stage enters without a fruit change
+        }
+
+        GameScene.view.stageNumScrollPanel.SetActive(true);
+        GameScene.view.stageNumber.SetActive(false);
+        GameScene.view.stageTextObj.SetActive(false);
+
+        for (int i = 0; i < GameScene.view.stageNumObjList.Count; i++)
+        {
+            int stageNum = nowStageOrder + i - (int)StageNumPlace.CUR;
+            bool isShown = stageNum >= 1 && stageNum <= OGTuner.globalParam.stageMaxNum;
+
+            LeanTween.cancel(GameScene.view.stageNumObjList[i]);
+            LeanTween.cancel(GameScene.view.stageNumTextList[i].gameObject);
+            GameScene.view.stageNumObjList[i].transform.localPosition = GameScene.view.stageNumLPosList[i];
+            GameScene.view.stageNumObjList[i].transform.localScale = i == (int)StageNumPlace.CUR ? Vector3.one : new Vector3(0.4f, 0.4f, 1f);
+
+            GameScene.view.stageNumTextList[i].text = isShown ? stageNum.ToString() : string.Empty;
+            GameScene.view.stageNumTextList[i].color = new Color(GameScene.view.UITextColor.r, GameScene.view.UITextColor.g, GameScene.view.UITextColor.b, 0f);
+
+            Image bossImg = GameScene.view.stageNumObjList[i].GetComponent<Image>();
+            bossImg.enabled = isShown && OGTuner.globalParam.BossShowInStageNumList.Contains(stageNum);
+            bossImg.color = new Color(bossImg.color.r, bossImg.color.g, bossImg.color.b, 0f);
+
+            LeanTween.alpha(GameScene.view.stageNumObjRTList[i], 1f, 0.3f);
+            LeanTween.textAlpha(GameScene.view.stageNumTextRTList[i], 1f, 0.3f);
+        }
+
+        yield return WaitFor.s0_3;
+    }
+
+    IEnumerator CoinScale(float coinScale)
+    {
+        isScaleCoins = true;
+
+        for (int i = 0; i < newCoin.Count; i++)
+        {
+            newCoin[i]._transform.localScale = Vector3.zero;
+            newCoin[i].obj.SetActive(true);
+            LeanTween.scale(newCoin[i].obj, new Vector3(coinScale, coinScale, 1f), 0.3f).setEase(LeanTweenType.easeOutBack);
+            Singleton<GameMgr>.Instance.Audios.PlaySfx(Singleton<GameMgr>.Instance.Audios.CoinSet);
+
+            yield return WaitFor.s0_1;
+        }
+
+        yield return WaitFor.s0_2;
+        isScaleCoins = false;
+    }
+
     IEnumerator CanSaveDB()
     {
         if (canSaveDB == 1)
@@ -291,7 +342,7 @@ public partial class GameModel : MonoBehaviour
             Local_Reset();
         }
 
-        Singleton<GameMgr>.Instance.Audios.PlaySfx(Singleton<GameMgr>.Instance.Audios.HeartMove, false, Singleton<GameMgr>.Instance.Audios.HeartUsePitch);
+        Singleton<GameMgr>.Instance.Audios.PlaySfx(Singleton<GameMgr>.Instance.Audios.HeartMove, "pitch", Singleton<GameMgr>.Instance.Audios.HeartUsePitch);
 
         for (int i = 0; i < toMoveHearts.Count; i++)
         {
@@ -316,6 +367,63 @@ public partial class GameModel : MonoBehaviour
         if (stagePlayNum == 1)
         {
             GetOutOfTheSorting();
+        }
+    }
+
+    private int stagePlayNum
+    {
+        get
+        {
+            return failCount + 1;
+        }
+    }
+
+    void Local_Reset()
+    {
+        GameScene.isCountChecked = false;
+
+        for (int i = 0; i < GameScene.view.heartIconGroup.Count; i++)
+        {
+            LeanTween.cancel(GameScene.view.heartIconGroup[i]);
+            GameScene.view.heartIconGroup[i].transform.localScale = Vector3.one;
+            GameScene.view.heartIconGroup[i].SetActive(true);
+        }
+    }
+
+    IEnumerator MoveOneHeart(int heartOrder, float time, bool isClearStage, int[] maxHeart)
+    {
+        GameObject heart = GameScene.view.heartIconGroup[heartOrder];
+        Canvas heartCanvas = heart.GetComponent<Canvas>();
+        heartCanvas.overrideSorting = true;
+        heartCanvas.sortingOrder = 20;
+
+        Vector3 lPos = heart.transform.localPosition;
+        LeanTween.moveLocalY(heart, lPos.y + 60f, time / 2f).setEase(LeanTweenType.easeOutQuad).setLoopPingPong(1);
+        LeanTween.scale(heart, new Vector3(1.3f, 1.3f, 1f), time / 2f).setEase(LeanTweenType.easeOutQuad).setLoopPingPong(1);
+
+        yield return new WaitForSeconds(time);
+
+        heart.transform.localPosition = lPos;
+        heart.transform.localScale = Vector3.one;
+        if (isClearStage)
+        {
+            heart.SetActive(maxHeart[heartOrder] > heartOrder);
+        }
+        else
+        {
+            heart.SetActive(TechMgr.Datastore.GameDb.currentHeart > heartOrder);
+        }
+
+        GameScene.isCountChecked = true;
+    }
+
+    void GetOutOfTheSorting()
+    {
+        foreach (GameObject heart in GameScene.view.heartIconGroup)
+        {
+            Canvas heartCanvas = heart.GetComponent<Canvas>();
+            heartCanvas.overrideSorting = false;
+            heartCanvas.sortingOrder = 0;
         }
     }
 }

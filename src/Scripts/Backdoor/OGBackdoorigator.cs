@@ -10,6 +10,8 @@ public class OGBackdoorKnobScript : MonoBehaviour {
     public Button knobButton;
     public GameObject viewPanel;
     public Canvas canvas;
+    private bool isPointerDown = false;
+    private float totalDistanceMoved = 0f;
 
     private static string UnityVersion {
         get {
@@ -46,6 +48,37 @@ public class OGBackdoorKnobScript : MonoBehaviour {
         text.gameObject.SetActive(true);
         yield return new WaitForSeconds(3);
         text.gameObject.SetActive(false);
+    }
+
+    // Knob gesture (EventTrigger on the knob button): pointer down, then drag a total of totalDistanceMovedRequired.
+    public void OnKnobPointerDown() {
+        isPointerDown = true;
+        totalDistanceMoved = 0f;
+        if (!text.text.EndsWith(PointerDownString))
+            AddText(PointerDownString);
+        StopCoroutine("HideKnobButtonText");
+        StartCoroutine("HideKnobButtonText");
+    }
+
+    // delta = "dx,dy" in pixels
+    public void OnKnobDrag(string delta) {
+        if (!isPointerDown)
+            return;
+
+        string[] xy = delta.Split(',');
+        Vector2 move = new Vector2(float.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture));
+        totalDistanceMoved += move.magnitude;
+
+        if (totalDistanceMoved >= totalDistanceMovedRequired) {
+            isPointerDown = false;
+            totalDistanceMoved = 0f;
+            TechMgr.Backdoor.OnKnobGestureCompleted();
+        }
+    }
+
+    public void OnKnobPointerUp() {
+        isPointerDown = false;
+        totalDistanceMoved = 0f;
     }
 
     public void SetRemoteConfigVersion(string remoteConfigSource, int remoteConfigVersion) {

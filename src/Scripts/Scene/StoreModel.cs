@@ -743,8 +743,8 @@ public class StoreModel : MonoBehaviour
         View.panel.GetComponent<RectTransform>().pivot = new Vector2(1.5f, 0.5f);
         if (GameModel.isFruitChange)
         {
-            GameScene.model.StopCoroutine("StageChangeIE");
-            GameScene.model.StartCoroutine("StageChangeIE", false);
+            GameScene.model.StopCoroutine("NewStage");
+            GameScene.model.StartCoroutine("NewStage", false);
             LeanTween.moveLocalX(View.panel, 0f, 0.5f).setEase(LeanTweenType.easeInOutCubic);
         }
         else

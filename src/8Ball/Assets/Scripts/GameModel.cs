@@ -1,10 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Boomlagoon.JSON;
 using Firebase.Analytics;
-using Stores.Language;
-using Tuner;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
@@ -12,7 +9,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.Networking;
 using DG.Tweening;
-using GoogleMobileAds.Api;
 using Random = UnityEngine.Random;
 
 public partial class GameModel: MonoBehaviour {
@@ -140,7 +136,7 @@ public partial class GameModel: MonoBehaviour {
 		canShowBanner = true;
 
 		if (isClearStage) {
-			StopCoroutine ("ShowRiskyText");
+			StopCoroutine ("ButtonActionCoroutine");
 			GameScene.view.closeText.text = String.Empty;
 
 			if (!GameStatus.isSkipping) {
@@ -150,7 +146,7 @@ public partial class GameModel: MonoBehaviour {
 					GameStatus.canTiming = false;
 					GameScene.view.stageNumScrollPanel.SetActive (false);
 
-					yield return StartCoroutine ("AskForShare");
+					yield return StartCoroutine ("ExitSharePhoto");
 					GameScene.view.stageNumScrollPanel.SetActive (true);
 				} else if (!TechMgr.Datastore.GameDb.isAlreadyRateUs && !TechMgr.Remote.Config.InReviewNewAppIOS && TechMgr.Datastore.GameDb.highestStageOrderStay > 14) {
 					List<int> intList = new List<int> ();
@@ -376,7 +372,7 @@ public partial class GameModel: MonoBehaviour {
 			if (isFruitChange) {//change fruit, note the order here
 				GameStatus.canRotate = false;
 				GameStatus.canTiming = false;
-				yield return StartCoroutine ("SwitchFruit");
+				yield return StartCoroutine ("tmpIE");
 			} else if (isClearStage) {
 				if (GameStatus.canShowCoinEnterAnimation) {
 					if (newCoin.Count > 0) {
@@ -387,9 +383,9 @@ public partial class GameModel: MonoBehaviour {
 				targetGroup.self.transform.localPosition = new Vector2 (targetGroup.self.transform.localPosition.x + Screen.width / (Screen.height / GameStatus.canvasDefaultHeight) * 2, targetGroup.self.transform.localPosition.y);
 				LeanTween.moveLocalX (targetGroup.self, 0, 0.3f).setEase (LeanTweenType.easeOutCubic);
 
-				StartCoroutine ("ShotStaticKnifeWhenEnterStage");
+				StartCoroutine ("ShotAppearKnife");
 
-				yield return StartCoroutine ("ScrollStageNum");
+				yield return StartCoroutine ("ShowStageNumLabel");
 			} else {
 				if (GameStatus.canShowCoinEnterAnimation) {
 					if (newCoin.Count > 0) {
@@ -482,7 +478,7 @@ public partial class GameModel: MonoBehaviour {
 		if (noticeCount == 1 && !GameStatus.isSomeIntroShowing && TechMgr.Datastore.GameDb.canShowStoreTutorial) {
 			PauseAll ();
 			GameStatus.canSkipStoreTutorial = false;
-			yield return StartCoroutine ("ShowStoreTutorial");
+			yield return StartCoroutine ("ShowStoreTutorialIE");
 			ResumeAll ();
 		}
 		if (nowParam.timer != 0) {

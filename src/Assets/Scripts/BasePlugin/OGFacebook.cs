@@ -68,6 +68,10 @@ public class OGFacebook : BasePlugin, IOGFacebook {
 
     private string m_facebookAppID = null;
 
+    public bool isLoginFB {
+        get { return FB.IsLoggedIn; }
+    }
+
     public override void Init() {
 
         if(OGKey.EnableAllTech == false || OGKey.EnableOGFacebook == false)

@@ -19,6 +19,26 @@ public partial class GameModel : MonoBehaviour
 
     }
     public static int fixFailY = 200;
+    public GameObject panel;
+    public Transform[] walls;
+    public ShareMgr shareMgr;
+    public UIController uiController;
+    public KnifePanel nowKnifePanel;
+    public Text scorePanelMessageText;
+    public FruitTexture[] fruitTextures;
+    private bool isAskForShare;
+    private bool chosedExtraKnife;
+    private int firstKnifeCount;
+    private int secondKnifeCount;
+    private int stageCoin;
+    private int coinPt;
+    private bool adHasReward;
+    private bool canShowTutorial;
+    private Sequence tutorialSeq;
+    private bool[] fistTutorialKnifeFlySucess = new bool[StringConst.FirstTutorialText.Length - 1];
+    private bool avaialblekinfe;
+    private bool canPressNextSwing;
+    private float shareTimeCounter = 1f;
     private void SetStageStaticObj(int max)
     {
         var localknifeCount = nowParam.staticKnifeCount >= 7 ? 6 : nowParam.staticKnifeCount; localknifeCount = localknifeCount >= nowParam.knifeLeft ? nowParam.knifeLeft : localknifeCount;
@@ -95,7 +115,7 @@ public partial class GameModel : MonoBehaviour
 
         }
 
-        if (isSwitchFruit)
+        if (isFruitChange)
         {
             TechMgr.Datastore.GameDb.todayFruitShowCount = TechMgr.Datastore.GameDb.todayFruitShowCount + 1;
             if (TechMgr.Datastore.GameDb.todayFruitShowCount >= TechMgr.Remote.Config.AdFruitShowLimitPerDay)
@@ -112,7 +132,7 @@ public partial class GameModel : MonoBehaviour
             if (shareMgr.sharestatus == "login")
             {
                 isAskForShare = true;
-                StartCoroutine("AskForShare");
+                StartCoroutine("ExitSharePhoto");
             }
         }
 
@@ -146,17 +166,17 @@ public partial class GameModel : MonoBehaviour
             if (PlayerStatus.bossWeekCounter == 1)
                 ienumeratorShowBanner = ShowBossRewardPanel();
             else
-                ienumeratorShowBanner = ShowBannerIfConditionOk();
+                ienumeratorShowBanner = ShowBanner();
             // coin conversition rate 5:1.
             stageCoin = Mathf.RoundToInt(Mathf.RoundToInt((GameStatus.stageDataList[nowStageOrder].coinLeft + 5) / 5));
             PlayerStatus.eventCoinPt = PlayerStatus.eventCoinPt + stageCoin;
             if (TechMgr.Datastore.GameDb.nowWallOrder == 6)
             {
-                StartCoroutine(string.Format("GetWormCoin-{0}", PlayerStatus.worm1TimeCounter), 30);
+                StartCoroutine("ShowVideoCoin", 30);
             }
             else if (TechMgr.Datastore.GameDb.nowWallOrder == 7)
             {
-                StartCoroutine(string.Format("GetWormCoin-{0}", PlayerStatus.worm2TimeCounter), 50);
+                StartCoroutine("ShowVideoCoin", 50);
 
             }
             PlayerStatus.bossWeekCountDownTimer = null;
@@ -166,7 +186,7 @@ public partial class GameModel : MonoBehaviour
         else
         {
             stageCoin = coinPt + GameStatus.stageDataList[nowStageOrder].coinLeft;
-            ienumeratorShowBanner = ShowBannerIfConditionOk();
+            ienumeratorShowBanner = ShowBanner();
             //LevelWin if startup < 4 times
             if (Data.Load_encryptDecrypt("x_OG_StartUpCount-").AsInt < 4)
                 TraceLogMgr.LogNdEventForFirstTimePlaying(1);
@@ -340,7 +360,7 @@ public partial class GameModel : MonoBehaviour
         nowKnifePanel.Init(OGTuner.globalParam.knifeItemList[TechMgr.Datastore.GameDb.nowKnifeOrder].knifeCount - 3, 0);
         nowKnifePanel.BubbleActiveByset();
 
-        GameScene.view.bossText.transform.localScale = Vector3.one;
+        GameScene.view.bossRewardText.transform.localScale = Vector3.one;
 
         Coroutine ienumeratorShowBanner;
 
@@ -350,7 +370,7 @@ public partial class GameModel : MonoBehaviour
 
         if (nowStageOrder == 2)
         {
-            ienumeratorShowBanner = StartCoroutine(ShowBannerIfConditionOk());
+            ienumeratorShowBanner = StartCoroutine(ShowBanner());
             DirectSetKnife(0);
             DirectSetFruit(2);
             knifeSetList[GameStatus.nowKnifeType].knifeForwardMax =
@@ -363,18 +383,18 @@ public partial class GameModel : MonoBehaviour
 
         else if (StageSelectPanel.bossStageOrder == nowStageOrder)
         {
-            ienumeratorShowBanner = StartCoroutine(PlayerStatus.bossWeekCounter == 0 ? ShowRiskyText() : ShowBannerIfConditionOk());
+            ienumeratorShowBanner = StartCoroutine(PlayerStatus.bossWeekCounter == 0 ? ButtonActionCoroutine() : ShowBanner());
         }
         else
         {
-            ienumeratorShowBanner = StartCoroutine(ShowBannerIfConditionOk());
+            ienumeratorShowBanner = StartCoroutine(ShowBanner());
         }
 
         yield return ienumeratorShowBanner;
 
         if (canShowTutorial == false && adHasReward == false)
         {
-            GameStatus.isWin = false;
+            GameStatus.isSuccess = false;
         }
         else yield break;
         ienumeratorShowBanner = null;
@@ -382,7 +402,7 @@ public partial class GameModel : MonoBehaviour
         if (nowStageOrder == 2)
         {
             tutorialSeq = DOTween.Sequence();
-            GameScene.view.tutorialGroup.SetActive(true);
+            GameScene.view.tutorialGroup.self.SetActive(true);
             GameScene.view.tutorialText.text = Data.Load("isFinishedFirstCoinTutorial") == 1 ?
                  Data.Load_encryptDecrypt("x_OG_StartUpCount-").AsInt > fistTutorialKnifeFlySucess.Length - 1 ? StringConst.FirstTutorialText[StringConst.FirstTutorialText.Length - 1] : StringConst.FirstTutorialText[Data.Load_encryptDecrypt("x_OG_StartUpCount-").AsInt]
                 : StringConst.TutorialText[0];
@@ -399,7 +419,7 @@ public partial class GameModel : MonoBehaviour
                 avaialblekinfe = false;
                 yield return new WaitWhile(() => GameStatus.isPause);
                 yield return WaitFor.s1;
-                if (knifeSetList[GameStatus.nowKnifeType].transform.localPosition.y <= knifeSetList[GameStatus.nowKnifeType].knifeForwardMax) //Is past the plot
+                if (knifeSetList[GameStatus.nowKnifeType].group.transform.localPosition.y <= knifeSetList[GameStatus.nowKnifeType].knifeForwardMax) //Is past the plot
                 {
                     avaialblekinfe = true;
                     GameStatus.isShowFirstTutorialOnEnterFrame = false;
@@ -455,7 +475,7 @@ public partial class GameModel : MonoBehaviour
 
             GameScene.view.playerKnife.transform.localPosition = new Vector2(0f, -500f - nowParam.targetSize * 100);
 
-            SetPlayerKnifeShadow();
+            SetKnifeShadow(GameScene.view.playerKnife);
 
 
             if (GameScene.view.playerKnife.activeSelf == false)
@@ -505,7 +525,7 @@ public partial class GameModel : MonoBehaviour
 
         GameStatus.videoRewardType = null;
 
-        GameStatus.isWin = false;
+        GameStatus.isSuccess = false;
     }
 
     public void DirectSetFruit(int newOrder)
@@ -785,7 +805,7 @@ public partial class GameModel : MonoBehaviour
     {
         GameObject coin = targetGroup.rotateTransform.GetChild(GameStatus.stageDataList[nowStageOrder].minusKnifeAngleList.Count - 1).GetChild(0).gameObject;
         coin.transform.parent.SetParent(targetGroup.shadowImgGroup.transform);
-        coin.transform.SetParent(targetGroup.coinEffectGroup.transform);
+        coin.transform.SetParent(GameScene.view.coinTempGroup.transform);
 
         Destroy(coin.GetComponent<Rigidbody2D>());
         Destroy(coin.GetComponent<CapsuleCollider2D>());
@@ -819,7 +839,7 @@ public partial class GameModel : MonoBehaviour
                 GameScene.view.starGroup.SetActive(false);
 
                 randomSpeedItem = Instantiate(GameScene.view.speedUpObj, GameScene.view.rootGroup.transform);
-                randomSpeedItem.transform.position = targetGroup.coinEffectGroup.transform.position;
+                randomSpeedItem.transform.position = GameScene.view.coinTempGroup.transform.position;
                 randomSpeedItem.transform.GetChild(0).GetComponent<Image>().sprite
                     = GameScene.view.speedUpImgArray[UnityEngine.Random.Range(0, GameScene.view.speedUpImgArray.Length)];
 
@@ -884,7 +904,7 @@ public partial class GameModel : MonoBehaviour
                 = OGTuner.globalParam.randomSpeedupItem.addMoneyEffect[UnityEngine.Random.Range(0, OGTuner.globalParam.randomSpeedupItem.addMoneyEffect.Length)].order;
 
             var obj = Instantiate(speedUpShow, GameScene.view.speedUpBoard.transform);
-            obj.transform.position = targetGroup.coinEffectGroup.transform.position;
+            obj.transform.position = GameScene.view.coinTempGroup.transform.position;
             obj.transform.GetChild(0).GetComponent<Image>().sprite
                 = GameScene.view.speedUpImgArray[UnityEngine.Random.Range(0, GameScene.view.speedUpImgArray.Length)];
         }
@@ -978,17 +998,17 @@ public partial class GameModel : MonoBehaviour
         switch ( GameStatus.videoRewardType )
         {
             case "Revive":
-                StartCoroutine(nameof(VideoRewarded_Revive));
+                StartCoroutine(nameof(ReviveSuccess));
                 break;
             case "Coin":
                 switch ( GameStatus.coinRewardType )
                 {
                     case CoinRewardType.Normal:
                         TechMgr.Datastore.GameDb.iapSessionList[TechMgr.Datastore.GameDb.iapSessionList.Count - 1].isGetVideoReward = true;
-                        StartCoroutine(nameof(VideoRewarded_Coin), OGTuner.globalParam.VideoRewardCoins);
+                        StartCoroutine(nameof(ShowVideoCoin), OGTuner.globalParam.VideoRewardCoins);
                         break;
                     case CoinRewardType.Worm:
-                        StartCoroutine(nameof(VideoRewarded_Coin), OGTuner.globalParam.WormRewardCoins);
+                        StartCoroutine(nameof(ShowVideoCoin), OGTuner.globalParam.WormRewardCoins);
                         break;
                 }
                 break;
@@ -1027,7 +1047,7 @@ public partial class GameModel : MonoBehaviour
 
         ConfigHandler.textTreats("msg.Revive.freeCoin", OGTuner.globalParam.FruitRewardCoins);
 
-        StartCoroutine(nameof(VideoRewarded_Coin), OGTuner.globalParam.FruitRewardCoins);
+        StartCoroutine(nameof(ShowVideoCoin), OGTuner.globalParam.FruitRewardCoins);
 
         GameStatus.isShowReviveButton = false;
     }
@@ -1086,7 +1106,7 @@ public partial class GameModel : MonoBehaviour
         yield return WaitFor.s1;
 
         GameScene.view.stageButton.interactable = true;
-        GameScene.view.tutorialGroup.SetActive(false);
+        GameScene.view.tutorialGroup.self.SetActive(false);
 
         GameScene.view.fruitPanel.gameObject.SetActive(false);
         GameScene.view.replayPanel.gameObject.SetActive(false);
@@ -1109,6 +1129,74 @@ public partial class GameModel : MonoBehaviour
     public void OnRateUsAlertClosedDelegate(bool isYes, bool isIncent)
     {
         if ( isYes ) TechMgr.Datastore.GameDb.isAlreadyRateUs = true;
-        if ( isIncent ) StartCoroutine(nameof(VideoRewarded_Coin), TechMgr.Remote.Config.OGRateUsIncentCoins);       
+        if ( isIncent ) StartCoroutine(nameof(ShowVideoCoin), TechMgr.Remote.Config.OGRateUsIncentCoins);       
+    }
+
+    void updaBorakGodDoor()
+    {
+        GameScene.view.GoldBoard.text = TechMgr.Datastore.GameDb.goldCount.ToString();
+        Save();
+    }
+
+    void Save()
+    {
+        PlayerStatus.Save();
+        TechMgr.Datastore.SaveGameDbToDiskIfOk();
+    }
+
+    IEnumerator firstKnifeFlyActions()
+    {
+        int startUpCount = Data.Load_encryptDecrypt("x_OG_StartUpCount-").AsInt;
+
+        GameScene.view.tutorialFinger.SetActive(true);
+        LeanTween.moveLocalY(GameScene.view.tutorialFinger, GameScene.view.tutorialFinger.transform.localPosition.y + 40f, 0.4f)
+            .setEase(LeanTweenType.easeInOutSine)
+            .setLoopPingPong(-1);
+
+        yield return new WaitUntil(() => GameScene.view.playerKnifeIsFireing);
+
+        LeanTween.cancel(GameScene.view.tutorialFinger);
+        GameScene.view.tutorialFinger.SetActive(false);
+        fistTutorialKnifeFlySucess[startUpCount] = true;
+    }
+
+    IEnumerator SetAfterFirstKnifeFly()
+    {
+        yield return new WaitWhile(() => GameScene.view.playerKnifeIsFireing);
+
+        canPressNextSwing = false;
+        avaialblekinfe = true;
+
+        foreach (var flySucess in fistTutorialKnifeFlySucess)
+        {
+            if (flySucess == false) yield break;
+        }
+        PlayerPrefs.SetInt("isFinishedFirstCoinTutorial", 1);
+        GameScene.view.tutorialText.text = string.Empty;
+    }
+
+    IEnumerator OnCoinAddLife()
+    {
+        if (TechMgr.Datastore.GameDb.currentHeart < nowParam.MaxHeart && TechMgr.Datastore.GameDb.currentHeart < GameScene.view.heartIconGroup.Count)
+        {
+            TechMgr.Datastore.GameDb.currentHeart++;
+            GameScene.view.heartIconGroup[TechMgr.Datastore.GameDb.currentHeart - 1].SetActive(true);
+            GameScene.view.StartShakeHeart(TechMgr.Datastore.GameDb.currentHeart - 1, 0.5f);
+            Singleton<GameMgr>.Instance.Audios.PlaySfx(Singleton<GameMgr>.Instance.Audios.HeartMove, "pitch", Singleton<GameMgr>.Instance.Audios.HeartUsePitch);
+        }
+        yield return WaitFor.s0_5;
+    }
+
+    void OnSpeedUpSwitch(AddMoneyEffect speedUpEffect)
+    {
+        // a speed-up item speeds the game up for a while instead of paying coins
+        speedUpEffect.coinPt = 0;
+        GameScene.view.speedUpPanel.SetActive(true);
+        uiController.TimeScaleController(1.5f);
+        LeanTween.delayedCall(GameScene.view.speedUpPanel, 3f, () =>
+        {
+            uiController.TimeScaleController(1f);
+            GameScene.view.speedUpPanel.SetActive(false);
+        });
     }
 }

@@ -43,6 +43,37 @@ public class GlobalParameters
     public List<int> TipShowStageNumList;
     public int TipRewardCoins;
 
+    public int FruitRewardCoins;
+    public float targetRotatingSpeed;
+    public bool useFirstKnifeItemList;
+    public bool pickCoinAddLife;
+    public bool isAllowRandomGetSpeedItem;
+    public bool randomShowGirlNefForShare;
+    public List<ExtraKnifeItem> extraKnifeList;
+    public RandomSpeedupItem randomSpeedupItem;
+    public int[] shieldItemList;
+
+    public bool canPlay;
+    public float adDelayTime;
+
+    [System.Serializable]
+    public class ExtraKnifeItem
+    {
+        public int rate;
+    }
+
+    [System.Serializable]
+    public class RandomSpeedupItem
+    {
+        public SpeedupItem[] addMoneyEffect;
+    }
+
+    [System.Serializable]
+    public class SpeedupItem
+    {
+        public int order;
+    }
+
     public GlobalParameters()
     {
         shotTimeLength = 0.1f;
@@ -666,5 +697,21 @@ public class GlobalParameters
         };
 
         TipRewardCoins = 10;
+
+        FruitRewardCoins = 25;
+        targetRotatingSpeed = 360f;
+        useFirstKnifeItemList = false;
+        pickCoinAddLife = false;
+        isAllowRandomGetSpeedItem = false;
+        randomShowGirlNefForShare = false;
+        extraKnifeList = new List<ExtraKnifeItem>();
+        randomSpeedupItem = new RandomSpeedupItem()
+        {
+            addMoneyEffect = new SpeedupItem[0]
+        };
+        shieldItemList = new int[0];
+
+        canPlay = true;
+        adDelayTime = 30f;
     }
 }

@@ -1,8 +1,6 @@
-using LitJson;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
@@ -46,6 +44,9 @@ public class GameView : MonoBehaviour
         public GameObject rightTextObj;
         public GameObject rotateTextObj;
 
+        public GameObject cliffGroup;
+        public GameObject clock1;
+
         [HideInInspector]
         public Image speedObj1Img;
         [HideInInspector]
@@ -84,6 +85,8 @@ public class GameView : MonoBehaviour
 		public Transform rotateTransform;
 		[HideInInspector]
 		public Transform imgGroupTransform;
+		public GameObject clkImgGroup;
+		public GameObject clockMove;
 	}
 	public TargetGroup targetGroup;
 
@@ -101,6 +104,9 @@ public class GameView : MonoBehaviour
 		public GameObject[] color;
 		[HideInInspector]
 		public GameObject group;
+		public Transform[] playerInTargetKnifeList;
+		public float knifeForwardMax;
+		public GameObject mioBigChara;
 	}
     
 	[Header("Sets")]
@@ -188,6 +194,7 @@ public class GameView : MonoBehaviour
 		public GameObject shadowObj;
 		public GameObject handObj;
 		public GameObject effectObj;
+		public GameObject shopVideoDialog;
 	}
 	[Space]
 	public TutorialGroup tutorialGroup;
@@ -353,6 +360,68 @@ public class GameView : MonoBehaviour
     public GameObject stageIntroGroup;
 
     public GameObject alertGroup;
+
+    [Space]
+    public GameObject UIGroup;
+    public GameObject rootGroup;
+    public List<GameObject> bgImgList;
+    public GameObject shapeWallImgGroup;
+    public GameObject tutorialFinger;
+    public Text tutorialText;
+    public GameObject fruitPanel;
+    public GameObject rewardGroup;
+    public GameObject fruitShowMask;
+    public GameObject fruitShow;
+    public GameObject nextFruitShow;
+    public Transform fruitShowPos;
+    public Transform fruitShowLeftPos;
+    public GameObject rewardPanel;
+    public GameObject replayPanel;
+    public GameObject replayGemObj;
+    public GameObject mioNefFullBodyObj;
+    public DragonBones.UnityArmatureComponent echoMobileImage;
+    public GameObject riskImgGroup;
+    public GameObject textboardGroup;
+    public GameObject starGroup;
+    public GameObject star;
+    public GameObject speedUpObj;
+    public GameObject speedUpBoard;
+    public GameObject speedUpPanel;
+    public Sprite[] speedUpImgArray;
+    public Sprite[] graybucketImgArray;
+    public RectTransform addmoney;
+    public Text GoldBoard;
+    public Text scoreBoard;
+    public Image timeBar;
+    public Image particleLayer;
+    public Button stageButton;
+    [HideInInspector]
+    public Texture screenShotTexture;
+    [HideInInspector]
+    public bool playerKnifeIsFireing;
+    public Sprite[] clockSprite;
+    public GameObject crateGunImg;
+    public Animator enterCoinAnimator;
+    public List<GameObject> heartIconGroup;
+
+    public static class PhotoMgr
+    {
+        public static Texture intervalTexture;
+    }
+
+    private int _score;
+    public int Score
+    {
+        get
+        {
+            return _score;
+        }
+        set
+        {
+            _score = value;
+            scoreBoard.text = value.ToString();
+        }
+    }
 
     private Color _uiTextColor = UnityEngine.Color.white;
 
@@ -568,7 +637,7 @@ public class GameView : MonoBehaviour
 
     private void OnBannerLoaded()
     {
-        GameScene.model.StartCoroutine("ShowBannerIfConditionOk");
+        GameScene.model.StartCoroutine("ShowBanner");
     }
 
     public void ActiveStoreUI(bool isActive)
@@ -592,7 +661,7 @@ public class GameView : MonoBehaviour
     /// </summary>
     /// <param name="second">흔들리는 시간</param>
     /// <param name="value">흔들리는 강도</param>
-    public void Shake(GameObject obj, float value, float second, bool isScreenLock)
+    public void Shake(GameObject obj, float value, float second, bool isScreenLock = false)
     {
         if(isScreenLock)
         Scenes.ScreenLock(true);
@@ -685,6 +754,36 @@ public class GameView : MonoBehaviour
     public void StopLightRotate()
     {
         StopCoroutine("LightRotate");
+    }
+
+    /// <summary>
+    /// 코인 아이콘 크기 바꾸기 (1이 아니면 튀었다가 원래 크기로 돌아옴)
+    /// </summary>
+    public void CoinScale(Vector2 scale)
+    {
+        LeanTween.cancel(coinImgObj);
+        coinImgObj.transform.localScale = new Vector3(scale.x, scale.y, 1f);
+        if (scale != Vector2.one)
+        {
+            LeanTween.scale(coinImgObj, Vector3.one, 0.2f).setEase(LeanTweenType.easeOutBack);
+        }
+    }
+
+    /// <summary>
+    /// 전신 캐릭터를 화면 오른쪽 밖에 두기 (이후 안으로 들어옴)
+    /// </summary>
+    public void MioFullInit()
+    {
+        LeanTween.cancel(mioNefFullBodyObj);
+        mioNefFullBodyObj.transform.localPosition = new Vector3(660f + GameStatus.canvasDefaultWidth, mioNefFullBodyObj.transform.localPosition.y, mioNefFullBodyObj.transform.localPosition.z);
+    }
+
+    /// <summary>
+    /// 하트 아이콘 흔들기
+    /// </summary>
+    public void StartShakeHeart(int order, float second)
+    {
+        Shake(heartIconGroup[order], 10f, second);
     }
 
     private IEnumerator LightRotate(Transform objTransform)

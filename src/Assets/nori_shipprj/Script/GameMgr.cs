@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Facebook.Unity;
-using Firebase;
-using Firebase.Analytics;
 using LitJson;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -105,7 +103,7 @@ public class GameMgr : Singleton<GameMgr>
 					{
 						TechMgr.Datastore.GameDb.isSoldWallFrame[i] = true;
 					}
-					for(int i = 0; i < TechMgr.Datastore.GameDb.bossRewardUnlockList.Count; i++)
+					for(int i = 0; i < TechMgr.Datastore.GameDb.bossRewardUnlockList.Length; i++)
 					{
 						TechMgr.Datastore.GameDb.bossRewardUnlockList[i] = true;
 					}
@@ -144,15 +142,15 @@ public class GameMgr : Singleton<GameMgr>
 				}
 			switch (productId) {
 				case "coin_pack_1":
-					GameScene.model.StartCoroutine("VideoRewarded_Coin", OGTuner.globalParam.IapCoinPackCoinsList[0]);
+					GameScene.model.StartCoroutine("ShowVideoCoin", OGTuner.globalParam.IapCoinPackCoinsList[0]);
 					TechMgr.Datastore.GameDb.iapSessionList[TechMgr.Datastore.GameDb.iapSessionList.Count-1].itemPurchaseList[0] = true;
 					break;
 				case "coin_pack_2":
-					GameScene.model.StartCoroutine("VideoRewarded_Coin", OGTuner.globalParam.IapCoinPackCoinsList[1]);
+					GameScene.model.StartCoroutine("ShowVideoCoin", OGTuner.globalParam.IapCoinPackCoinsList[1]);
 					TechMgr.Datastore.GameDb.iapSessionList[TechMgr.Datastore.GameDb.iapSessionList.Count-1].itemPurchaseList[1] = true;
 					break;
 				case "coin_pack_3":
-					GameScene.model.StartCoroutine("VideoRewarded_Coin", OGTuner.globalParam.IapCoinPackCoinsList[2]);
+					GameScene.model.StartCoroutine("ShowVideoCoin", OGTuner.globalParam.IapCoinPackCoinsList[2]);
 					TechMgr.Datastore.GameDb.iapSessionList[TechMgr.Datastore.GameDb.iapSessionList.Count-1].itemPurchaseList[2] = true;
 					break;
 				case "remove_ads":

@@ -274,5 +274,13 @@ public class GameStatus : MonoBehaviour {
 	
 	public static bool activeTipTimer;
 
+	public static bool isHidingBottomMenu;
+	public static bool isUnlockShopShowing;
+	public static bool canShowNotice;
+	public static int roundCompleteCountFromRecover;
+	public static bool isShowReviveButton;
+	public static bool isSingleGame = true;
+	public static bool isShowFirstTutorialOnEnterFrame;
+
 	
 }

@@ -15,6 +15,8 @@ public class Audios : MonoBehaviour {
 	public AudioClip Unlock;
 	public AudioClip PhotoShot;
 	public AudioClip EatFruit;
+	public AudioClip HeartMove;
+	public float HeartUsePitch = 1f;
 	
 	[Header("Poke")]
 	public AudioClip Poke_Watermelon;

@@ -24,7 +24,7 @@ public class Coin : MonoBehaviour {
             gameObject.SetActive(false);
             ++GameScene.model.getCoinWaitCount;
             if (!GameScene.model.isGettingCoin) {
-                GameScene.model.StartCoroutine("GetCoin", true);
+                GameScene.model.StartCoroutine("GetCoinActionIE", true);
             }
         });
 

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Scripts;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -354,7 +352,7 @@ public class HomeScene : BaseScene
 
         Vector3 targetFirstV3 = GameScene.view.targetGroup.imgGroup.transform.position;
 
-        GameScene.model.StartCoroutine("ShotStaticKnifeWhenEnterStage");
+        GameScene.model.StartCoroutine("ShotAppearKnife");
 
         GameScene.view.playerGroup_HandShadow.SetActive(true);
         var handTmpV3 = GameScene.view.playerGroup_HandShadow.transform.position;

@@ -4,7 +4,6 @@ using Firebase;
 using Firebase.Extensions;
 using Firebase.Analytics;
 using Facebook.Unity;
-using UnityEngine.Analytics;
 using UnityEngine;
 using System.Linq;
 using System;

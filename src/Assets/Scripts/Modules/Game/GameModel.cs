@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using TechMgr.Remote;
 
 public partial class GameModel : MonoBehaviour
 {
@@ -37,14 +36,14 @@ public partial class GameModel : MonoBehaviour
 		yield return WaitFor.EndOfFrame;
 		yield return new WaitForSeconds(1.0f);
 		GameStatus.isSharing = true;
-		TechMgr.NativeHelper.ShareCustomImage("I just passed the riskiest level in #Risky Shot\nTry beat me now!", Config.ShareLink_Android, Application.persistentDataPath + "/Screenshot.png");
+		TechMgr.NativeHelper.ShareCustomImage("I just passed the riskiest level in #Risky Shot\nTry beat me now!", TechMgr.Remote.Config.ShareLink_Android, Application.persistentDataPath + "/Screenshot.png");
 		TechMgr.Datastore.GameDb.shareSessionList[TechMgr.Datastore.GameDb.shareSessionList.Count - 1].response = true;
 
 		yield return new WaitForSeconds(2.0f);
 
 		getCoinWaitCount += OGTuner.globalParam.ShareRewardCoins;
-		StopCoroutine("GetCoin");
-		StartCoroutine("GetCoin", false);
+		StopCoroutine("GetCoinActionIE");
+		StartCoroutine("GetCoinActionIE", false);
 		canCloseSharePanel = true;
 	}
 

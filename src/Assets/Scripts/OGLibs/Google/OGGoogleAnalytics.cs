@@ -1,5 +1,6 @@
 using Firebase;
 using Firebase.Analytics;
+using Firebase.Extensions;
 using System.Threading.Tasks;
 using UnityEngine;
 
@@ -9,12 +10,17 @@ public class OGGoogleAnalytics : BasePlugin, IOGGoogleAnalytics
 
     public OGGoogleAnalytics() { }
 
+    public bool IsAvailable
+    {
+        get { return dependencyStatus == DependencyStatus.Available; }
+    }
+
     public override void Init()
     {
         if (!OGKey.EnableAllTech || !OGKey.EnableOGGoogleAnalytics)
             return;
 
-        FirebaseApp.CheckAndFixDependenciesAsync().ContinueWith(delegate (Task<DependencyStatus> task) {
+        FirebaseApp.CheckAndFixDependenciesAsync().ContinueWithOnMainThread(delegate (Task<DependencyStatus> task) {
             dependencyStatus = task.Result;
             if (dependencyStatus == DependencyStatus.Available)
             {

@@ -42,7 +42,7 @@ public class DevCanvas : MonoBehaviour
 
     public void OnTestBtnDown()
     {
-        GameScene.model.StartCoroutine("StageChangeIE", true);
+        GameScene.model.StartCoroutine("NewStage", true);
         GameScene.model.coinHoldCount = 0;
     }
 
@@ -52,12 +52,12 @@ public class DevCanvas : MonoBehaviour
 
     public void OnClearBtnDown()
     {
-        GameScene.model.StartCoroutine("Success", true);
+        GameScene.model.StartCoroutine("SuccessIE", true);
     }
 
     public void OnTestBtn2Down()
     {
-        GameScene.model.StartCoroutine("StageChangeIE", true);
+        GameScene.model.StartCoroutine("NewStage", true);
         GameScene.model.coinHoldCount = 0;
     }
 }

@@ -31,7 +31,7 @@ public class GameController : MonoBehaviour
             {
                 GameScene.view.ActiveStoreUI(true);
             }
-            GameScene.model.StartCoroutine("StageChangeIE", false);
+            GameScene.model.StartCoroutine("NewStage", false);
         }
         else if (GameStatus.nowKnifeLeft > 0)
         {
@@ -72,7 +72,7 @@ public class GameController : MonoBehaviour
     public void OnShareConfirmBtnDown()
     {
         Singleton<GameMgr>.Instance.Audios.PlaySfx(Singleton<GameMgr>.Instance.Audios.Button);
-        GameScene.model.StartCoroutine("ScreenShotAndShare");
+        GameScene.model.StartCoroutine("ShareWithImage");
     }
 
     public void OnShareCancelBtnDown()

@@ -36,7 +36,7 @@ public class Scenes : MonoBehaviour
         });
     }
 
-    public static void ScreenFlash(float time, bool enableSfx, bool isFull)
+    public static void ScreenFlash(float time, bool enableSfx, bool isFull = false)
     {
         instance.screenFlashObj.SetActive(true);
         if (enableSfx)

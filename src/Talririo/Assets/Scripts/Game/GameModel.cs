@@ -41,8 +41,8 @@ public partial class GameModel : MonoBehaviour
                 //when coins disappear and hit score, increase number
                 if (!isGettingCoin)
                 {
-                    StopCoroutine("GetCoin");
-                    StartCoroutine("GetCoin", false);
+                    StopCoroutine("GetCoinActionIE");
+                    StartCoroutine("GetCoinActionIE", false);
                 }
             });
             yield return new WaitForSeconds(0.01f);

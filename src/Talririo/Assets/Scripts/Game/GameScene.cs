@@ -12,6 +12,8 @@ public class GameScene : BaseScene
     public static StoreView storeView;
     public static StoreModel storeModel;
     public static StoreController storeCtrl;
+    public static GameView rootView { get { return view; } }
+    public static bool isCountChecked;
     public IapManager iapManager;
     public GiftMgr giftMgr;
     public Canvas BaseSecondCanvas;

@@ -2,13 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Doozy.Engine;
-using Doozy.Engine.Settings;
-using Doozy.Engine.UI;
-using OGPorts;
-using TechMgr.Remote;
-using TechMgr.Datastore;
-using Firebase.Analytics;
 
 public class IapManager : MonoBehaviour
 {
@@ -31,6 +24,9 @@ public class IapManager : MonoBehaviour
     private static System.Action rewardCallback;
     private static System.Action closeCallback;
     private static System.Action freeCoinBtnShowCallback;
+
+    private static GameDb GameDb { get { return TechMgr.Datastore.GameDb; } }
+    private static RemoteConfig Config { get { return TechMgr.Remote.Config; } }
 
     //初始化
     public void Init()
@@ -201,7 +197,7 @@ public class IapManager : MonoBehaviour
 
                     if (OGPlatform.IsEditor)
                     {
-                        GameScene.model.StartCoroutine("VideoRewarded_Coin", OGTuner.globalParam.VideoRewardCoins);
+                        GameScene.model.StartCoroutine("ShowVideoCoin", OGTuner.globalParam.VideoRewardCoins);
                     }
                     else if (GameDb.todayVideoShowCount < Config.AdVideoWatchLimitPerDay)
                     {

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Doozy.Engine;
 using UnityEngine.SceneManagement;
 
 public class Knife : MonoBehaviour
@@ -162,11 +161,11 @@ public class Knife : MonoBehaviour
 
                     if (GameStatus.isTopFail)
                     {
-                        GameScene.model.StartCoroutine("Fail", new Vector3(GameScene.view.targetGroup.self.transform.localPosition.x, GameScene.view.targetGroup.self.transform.localPosition.y - GameModel.fixFailY * nowParam.targetSize, GameScene.view.targetGroup.self.transform.localPosition.z));
+                        GameScene.model.StartCoroutine("FailIE", new Vector3(GameScene.view.targetGroup.self.transform.localPosition.x, GameScene.view.targetGroup.self.transform.localPosition.y - GameModel.fixFailY * nowParam.targetSize, GameScene.view.targetGroup.self.transform.localPosition.z));
                     }
                     else
                     {
-                        GameScene.model.StartCoroutine("Fail", new Vector3(GameScene.view.targetGroup.self.transform.localPosition.x, GameScene.view.targetGroup.self.transform.localPosition.y + GameModel.fixFailY * nowParam.targetSize, GameScene.view.targetGroup.self.transform.localPosition.z));
+                        GameScene.model.StartCoroutine("FailIE", new Vector3(GameScene.view.targetGroup.self.transform.localPosition.x, GameScene.view.targetGroup.self.transform.localPosition.y + GameModel.fixFailY * nowParam.targetSize, GameScene.view.targetGroup.self.transform.localPosition.z));
                     }
                 }
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using LitJson;
 using MiniJSON;
@@ -46,6 +47,29 @@ public class OGPromotion : BasePlugin, IOGPromotion
 		{
 			base.StopCoroutine("RedeemApi");
 			base.StartCoroutine("RedeemApi", text.ToUpper());
+		}
+	}
+
+	private IEnumerator RedeemApi(string code)
+	{
+		WWWForm form = new WWWForm();
+		form.AddField("sku", OGKey.Sku);
+		form.AddField("code", code);
+		Dictionary<string, string> headers = new Dictionary<string, string>(form.headers);
+		headers.Add("api_key", OGKey.OGServerApiKey);
+		using (WWW www = new WWW(OGKey.OGServerApiPath + "/promotion/redeem", form.data, headers))
+		{
+			yield return www;
+			if (!string.IsNullOrEmpty(www.error))
+			{
+				Debug.LogWarning("[OGPromotion] :: RedeemApi - www.error = " + www.error);
+				if (this.m_callback != null)
+				{
+					this.m_callback(code, false, false, false, false, false, 0, false, string.Empty, 1, "coin");
+				}
+				yield break;
+			}
+			this.ApiResponse(code, www.text);
 		}
 	}
 

@@ -38,7 +38,7 @@ public class MainGame : MonoBehaviour {
                 if (_timeCount == 0 && GameStatus.nowKnifeLeft != 0) {
                     GameStatus.isTimeUp = true;
                     GameScene.model.StopCoroutine("Shot");
-                    GameScene.model.StartCoroutine("Fail", new Vector3(GameScene.view.targetGroup.self.transform.localPosition.x, GameScene.view.targetGroup.self.transform.localPosition.y, GameScene.view.targetGroup.self.transform.localPosition.z));
+                    GameScene.model.StartCoroutine("FailIE", new Vector3(GameScene.view.targetGroup.self.transform.localPosition.x, GameScene.view.targetGroup.self.transform.localPosition.y, GameScene.view.targetGroup.self.transform.localPosition.z));
                 }
             }
         } 
@@ -490,5 +490,33 @@ public class MainGame : MonoBehaviour {
             yield return new WaitUntil(() => canShot == true);
             canShot = false;
         }
+    }
+
+    public GameObject crateGun;
+
+    float screenWidthInCanvas { get { return Screen.width / (Screen.height / GameStatus.canvasDefaultHeight); } }
+
+    /// <summary> 過關的關卡移出到左邊 </summary>
+    public void ChangeStage() {
+        LeanTween.cancel(targetGroup.self);
+        LeanTween.moveLocalX(targetGroup.self, targetGroup.self.transform.localPosition.x - screenWidthInCanvas, 0.3f).setEase(LeanTweenType.easeInSine);
+    }
+
+    /// <summary> 新關卡從右邊移到中央 </summary>
+    public void MoveTargetToCenter() {
+        LeanTween.cancel(targetGroup.self);
+        targetGroup.self.transform.localPosition = new Vector3(screenWidthInCanvas, 300f, 0f);
+        LeanTween.moveLocalX(targetGroup.self, 0f, 0.3f).setEase(LeanTweenType.easeOutCubic);
+    }
+
+    /// <summary> 牆重新撐滿畫面, 並顯示/隱藏 </summary>
+    public void RefreshWallRT(int wallOrder, bool isActive) {
+        if (wallOrder >= GameScene.view.wallObj.Count) return;
+        RectTransform wallRT = GameScene.view.wallObj[wallOrder].GetComponent<RectTransform>();
+        wallRT.anchorMin = Vector2.zero;
+        wallRT.anchorMax = Vector2.one;
+        wallRT.sizeDelta = Vector2.zero;
+        wallRT.anchoredPosition = Vector2.zero;
+        GameScene.view.wallObj[wallOrder].SetActive(isActive);
     }
 }

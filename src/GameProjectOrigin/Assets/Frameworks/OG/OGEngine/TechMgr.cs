@@ -38,6 +38,7 @@ public class TechMgr : Singleton<TechMgr>
         _promotion = AddPlugin<OGPromotion>();
         _rateUs = AddPlugin<OGRateUs>();
         _facebook = AddPlugin<OGFacebook>();        
+        _leaderboard = AddPlugin<OGLeaderboard>();
 
         foreach (BasePlugin p in Plugins)
         {
@@ -109,6 +110,11 @@ public class TechMgr : Singleton<TechMgr>
             if (OGKey.EnableOGCrashlytics)
             {
                 InitPlugin(_crashlytics);
+            }
+
+            if (OGKey.EnableOGLeaderboard)
+            {
+                InitPlugin(_leaderboard);
             }
 
             if (!String.IsNullOrEmpty(OGKey.OGAdAppLovinSDKKey))
@@ -317,6 +323,31 @@ public class TechMgr : Singleton<TechMgr>
             return _crashlytics;
         }
     }
+
+    public static OGLeaderboard Leaderboard
+    {
+        get
+        {
+            return _leaderboard;
+        }
+    }
+
+    // Names of the same plug-ins in older OGEngine builds
+    public static OGBilling Iap
+    {
+        get
+        {
+            return _billing;
+        }
+    }
+
+    public static OGFacebook User
+    {
+        get
+        {
+            return _facebook;
+        }
+    }
     #endregion
 
     #region private data
@@ -344,6 +375,7 @@ public class TechMgr : Singleton<TechMgr>
     static OGTuner _Tuner = null;
     static OGRateUs _rateUs = null;
     static OGCrashlytics _crashlytics = null;
+    static OGLeaderboard _leaderboard = null;
     #endregion
     #endregion
 }

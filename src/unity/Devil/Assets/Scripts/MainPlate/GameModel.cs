@@ -287,7 +287,7 @@ public partial class GameModel : MonoBehaviour
         {
             LeanTween.delayedCall(0.5f, () =>
             {
-                StartCoroutine("Tutorial");
+                StartCoroutine("StartTutorial");
             });
         }
 
@@ -302,7 +302,7 @@ public partial class GameModel : MonoBehaviour
             OGTuner.globalParam.interstitialShowLogic.Add(shl);
         }
 
-        StartCoroutine("StageChangeIE", false);
+        StartCoroutine("NewStage", false);
     }
     public void PauseAll()
     {
@@ -417,7 +417,7 @@ public partial class GameModel : MonoBehaviour
             {
                 GameScene.model.ShowMenuNotice();
             }
-            yield return waitForOneSec;
+            yield return WaitFor.s1;
         }
     }
 
@@ -508,7 +508,7 @@ public partial class GameModel : MonoBehaviour
     {
         while (true)
         {
-            if (GameStatus.isReadyForShotStaticKnife)
+            if (isReadyForShotStaticKnife)
             {
                 if (nowParam.staticKnifeParam != null && nowParam.staticKnifeParam.Length >= nowParam.staticKnifeCount && nowParam.staticKnifeCount > 0 && nowParam.knifeLeft > 0)
                 {
@@ -549,7 +549,6 @@ public partial class GameModel : MonoBehaviour
                     yield return new WaitForSeconds(0.0001f);
                     if (newKnifeCounter == newKnifeList.Count)
                     {
-                        GameStatus.isReadyForShotStaticKnife = false;
                         isReadyForShotStaticKnife = false;
                         newKnifeCounter = 0;
                     }
@@ -558,7 +557,6 @@ public partial class GameModel : MonoBehaviour
                         continue;
                     }
                 }
-                GameStatus.isReadyForShotStaticKnife = false;
                 isReadyForShotStaticKnife = false;
                 newKnifeCounter = 0;
             }
@@ -579,7 +577,7 @@ public partial class GameModel : MonoBehaviour
             GameScene.main.ChangeStage();
             yield return new WaitForSeconds(0.3f);
         }
-        while (GameStatus.isHidingBottomMenu || GameStatus.isShopShowing || GameStatus.isUnlockShopShowing)
+        while (GameStatus.isHidingBottomMenu || GameStatus.isStoreShowing || GameStatus.isUnlockShopShowing)
         {
             yield return null;
         }
@@ -689,11 +687,11 @@ public partial class GameModel : MonoBehaviour
         {
             targetGroup.clkImgGroup.gameObject.SetActive(false);
         }
-        if (GameStatus.canShowEnterCoin)
+        if (GameStatus.canShowCoinEnterAnimation)
         {
             GameScene.view.enterCoinAnimator.enabled = true;
             GameScene.view.enterCoinAnimator.Play("LeftMoveAdd");
-            GameStatus.canShowEnterCoin = false;
+            TechMgr.Datastore.GameDb.coinShowCount++;
         }
 
         if (nowParam.knifeLeft <= 0)
@@ -714,11 +712,11 @@ public partial class GameModel : MonoBehaviour
             {
                 GameScene.main.RefreshWallRT(3, false);
             }
-            targetGroup.rotateTransform[0].gameObject.layer = LayerMask.NameToLayer("kTarget");
+            targetGroup.rotateTransform.GetChild(0).gameObject.layer = LayerMask.NameToLayer("kTarget");
             targetGroup.shadowImgGroup.transform.GetChild(0).gameObject.layer = LayerMask.NameToLayer("kTarget");
-            for (int i = 1; i < targetGroup.rotateTransform.Count; i++)
+            for (int i = 1; i < targetGroup.rotateTransform.childCount; i++)
             {
-                targetGroup.rotateTransform[i].gameObject.layer = LayerMask.NameToLayer("kPlayer");
+                targetGroup.rotateTransform.GetChild(i).gameObject.layer = LayerMask.NameToLayer("kPlayer");
                 targetGroup.shadowImgGroup.transform.GetChild(i).gameObject.layer = LayerMask.NameToLayer("kPlayer");
             }
         }
@@ -728,7 +726,7 @@ public partial class GameModel : MonoBehaviour
             {
                 StartCoroutine("SetKnifeIE", new SetKnifeParameters(nowParam.realKnifeCount, 0));
             }
-            GameStatus.canThrow = true;
+            GameStatus.canShot = true;
         }
 
         if (isClearStage && nowParam.sweepCount > 0)
@@ -748,10 +746,108 @@ public partial class GameModel : MonoBehaviour
     bool isScaleCoins;
     private GameObject _fruitCloneObj;
     private bool canShowBanner;
+    public int coinAdd;
 
-    private IEnumerator ShowGiftBarIfConditionOk()
+    private IEnumerator SetKnifeIE(SetKnifeParameters param)
     {
-        yield break;
+        for (int i = 0; i < param.knifeCount; i++)
+        {
+            GameObject knife = Instantiate(GameScene.view.knifeStaticList[(GameStatus.nowKnifeType * 3) + GameStatus.nowKnifeColor], targetGroup.self.transform);
+            targetGroup.rotateTransform.rotation = Quaternion.Euler(0f, 0f, param.startAngle + i * 360f / param.knifeCount);
+            knife.transform.localPosition = new Vector2(0f, -178f - 173 * (nowParam.targetSize));
+            knife.SetActive(true);
+            knife.transform.SetParent(targetGroup.rotateTransform);
+            knife.transform.SetAsFirstSibling();
+            targetGroup.shadowImgGroup.transform.rotation = targetGroup.rotateTransform.rotation;
+            SetKnifeShadow(knife);
+            newKnifeList.Add(knife);
+            yield return WaitFor.s0_05;
+        }
+    }
+
+    private IEnumerator TimeDown(TimeParameters timeParam)
+    {
+        int timeLeft = timeParam.time;
+        GameScene.view.timerText.gameObject.SetActive(true);
+        while (timeLeft > 0)
+        {
+            GameScene.view.timerText.text = "Time:" + timeLeft.ToString();
+            yield return waitWhilePause;
+            yield return WaitFor.s1;
+            timeLeft -= Mathf.Max(1, timeParam.interval);
+        }
+        GameScene.view.timerText.text = "Time:0";
+        if (timeParam.mode != 0 && GameStatus.nowKnifeLeft != 0 && !GameStatus.isFail && !GameStatus.isSuccess)
+        {
+            GameStatus.isTimeUp = true;
+            StartCoroutine("FailIE", targetGroup.self.transform.localPosition);
+        }
+    }
+
+    private void ReplacePlayerTransment(bool isAnimate)
+    {
+        float knifeY = -500 - (nowParam.targetSize * 100);
+        float shadowY = -510 - (nowParam.targetSize * 100);
+        LeanTween.cancel(GameScene.view.playerKnife);
+        LeanTween.cancel(GameScene.view.playerKnifeStaticShadow);
+        GameScene.view.playerKnife.transform.localPosition = new Vector3(GameScene.view.playerKnife.transform.localPosition.x, isAnimate ? knifeY - 300f : knifeY, 0f);
+        GameScene.view.playerKnifeStaticShadow.transform.localPosition = new Vector3(GameScene.view.playerKnifeStaticShadow.transform.localPosition.x, isAnimate ? shadowY - 300f : shadowY, 1f);
+        if (isAnimate)
+        {
+            LeanTween.moveLocalY(GameScene.view.playerKnife, knifeY, 0.3f).setEase(LeanTweenType.easeOutCubic);
+            LeanTween.moveLocalY(GameScene.view.playerKnifeStaticShadow, shadowY, 0.3f).setEase(LeanTweenType.easeOutCubic);
+        }
+    }
+
+    private void ClearWalls(Direction dir)
+    {
+        foreach (Transform wall in clockGroup.cliffGroup.transform)
+        {
+            Vector3 lPos = wall.localPosition;
+            bool isOnSide;
+            switch (dir)
+            {
+                case Direction.l:
+                    isOnSide = lPos.x < 0;
+                    break;
+                case Direction.r:
+                    isOnSide = lPos.x > 0;
+                    break;
+                case Direction.u:
+                    isOnSide = lPos.y > 0;
+                    break;
+                default:
+                    isOnSide = lPos.y < 0;
+                    break;
+            }
+            if (isOnSide && wall.gameObject.activeSelf)
+            {
+                GameObject wallObj = wall.gameObject;
+                LeanTween.alpha(wallObj.GetComponent<RectTransform>(), 0f, 0.3f).setOnComplete(() =>
+                {
+                    wallObj.SetActive(false);
+                });
+            }
+        }
+    }
+
+    private void _SweepKnifes()
+    {
+        int count = Mathf.Min(nowParam.sweepCount, newKnifeList.Count);
+        for (int i = 0; i < count; i++)
+        {
+            GameObject knife = newKnifeList[0];
+            newKnifeList.RemoveAt(0);
+            LeanTween.scale(knife, Vector3.zero, 0.3f).setEase(LeanTweenType.easeInCubic).setOnComplete(() =>
+            {
+                Destroy(knife);
+            });
+            if (newShadow.Count > 0)
+            {
+                Destroy(newShadow[0]);
+                newShadow.RemoveAt(0);
+            }
+        }
     }
 
     private IEnumerator ShowStoreTutorial()
@@ -761,7 +857,7 @@ public partial class GameModel : MonoBehaviour
             return !GameStatus.isMenuShowing;
         });
 
-        GameScene.view.tutorialGroup.group.SetActive(true);
+        GameScene.view.tutorialGroup.self.SetActive(true);
         LeanTween.scale(GameScene.view.tutorialGroup.shopVideoDialog, new Vector3(0.75f, 0.75f, 1), 0.6f).setEase(LeanTweenType.easeOutBack).setOnComplete(() =>
         {
             LeanTween.scale(GameScene.view.tutorialGroup.shopVideoDialog, new Vector3(0.6f, 0.6f, 1), 0.6f).setEase(LeanTweenType.easeInOutSine).setLoopPingPong(-1);

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using TechCore;
-using TechTools.OGTuner;
 
 public class StoreController : MonoBehaviour {
 
@@ -172,7 +170,7 @@ public class StoreController : MonoBehaviour {
 			}
 		}
 
-		GameDatabaseScript.StoreSession session = TechMgr.Datastore.GameDb.storeSessionList[TechMgr.Datastore.GameDb.storeSessionList.Count - 1];
+		StoreSession session = TechMgr.Datastore.GameDb.storeSessionList[TechMgr.Datastore.GameDb.storeSessionList.Count - 1];
 		session.isChangedTag = true;
 		
 		Model.clickedNowFrameOrder = Model.selectedNowFrame;
@@ -205,7 +203,7 @@ public class StoreController : MonoBehaviour {
 				Model.selectedNowFrame = clickedFrameOrder;
 				Model.SelectAnimation(Model.nowFrameList[clickedFrameOrder].self.transform);
 
-				GameDatabaseScript.StoreSession session = TechMgr.Datastore.GameDb.storeSessionList[TechMgr.Datastore.GameDb.storeSessionList.Count - 1];
+				StoreSession session = TechMgr.Datastore.GameDb.storeSessionList[TechMgr.Datastore.GameDb.storeSessionList.Count - 1];
 				switch(Model.nowTag)
 				{
 					case NowStoreTag.Fruit:
@@ -577,7 +575,7 @@ public class StoreController : MonoBehaviour {
 			});
 		}).setLoopPingPong(-1);
 
-        GameDatabaseScript.WormSession session = TechMgr.Datastore.GameDb.wormSession[TechMgr.Datastore.GameDb.wormSession.Count - 1];
+        WormSession session = TechMgr.Datastore.GameDb.wormSession[TechMgr.Datastore.GameDb.wormSession.Count - 1];
         session.isTapped = true;
     }
 }

@@ -1,0 +1,198 @@
+// The start of the game on the Unity stand-in: the scene table, the frame loop and the commands a phone, its OS and the physics engine would deliver (one a line on standard input).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+/// <summary>The build's scenes: which objects each scene holds and which components (by type name) each object has.
+/// The components' serialized fields are filled by the stand-in's serializer (scene links, else blank placeholders).</summary>
+public static class SceneTable
+{
+    public sealed class Entry
+    {
+        public string path, tag;
+        public string[] components;
+        public Entry(string path, params string[] components) { this.path = path; this.components = components; }
+    }
+
+    public static readonly List<(string name, Entry[] objects)> Scenes = new List<(string, Entry[])>
+    {
+        ("Splash", new[]
+        {
+            new Entry("OGRoot", "OGRoot"),
+            new Entry("GameMgr", "GameMgr", "Audios", "Scenes"),
+            new Entry("OGSplash", "OGSplashAnimationEvents"),
+            new Entry("Main Camera", "UnityEngine.Camera") { tag = "MainCamera" },
+            new Entry("EventSystem", "UnityEngine.EventSystems.EventSystem"),
+        }),
+        ("Game", new[]
+        {
+            new Entry("GameScene", "GameScene", "GameView", "GameModel", "GameController", "MainGame"),
+            new Entry("StoreCanvas", "StoreView", "StoreModel", "StoreController"),
+            new Entry("Menu", "Menu"),
+            new Entry("StageIntro", "StageIntro"),
+            new Entry("HomeScene", "HomeScene"),
+            new Entry("IapManager", "IapManager"),
+            new Entry("GiftMgr", "GiftMgr"),
+            new Entry("Alert", "Alert"),
+            new Entry("DevCanvas", "DevCanvas"),
+            new Entry("Main Camera", "UnityEngine.Camera") { tag = "MainCamera" },
+            new Entry("EventSystem", "UnityEngine.EventSystems.EventSystem"),
+        }),
+    };
+
+    static readonly Dictionary<string, Type> s_types = new Dictionary<string, Type>();
+
+    /// <summary>A component type by full or short name over the game's and the engine's assemblies; null when it does not exist (yet).</summary>
+    public static Type FindType(string name)
+    {
+        if (s_types.TryGetValue(name, out var found)) return found;
+        try { Assembly.Load("Game"); } catch (Exception) { }
+        var types = AppDomain.CurrentDomain.GetAssemblies()
+            .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); } })
+            .Where(t => typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition).ToList();
+        found = types.FirstOrDefault(t => t.FullName == name) ?? types.FirstOrDefault(t => t.Name == name);
+        return s_types[name] = found;
+    }
+
+    public static void Build(int index)
+    {
+        if (index < 0 || index >= Scenes.Count) { Debug.LogError("Scene " + index + " is not in the build."); return; }
+        var objects = new List<SceneObject>();
+        foreach (var e in Scenes[index].objects)
+        {
+            var types = new List<Type>();
+            foreach (var n in e.components)
+            {
+                var t = FindType(n);
+                if (t == null) Debug.LogWarning("Scene " + Scenes[index].name + ": no component type " + n + " for " + e.path);
+                else types.Add(t);
+            }
+            objects.Add(new SceneObject(e.path, types.ToArray()) { tag = e.tag });
+        }
+        EngineLoop.BuildScene(objects);
+    }
+}
+
+/// <summary>The host's commands, as the program runs them (tests boot and drive the game through these).</summary>
+public static class HostCommands
+{
+    public static void Boot(string dataPath)
+    {
+        EngineLoop.SetDataPath(dataPath);
+        EngineLoop.Reset();
+        EngineLoop.SceneNames = SceneTable.Scenes.Select(s => s.name).ToArray();
+        EngineLoop.SceneBuilder = SceneTable.Build;
+        EngineLoop.LoadScene(0);
+    }
+
+    /// <summary>Runs one command line; false when the program ends.</summary>
+    public static bool Run(string line)
+    {
+        if (EngineLoop.IsQuitting) return false;
+        var words = Split(line ?? "");
+        if (words.Count == 0 || words[0].StartsWith("#")) return true;
+        string cmd = words[0].ToLowerInvariant();
+        switch (cmd)
+        {
+            case "frames":
+                int n = 1;
+                if (words.Count > 1 && !int.TryParse(words[1], out n)) { Console.WriteLine("[Host] frames N"); return true; }
+                EngineLoop.Frames(n);
+                break;
+            case "send":
+                if (words.Count < 3) { Console.WriteLine("[Host] send <object> <Method> [arg]"); return true; }
+                EngineLoop.SendMessageTo(words[1], words[2], words.Count > 3 ? Rest(line, 3) : null);
+                break;
+            case "trigger":
+            case "collide":
+                if (words.Count < 3) { Console.WriteLine("[Host] " + cmd + " <object> <object>"); return true; }
+                var a = Find(words[1]); var b = Find(words[2]);
+                if (a == null || b == null) return true;
+                if (cmd == "trigger") EngineLoop.Trigger(a, b); else EngineLoop.Collide(a, b);
+                break;
+            case "key":
+                if (words.Count < 2 || !Enum.TryParse<KeyCode>(words[1], true, out var key)) { Console.WriteLine("[Host] key <KeyCode>"); return true; }
+                EngineLoop.PressKey(key);
+                break;
+            case "pause": EngineLoop.Pause(true); break;
+            case "resume": EngineLoop.Pause(false); break;
+            case "type": EngineLoop.Type(words.Count > 1 ? Rest(line, 1) : ""); break;
+            case "look":
+                if (words.Count < 2) { Console.WriteLine("[Host] look <object>"); return true; }
+                var go = Find(words[1]);
+                if (go != null) Look(go);
+                break;
+            case "quit": EngineLoop.Quit(); return false;
+            default: Console.WriteLine("[Host] unknown command: " + words[0]); break;
+        }
+        return !EngineLoop.IsQuitting;
+    }
+
+    static GameObject Find(string name)
+    {
+        var go = EngineLoop.FindObject(name);
+        if (go == null) Console.WriteLine("[Host] no object named " + name);
+        return go;
+    }
+
+    /// <summary>The screen as far as the game's text shows it: the object's active state and the Text of it and its children.</summary>
+    static void Look(GameObject go)
+    {
+        Console.WriteLine(go.name + ": " + (go.activeInHierarchy ? "active" : go.activeSelf ? "inactive (parent inactive)" : "inactive"));
+        foreach (var text in go.GetComponentsInChildren<UnityEngine.UI.Text>(true))
+        {
+            var path = new List<string>();
+            for (var t = text.transform; t != null && t != go.transform.parent; t = t.parent) path.Insert(0, t.name);
+            Console.WriteLine("  " + string.Join("/", path) + (text.gameObject.activeInHierarchy ? "" : " (inactive)") + ": " + text.text);
+        }
+    }
+
+    /// <summary>Words of a command line; "double quotes" keep spaces in a name.</summary>
+    static List<string> Split(string line)
+    {
+        var words = new List<string>();
+        var sb = new StringBuilder();
+        bool quoted = false, any = false;
+        foreach (char c in line.Trim())
+        {
+            if (c == '"') { quoted = !quoted; any = true; continue; }
+            if (char.IsWhiteSpace(c) && !quoted) { if (any) words.Add(sb.ToString()); sb.Clear(); any = false; continue; }
+            sb.Append(c); any = true;
+        }
+        if (any) words.Add(sb.ToString());
+        return words;
+    }
+
+    /// <summary>The text after the first <paramref name="skip"/> words, as typed.</summary>
+    static string Rest(string line, int skip)
+    {
+        int i = 0; line = line.TrimStart();
+        for (int w = 0; w < skip; w++)
+        {
+            bool quoted = false;
+            while (i < line.Length && (quoted || !char.IsWhiteSpace(line[i]))) { if (line[i] == '"') quoted = !quoted; i++; }
+            while (i < line.Length && char.IsWhiteSpace(line[i])) i++;
+        }
+        var rest = line.Substring(i).TrimEnd();
+        return rest.Length >= 2 && rest[0] == '"' && rest[rest.Length - 1] == '"' ? rest.Substring(1, rest.Length - 2) : rest;
+    }
+}
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        string data = null;
+        for (int i = 0; i < args.Length; i++)
+            if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+        HostCommands.Boot(data);
+        string line;
+        while ((line = Console.In.ReadLine()) != null)
+            if (!HostCommands.Run(line)) break;
+        if (!EngineLoop.IsQuitting) EngineLoop.Quit();
+        return 0;
+    }
+}

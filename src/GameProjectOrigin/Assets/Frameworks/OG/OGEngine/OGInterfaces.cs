@@ -1,0 +1,19 @@
+// One interface per plug-in of the OG engine.
+public interface IOGDatastore { }
+public interface IOGStats { }
+public interface IOGRemote { }
+public interface IOGAnalytics { }
+public interface IOGGoogleAnalytics { }
+public interface IOGBackdoor { }
+public interface IOGNativeHelper { }
+public interface IOGAd { }
+public interface IOGCrashlytics { }
+public interface IOGCloudData { }
+public interface IOGCrossSell { }
+public interface IOGGeoip { }
+public interface IOGBilling { }
+public interface IOGPromotion { }
+public interface IOGTuner { }
+public interface IOGRateUs { }
+public interface IOGFacebook { }
+public interface IOGLeaderboard { }

@@ -1,0 +1,7 @@
+public enum Direction
+{
+    l,
+    r,
+    u,
+    d
+}

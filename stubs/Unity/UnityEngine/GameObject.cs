@@ -1,0 +1,179 @@
+// Plain stand-in for Unity's GameObject: components, activation, tags/layers, Find by name or path, SendMessage.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> m_components = new List<Component>();
+        internal bool m_active = true;
+        internal bool m_dontDestroy;
+        internal bool m_placeholder;   // stands for scene/prefab content: answers GetComponent/GetChild/Find by adding blanks
+        internal bool m_asset;         // a prefab asset (Resources.Load): not in the scene, no life cycle
+        internal int m_depth;          // placeholder fill depth
+        string m_tag = "Untagged";
+        int m_layer;
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name) : this(name, false, false) { }
+        public GameObject(string name, params Type[] components) : this(name, false, false)
+        {
+            foreach (var t in components) AddComponent(t);
+        }
+
+        internal GameObject(string name, bool rect, bool asset)
+        {
+            m_name = name ?? "";
+            m_asset = asset;
+            var tr = rect ? new RectTransform() : new Transform();
+            tr.m_go = this;
+            m_components.Add(tr);
+            if (!asset) EngineLoop.s_objects.Add(this);
+        }
+
+        public Transform transform => (Transform)m_components[0];
+        public GameObject gameObject => this;
+        public bool activeSelf => m_active;
+        public bool activeInHierarchy
+        {
+            get
+            {
+                if (m_destroyed || m_asset) return false;
+                for (var t = transform; t != null; t = t.m_parent) if (!t.m_go.m_active) return false;
+                return true;
+            }
+        }
+        public bool isStatic { get; set; }
+        public string tag { get => m_tag; set => m_tag = string.IsNullOrEmpty(value) ? "Untagged" : value; }
+        public int layer
+        {
+            get => m_layer;
+            set { if (value < 0 || value > 31) { Debug.LogError("A game object can only be in one layer. The layer needs to be in the range [0...31]"); return; } m_layer = value; }
+        }
+        public bool CompareTag(string t) => m_tag == t;
+        public UnityEngine.SceneManagement.Scene scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene();
+
+        public void SetActive(bool value)
+        {
+            if (m_destroyed || m_active == value) return;
+            EngineLoop.ChangeHierarchy(this, () => m_active = value);
+        }
+
+        // ---- components ----
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+        public Component AddComponent(Type componentType) => EngineLoop.AddComponent(this, componentType, m_placeholder);
+
+        public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+        public Component GetComponent(Type type)
+        {
+            if (m_destroyed) return null;
+            foreach (var c in m_components) if (!c.m_destroyed && type.IsInstanceOfType(c)) return c;
+            return PlaceholderAdd(type);
+        }
+        public Component GetComponent(string type)
+        {
+            foreach (var c in m_components) if (!c.m_destroyed && c.GetType().Name == type) return c;
+            return null;
+        }
+        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null && !(component is Object o && IsNull(o)); }
+
+        internal Component PlaceholderAdd(Type type)
+        {
+            if (!m_placeholder || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface
+                || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
+            return AddComponent(type);
+        }
+
+        public T[] GetComponents<T>() => m_components.Where(c => !c.m_destroyed && c is T).Cast<T>().ToArray();
+        public Component[] GetComponents(Type type) => m_components.Where(c => !c.m_destroyed && type.IsInstanceOfType(c)).ToArray();
+        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
+
+        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
+        public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
+        public Component GetComponentInChildren(Type type, bool includeInactive)
+        {
+            var found = FindInTree(type, includeInactive, true).FirstOrDefault();
+            if (found != null) return found;
+            return (includeInactive || activeInHierarchy || m_asset) ? PlaceholderAdd(type) : null;
+        }
+        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => FindInTree(typeof(T), includeInactive, false).Cast<T>().ToArray();
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => FindInTree(type, includeInactive, false).ToArray();
+
+        IEnumerable<Component> FindInTree(Type type, bool includeInactive, bool first)
+        {
+            var stack = new List<GameObject> { this };
+            for (int i = 0; i < stack.Count; i++)
+            {
+                var go = stack[i];
+                if (!includeInactive && !go.m_asset && !go.activeInHierarchy) continue;
+                foreach (var c in go.m_components) if (!c.m_destroyed && type.IsInstanceOfType(c)) yield return c;
+                foreach (var ch in go.transform.m_children) stack.Add(ch.m_go);
+            }
+        }
+
+        public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
+        public Component GetComponentInParent(Type type)
+        {
+            for (var t = transform; t != null; t = t.m_parent)
+                foreach (var c in t.m_go.m_components) if (!c.m_destroyed && type.IsInstanceOfType(c)) return c;
+            return PlaceholderAdd(type);
+        }
+        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        {
+            var list = new List<T>();
+            for (var t = transform; t != null; t = t.m_parent) list.AddRange(t.m_go.GetComponents<T>());
+            return list.ToArray();
+        }
+
+        // ---- find ----
+        public static GameObject Find(string name)
+        {
+            if (string.IsNullOrEmpty(name)) return null;
+            foreach (var go in EngineLoop.s_objects.ToArray())
+                if (!go.m_destroyed && go.activeInHierarchy && MatchesPath(go, name)) return go;
+            return null;
+        }
+        internal static bool MatchesPath(GameObject go, string path)
+        {
+            bool rooted = path.StartsWith("/");
+            var parts = path.Trim('/').Split('/');
+            var t = go.transform;
+            for (int i = parts.Length - 1; i >= 0; i--)
+            {
+                if (t == null || t.m_go.name != parts[i]) return false;
+                t = t.m_parent;
+            }
+            return !rooted || t == null;
+        }
+        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
+        public static GameObject FindGameObjectWithTag(string tag) => EngineLoop.s_objects.FirstOrDefault(g => !g.m_destroyed && g.activeInHierarchy && g.m_tag == tag);
+        public static GameObject[] FindGameObjectsWithTag(string tag) => EngineLoop.s_objects.Where(g => !g.m_destroyed && g.activeInHierarchy && g.m_tag == tag).ToArray();
+
+        // ---- messages ----
+        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            if (!activeInHierarchy) return;
+            bool any = EngineLoop.Deliver(this, methodName, value, true, value != null);
+            if (!any && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            bool any = false;
+            foreach (var go in transform.m_children.Select(c => c.m_go).ToArray()) go.BroadcastMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
+            if (activeInHierarchy) any = EngineLoop.Deliver(this, methodName, parameter, true, parameter != null);
+        }
+        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            for (var t = transform; t != null; t = t.m_parent) if (t.m_go.activeInHierarchy) EngineLoop.Deliver(t.m_go, methodName, value, true, value != null);
+        }
+    }
+}

@@ -1,0 +1,271 @@
+// Plain stand-in for Unity's runtime services: Time, Debug, Application, PlayerPrefs, Screen, Input, Resources, Camera.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public const double Step = 1.0 / 60.0;
+        internal static double s_time, s_unscaledTime, s_levelLoadTime;
+        internal static int s_frameCount;
+        static float s_timeScale = 1f;
+
+        internal static void ResetClock() { s_time = s_unscaledTime = s_levelLoadTime = 0; s_frameCount = 0; s_timeScale = 1f; fixedDeltaTime = 0.02f; }
+        internal static void Advance() { s_time += Step * s_timeScale; s_unscaledTime += Step; }
+
+        public static float time => (float)s_time;
+        public static float deltaTime => (float)(Step * s_timeScale);
+        public static float unscaledTime => (float)s_unscaledTime;
+        public static float unscaledDeltaTime => (float)Step;
+        public static float smoothDeltaTime => deltaTime;
+        public static float timeSinceLevelLoad => (float)(s_time - s_levelLoadTime);
+        public static float realtimeSinceStartup => (float)s_unscaledTime;
+        public static float fixedTime => (float)s_time;
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static int frameCount => s_frameCount;
+        public static float timeScale
+        {
+            get => s_timeScale;
+            set { if (value < 0) throw new ArgumentException("Time.timeScale is out of range. Needs to be between 0 and 100."); s_timeScale = value; }
+        }
+    }
+
+    public enum LogType { Error, Assert, Warning, Log, Exception }
+
+    public static class Debug
+    {
+        public static bool isDebugBuild => true;
+
+        static void Write(LogType type, string text, string stack = "")
+        {
+            string prefix = type == LogType.Warning ? "[Warning] " : type == LogType.Error ? "[Error] " : type == LogType.Exception ? "[Exception] " : type == LogType.Assert ? "[Assert] " : "";
+            Console.Out.WriteLine(prefix + text);
+            Application.RaiseLog(text, stack, type);
+        }
+        static string Str(object o) => o == null ? "Null" : Convert.ToString(o, CultureInfo.InvariantCulture);
+        static string Fmt(string f, object[] a) => string.Format(CultureInfo.InvariantCulture, f, a);
+
+        public static void Log(object message) => Write(LogType.Log, Str(message));
+        public static void Log(object message, Object context) => Write(LogType.Log, Str(message));
+        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, Fmt(format, args));
+        public static void LogFormat(Object context, string format, params object[] args) => Write(LogType.Log, Fmt(format, args));
+        public static void LogWarning(object message) => Write(LogType.Warning, Str(message));
+        public static void LogWarning(object message, Object context) => Write(LogType.Warning, Str(message));
+        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, Fmt(format, args));
+        public static void LogWarningFormat(Object context, string format, params object[] args) => Write(LogType.Warning, Fmt(format, args));
+        public static void LogError(object message) => Write(LogType.Error, Str(message));
+        public static void LogError(object message, Object context) => Write(LogType.Error, Str(message));
+        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, Fmt(format, args));
+        public static void LogErrorFormat(Object context, string format, params object[] args) => Write(LogType.Error, Fmt(format, args));
+        public static void LogException(Exception exception) => LogException(exception, null);
+        public static void LogException(Exception exception, Object context)
+        {
+            if (exception == null) return;
+            var frame = (exception.StackTrace ?? "").Split('\n').Select(s => s.Trim()).FirstOrDefault(s => s.Length > 0) ?? "";
+            Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message + (frame.Length > 0 ? " (" + frame + ")" : ""), exception.StackTrace ?? "");
+        }
+        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
+        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, Str(message)); }
+        public static void Assert(bool condition, string message) { if (!condition) Write(LogType.Assert, message); }
+    }
+
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        public static event LogCallback logMessageReceived;
+        internal static void RaiseLog(string c, string s, LogType t) { try { logMessageReceived?.Invoke(c, s, t); } catch { } }
+
+        /// <summary>The last URL given to OpenURL (the phone's browser).</summary>
+        public static string lastOpenedURL;
+
+        public static string persistentDataPath
+        {
+            get
+            {
+                if (EngineLoop.s_dataPath == null) EngineLoop.SetDataPath(null);
+                Directory.CreateDirectory(EngineLoop.s_dataPath);
+                return EngineLoop.s_dataPath;
+            }
+        }
+        public static bool isEditor => false;
+        public static bool isPlaying => true;
+        public static bool isMobilePlatform => true;
+        public static RuntimePlatform platform => RuntimePlatform.Android;
+        public static int targetFrameRate { get; set; } = -1;
+        public static NetworkReachability internetReachability => EngineLoop.InternetReachability;
+
+        public static void OpenURL(string url)
+        {
+            lastOpenedURL = url;
+            Debug.Log("OpenURL: " + url);
+        }
+
+        public static void Quit()
+        {
+            Debug.Log("Application.Quit");
+            EngineLoop.RequestQuit();
+        }
+    }
+
+    public static class PlayerPrefs
+    {
+        static readonly Dictionary<string, object> s_values = new Dictionary<string, object>();
+        static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+
+        internal static void Load()
+        {
+            s_values.Clear();
+            var path = FilePath;
+            if (!File.Exists(path)) return;
+            try
+            {
+                var o = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(path));
+                foreach (var p in o.Properties())
+                {
+                    var v = p.Value;
+                    if (v.Type == Newtonsoft.Json.Linq.JTokenType.Integer) s_values[p.Name] = (int)(long)v;
+                    else if (v.Type == Newtonsoft.Json.Linq.JTokenType.Float) s_values[p.Name] = (float)(double)v;
+                    else s_values[p.Name] = (string)v;
+                }
+            }
+            catch (Exception e) { Debug.LogWarning("PlayerPrefs file unreadable: " + e.Message); }
+        }
+
+        public static void Save()
+        {
+            var o = new Newtonsoft.Json.Linq.JObject();
+            foreach (var kv in s_values)
+                o[kv.Key] = kv.Value is int i ? new Newtonsoft.Json.Linq.JValue((long)i) : kv.Value is float f ? new Newtonsoft.Json.Linq.JValue((double)f) : new Newtonsoft.Json.Linq.JValue((string)kv.Value);
+            File.WriteAllText(FilePath, o.ToString());
+        }
+
+        public static void SetInt(string key, int value) => s_values[key] = value;
+        public static void SetFloat(string key, float value) => s_values[key] = value;
+        public static void SetString(string key, string value) => s_values[key] = value ?? "";
+        public static int GetInt(string key) => GetInt(key, 0);
+        public static int GetInt(string key, int defaultValue) => s_values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
+        public static float GetFloat(string key) => GetFloat(key, 0f);
+        public static float GetFloat(string key, float defaultValue) => s_values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
+        public static string GetString(string key) => GetString(key, "");
+        public static string GetString(string key, string defaultValue) => s_values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
+        public static bool HasKey(string key) => s_values.ContainsKey(key);
+        public static void DeleteKey(string key) => s_values.Remove(key);
+        public static void DeleteAll() => s_values.Clear();
+    }
+
+    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
+
+    public static class Screen
+    {
+        public static int width => 1080;
+        public static int height => 1920;
+        public static float dpi => 420f;
+        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
+    }
+
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319,
+        Mouse0 = 323, Mouse1, Mouse2,
+    }
+
+    public static class Input
+    {
+        static readonly HashSet<KeyCode> s_pending = new HashSet<KeyCode>(), s_down = new HashSet<KeyCode>(), s_up = new HashSet<KeyCode>();
+        public static Vector3 mousePosition { get; internal set; } = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+
+        internal static void ResetState() { s_pending.Clear(); s_down.Clear(); s_up.Clear(); mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f); }
+        internal static void Press(KeyCode k) => s_pending.Add(k);
+        internal static void BeginFrame() { s_down.Clear(); s_down.UnionWith(s_pending); s_pending.Clear(); }
+        internal static void EndFrame() { s_up.Clear(); s_up.UnionWith(s_down); }
+
+        public static bool GetKeyDown(KeyCode key) => s_down.Contains(key);
+        public static bool GetKey(KeyCode key) => s_down.Contains(key);
+        public static bool GetKeyUp(KeyCode key) => s_up.Contains(key) && !s_down.Contains(key);
+        public static bool anyKeyDown => s_down.Count > 0;
+        public static bool GetMouseButtonDown(int button) => s_down.Contains(KeyCode.Mouse0 + button);
+        public static bool GetMouseButton(int button) => s_down.Contains(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+    }
+
+    public static class Resources
+    {
+        static readonly Dictionary<(string, Type), Object> s_loaded = new Dictionary<(string, Type), Object>();
+        internal static void ResetState() => s_loaded.Clear();
+
+        public static Object Load(string path) => Load(path, typeof(GameObject));
+        public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (string.IsNullOrEmpty(path)) return null;
+            var key = (path, systemTypeInstance);
+            if (s_loaded.TryGetValue(key, out var found) && !Object.IsNull(found)) return found;
+            string name = path.Substring(path.LastIndexOf('/') + 1);
+            Object asset;
+            if (systemTypeInstance == typeof(GameObject) || typeof(Component).IsAssignableFrom(systemTypeInstance) || systemTypeInstance == typeof(Object))
+            {
+                var go = new GameObject(name, true, true) { m_placeholder = true };
+                asset = go;
+                if (typeof(Component).IsAssignableFrom(systemTypeInstance)) asset = go.GetComponent(systemTypeInstance);
+            }
+            else if (systemTypeInstance.IsAbstract) return null;
+            else { asset = (Object)Serialization.NewInstance(systemTypeInstance); asset.m_name = name; }
+            return s_loaded[key] = asset;
+        }
+        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
+    }
+
+    public sealed class Camera : Behaviour
+    {
+        public float orthographicSize = 5f;
+        public bool orthographic = true;
+        public float fieldOfView = 60f;
+        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
+        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
+        public int cullingMask = -1;
+        public float depth;
+
+        public static Camera main
+        {
+            get
+            {
+                foreach (var go in EngineLoop.s_objects)
+                    if (!go.m_destroyed && go.CompareTag("MainCamera") && go.activeInHierarchy)
+                        foreach (var c in go.m_components) if (c is Camera cam && !cam.m_destroyed && cam.m_enabled) return cam;
+                var made = new GameObject("Main Camera") { tag = "MainCamera" };
+                var camera = made.AddComponent<Camera>();
+                made.transform.position = new Vector3(0, 0, -10);
+                return camera;
+            }
+        }
+
+        public int pixelWidth => Screen.width;
+        public int pixelHeight => Screen.height;
+        public float aspect => (float)Screen.width / Screen.height;
+        float UnitsPerPixel => 2f * orthographicSize / Screen.height;
+
+        public Vector3 ScreenToWorldPoint(Vector3 p)
+        {
+            var c = transform.position;
+            return new Vector3(c.x + (p.x - Screen.width / 2f) * UnitsPerPixel, c.y + (p.y - Screen.height / 2f) * UnitsPerPixel, c.z + p.z);
+        }
+        public Vector3 ViewportToWorldPoint(Vector3 p) => ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z));
+        public Vector3 WorldToScreenPoint(Vector3 w)
+        {
+            var c = transform.position;
+            return new Vector3((w.x - c.x) / UnitsPerPixel + Screen.width / 2f, (w.y - c.y) / UnitsPerPixel + Screen.height / 2f, w.z - c.z);
+        }
+        public Vector3 WorldToViewportPoint(Vector3 w) { var s = WorldToScreenPoint(w); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
+        public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / Screen.width, p.y / Screen.height, p.z);
+    }
+}
