@@ -28,24 +28,24 @@ namespace OGServer
                 }
             }
 
-            var server = new Server(port, dataDir, storeDir) { Log = Console.WriteLine };
-            try
-            {
-                server.Start();
-            }
-            catch (HttpListenerException e)
-            {
-                Console.Error.WriteLine("OGServer could not listen on port " + port + ": " + e.Message);
-                return 1;
-            }
-            Console.WriteLine("OGServer listening on " + server.BaseUrl);
-
             var stop = new ManualResetEventSlim();
             Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
             using (PosixSignalRegistration.Create(PosixSignal.SIGTERM, context => { context.Cancel = true; stop.Set(); }))
+            {
+                var server = new Server(port, dataDir, storeDir) { Log = Console.WriteLine };
+                try
+                {
+                    server.Start();
+                }
+                catch (HttpListenerException e)
+                {
+                    Console.Error.WriteLine("OGServer could not listen on port " + port + ": " + e.Message);
+                    return 1;
+                }
+                Console.WriteLine("OGServer listening on " + server.BaseUrl);
                 stop.Wait();
-
-            server.Stop();
+                server.Stop();
+            }
             Console.WriteLine("OGServer stopped");
             return 0;
         }

@@ -10,6 +10,7 @@ using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace OGServer
 {
@@ -30,6 +31,7 @@ namespace OGServer
         readonly object m_gate = new object();
         HttpListener m_listener;
         Thread m_thread;
+        CancellationTokenSource m_stopping;
         Dictionary<string, string> m_cloudData = new Dictionary<string, string>();
         Dictionary<string, int> m_redemptions = new Dictionary<string, int>();
         List<FeedbackEntry> m_feedback = new List<FeedbackEntry>();
@@ -63,7 +65,9 @@ namespace OGServer
             listener.Prefixes.Add(BaseUrl + "/");
             listener.Start();
             m_listener = listener;
-            m_thread = new Thread(() => Serve(listener)) { IsBackground = true, Name = "OGServer" };
+            m_stopping = new CancellationTokenSource();
+            CancellationToken stopping = m_stopping.Token;
+            m_thread = new Thread(() => Serve(listener, stopping)) { IsBackground = true, Name = "OGServer" };
             m_thread.Start();
         }
 
@@ -73,8 +77,9 @@ namespace OGServer
             m_listener = null;
             if (listener == null)
                 return;
+            m_stopping.Cancel();
+            m_thread.Join();
             listener.Close();
-            m_thread.Join(2000);
         }
 
         static int FreePort()
@@ -86,12 +91,17 @@ namespace OGServer
             return port;
         }
 
-        void Serve(HttpListener listener)
+        void Serve(HttpListener listener, CancellationToken stopping)
         {
-            while (listener.IsListening)
+            while (!stopping.IsCancellationRequested)
             {
                 HttpListenerContext ctx;
-                try { ctx = listener.GetContext(); }
+                try
+                {
+                    Task<HttpListenerContext> next = listener.GetContextAsync();
+                    next.Wait(stopping);
+                    ctx = next.Result;
+                }
                 catch (Exception) { return; }
                 ThreadPool.QueueUserWorkItem(_ => Handle(ctx));
             }

@@ -6,9 +6,6 @@ using UnityEngine;
 
 public static class AppLovin
 {
-	public const string AD_POSITION_CENTER = "center";
-	public const string AD_POSITION_LEFT = "left";
-	public const string AD_POSITION_RIGHT = "right";
 	public const string AD_POSITION_TOP = "top";
 	public const string AD_POSITION_BOTTOM = "bottom";
 
@@ -31,7 +28,7 @@ public static class AppLovin
 	public static string ListenerName { get; private set; }
 	/// <summary>True while a banner is on screen; BannerPosition is where.</summary>
 	public static bool IsBannerShowing { get; private set; }
-	public static string BannerPosition { get; private set; } = AD_POSITION_BOTTOM;
+	public static string BannerPosition { get; private set; }
 
 	enum State { None, Loading, Ready, Showing }
 
@@ -59,13 +56,7 @@ public static class AppLovin
 		ListenerName = gameObjectName;
 	}
 
-	/// <summary>Shows the banner at the last set position (bottom by default), loading it first if needed: LOADEDBANNER, DISPLAYEDBANNER.</summary>
-	public static void ShowAd()
-	{
-		ShowAd(BannerPosition);
-	}
-
-	/// <summary>Shows the banner at a position (AD_POSITION_*), loading it first if needed.</summary>
+	/// <summary>Shows the banner at a position (AD_POSITION_*), loading it first if needed: LOADEDBANNER (or LOADBANNERFAILED), DISPLAYEDBANNER.</summary>
 	public static void ShowAd(string position)
 	{
 		Runner.Ensure();
@@ -84,12 +75,6 @@ public static class AppLovin
 		banner = State.Ready;
 		IsBannerShowing = false;
 		Send("HIDDENBANNER");
-	}
-
-	/// <summary>Moves the banner (AD_POSITION_*).</summary>
-	public static void SetAdPosition(string position)
-	{
-		BannerPosition = position;
 	}
 
 	/// <summary>Loads an interstitial: LOADEDINTER or LOADINTERFAILED a few frames later.</summary>
@@ -113,12 +98,6 @@ public static class AppLovin
 		interWanted = true;
 		if (inter == State.Ready) Later(1, DisplayInterstitial);
 		else PreloadInterstitial();
-	}
-
-	/// <summary>True while an interstitial is on screen.</summary>
-	public static bool IsInterstitialShowing()
-	{
-		return inter == State.Showing;
 	}
 
 	/// <summary>Loads a rewarded video: LOADEDREWARDED or LOADREWARDEDFAILED a few frames later.</summary>

@@ -53,7 +53,7 @@ namespace UnityEngine
 
         public static Action<int> SceneBuilder;
         public static string[] SceneNames = new string[0];
-        public static int PlaceholderListCount = 3;
+        public static int PlaceholderListCount = 8;
         public static int PlaceholderDepth = 4;
         public static NetworkReachability InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static bool IsQuitting => s_quitting;

@@ -65,7 +65,8 @@ namespace UnityEngine
         public static void LogException(Exception exception, Object context)
         {
             if (exception == null) return;
-            var frame = (exception.StackTrace ?? "").Split('\n').Select(s => s.Trim()).FirstOrDefault(s => s.Length > 0) ?? "";
+            var frames = (exception.StackTrace ?? "").Split('\n').Select(s => s.Trim()).Where(s => s.Length > 0).ToList();
+            var frame = frames.FirstOrDefault(s => !s.StartsWith("at System.")) ?? frames.FirstOrDefault() ?? "";
             Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message + (frame.Length > 0 ? " (" + frame + ")" : ""), exception.StackTrace ?? "");
         }
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
