@@ -64,12 +64,20 @@ namespace UnityEngine
         {
             if (value == null) return t.IsValueType ? Activator.CreateInstance(t) : null;
             if (t.IsInstanceOfType(value)) return value;
-            if (value is string s)
+            try
             {
-                if (t.IsEnum) return Enum.Parse(t, s, true);
-                if (t == typeof(bool)) return s == "1" || s.Equals("true", StringComparison.OrdinalIgnoreCase);
+                if (value is string s)
+                {
+                    if (t.IsEnum) return Enum.Parse(t, s, true);
+                    if (t == typeof(bool)) return s == "1" || s.Equals("true", StringComparison.OrdinalIgnoreCase);
+                }
+                return Convert.ChangeType(value, t, CultureInfo.InvariantCulture);
             }
-            return Convert.ChangeType(value, t, CultureInfo.InvariantCulture);
+            catch (Exception)
+            {
+                Debug.LogError("Failed to call function with parameter '" + value + "': it is not a " + t.Name);
+                return t.IsValueType ? Activator.CreateInstance(t) : null;
+            }
         }
     }
 

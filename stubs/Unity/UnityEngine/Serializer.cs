@@ -105,18 +105,18 @@ namespace UnityEngine
             {
                 bool shown = !f.IsDefined(typeof(HideInInspector), true);
                 object v = f.GetValue(target);
-                object nv = Value(v, f.FieldType, f.Name, shown, host, depth, false);
+                object nv = Value(v, f.FieldType, f.Name, f.Name, shown, host, depth, false);
                 if (!ReferenceEquals(v, nv)) f.SetValue(target, nv);
             }
         }
 
-        static object Value(object v, Type t, string name, bool shown, GameObject host, int depth, bool element)
+        static object Value(object v, Type t, string name, string field, bool shown, GameObject host, int depth, bool element)
         {
             if (t == typeof(string)) return v ?? "";
             if (typeof(Object).IsAssignableFrom(t))
             {
                 if (v != null || !shown) return v;
-                return MakeObject(t, name, host, depth, element);
+                return MakeObject(t, name, field, host, depth, element);
             }
             var et = Serialization.ElementType(t);
             if (et != null)
@@ -131,7 +131,7 @@ namespace UnityEngine
                 for (int i = 0; i < list.Count; i++)
                 {
                     var item = list[i];
-                    var ni = Value(item, et, name + "[" + i + "]", shown, host, depth, true);
+                    var ni = Value(item, et, name + "[" + i + "]", field, shown, host, depth, true);
                     if (!ReferenceEquals(item, ni)) list[i] = ni;
                 }
                 return list;
@@ -146,15 +146,28 @@ namespace UnityEngine
             return v;
         }
 
+        /// <summary>The placeholder of a field: a child named after it inside its own blank group "[field]" under the component's
+        /// object (a list's items share one group), so that walking up from it (transform.parent) reaches a group, not the scene object.</summary>
+        static Transform NewField(GameObject host, string field, string name)
+        {
+            string groupName = "[" + field + "]";
+            Transform group = null;
+            foreach (var c in host.transform.m_children) if (c.m_go.m_placeholder && c.m_go.name == groupName) { group = c; break; }
+            if (group == null) group = NewChild(host.transform, groupName);
+            var t = NewChild(group, name);
+            t.m_go.m_depth = group.m_go.m_depth;
+            return t;
+        }
+
         static string Norm(string s) => new string(s.Where(char.IsLetterOrDigit).Select(char.ToLowerInvariant).ToArray());
 
-        static object MakeObject(Type t, string name, GameObject host, int depth, bool element)
+        static object MakeObject(Type t, string name, string field, GameObject host, int depth, bool element)
         {
             if (depth > EngineLoop.PlaceholderDepth) return null;
             GameObject named = null;
             if (!element && s_sceneObjects != null) named = s_sceneObjects.FirstOrDefault(g => !g.m_destroyed && Norm(g.name) == Norm(name));
             if (t == typeof(GameObject))
-                return named ?? NewChild(host.transform, name).gameObject;
+                return named ?? NewField(host, field, name).gameObject;
             if (typeof(Component).IsAssignableFrom(t))
             {
                 if (named != null)
@@ -168,7 +181,7 @@ namespace UnityEngine
                     if (c != null) return c;
                 }
                 if (t.IsAbstract || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) return null;
-                var child = NewChild(host.transform, name).gameObject;
+                var child = NewField(host, field, name).gameObject;
                 if (t == typeof(Transform) || t == typeof(RectTransform)) return child.transform;
                 return child.AddComponent(t);
             }
