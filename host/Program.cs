@@ -23,7 +23,7 @@ public static class SceneTable
         {
             new Entry("OGRoot", "OGRoot"),
             new Entry("GameMgr", "GameMgr", "Audios", "Scenes"),
-            new Entry("OGSplash", "OGSplashAnimationEvents"),
+            new Entry("OGSplash", "OGSplashAnimationEvents", "SplashClip"),
             new Entry("Main Camera", "UnityEngine.Camera") { tag = "MainCamera" },
             new Entry("EventSystem", "UnityEngine.EventSystems.EventSystem"),
         }),
@@ -73,6 +73,34 @@ public static class SceneTable
             objects.Add(new SceneObject(e.path, types.ToArray()) { tag = e.tag });
         }
         EngineLoop.BuildScene(objects);
+    }
+}
+
+/// <summary>The splash animation clip (engine content): once the splash's animator is told to play it, its animation events
+/// call the splash script's LoadScene(1), ActivateScene() and SetDisable() at their times in the clip, as Unity's animator does.</summary>
+public class SplashClip : MonoBehaviour
+{
+    static readonly (float time, string method, string arg)[] Events =
+    {
+        (0.5f, "LoadScene", "1"), (1.5f, "ActivateScene", null), (2.0f, "SetDisable", null),
+    };
+    float playing = -1f;
+    int next;
+
+    void Update()
+    {
+        var splash = GetComponent<OGSplashAnimationEvents>();
+        if (playing < 0f)
+        {
+            if (splash != null && splash.animator != null && splash.animator.GetInteger("animation") == 1) playing = 0f;
+            return;
+        }
+        playing += Time.deltaTime;
+        while (next < Events.Length && playing >= Events[next].time)
+        {
+            var e = Events[next++];
+            if (e.arg == null) SendMessage(e.method); else SendMessage(e.method, int.Parse(e.arg));
+        }
     }
 }
 

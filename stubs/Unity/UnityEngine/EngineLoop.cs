@@ -506,6 +506,7 @@ namespace UnityEngine
             {
                 foreach (var mb in ActiveBehaviours()) Messages.CallWith(mb, "OnApplicationFocus", false);
                 foreach (var mb in ActiveBehaviours()) Messages.CallWith(mb, "OnApplicationPause", true);
+                PlayerPrefs.Save(); // the player writes its prefs when the activity pauses
             }
             else
             {

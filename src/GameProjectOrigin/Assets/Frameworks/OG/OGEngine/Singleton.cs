@@ -18,8 +18,10 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
                     GameObject obj = new GameObject();
                     obj.name = typeof(T).Name;
                     _instance = obj.AddComponent<T>();
-                    DontDestroyOnLoad(obj);
                 }
+
+                // Lives on through the scene loads.
+                DontDestroyOnLoad(_instance.gameObject);
             }
 
             return _instance;
