@@ -14,6 +14,10 @@ public static class SceneTable
     {
         public string path, tag;
         public string[] components;
+        public Dictionary<string, int> lists = new Dictionary<string, int>();
+        public HashSet<string> inactive = new HashSet<string>();
+        public Dictionary<string, string[]> prefabs = new Dictionary<string, string[]>();
+        public Dictionary<string, string[]> parts = new Dictionary<string, string[]>();
         public Entry(string path, params string[] components) { this.path = path; this.components = components; }
     }
 
@@ -22,16 +26,25 @@ public static class SceneTable
         ("Splash", new[]
         {
             new Entry("OGRoot", "OGRoot"),
-            new Entry("GameMgr", "GameMgr", "Audios", "Scenes"),
+            // the home screen's prefab (shown again from the menu's Home button)
+            new Entry("GameMgr", "GameMgr", "Audios", "Scenes") { prefabs = { ["HomeScenePrefab"] = new[] { "HomeScene" } } },
             new Entry("OGSplash", "OGSplashAnimationEvents", "SplashClip"),
             new Entry("Main Camera", "UnityEngine.Camera") { tag = "MainCamera" },
             new Entry("EventSystem", "UnityEngine.EventSystems.EventSystem"),
         }),
         ("Game", new[]
         {
-            new Entry("GameScene", "GameScene", "GameView", "GameModel", "GameController", "MainGame"),
-            new Entry("StoreCanvas", "StoreView", "StoreModel", "StoreController"),
-            new Entry("Menu", "Menu"),
+            // the scene's sets of fruits, knives (3 colours each) and walls, as the store's item lists (GlobalParameters) count them,
+            // and the video reward's coins (videoRewardCoinObjCount)
+            // (the worm's free-coin dialog shows only when the worm is tapped; the menu notice bubble, the attempt count, the share photo
+            // and the credits only when the game shows them; so the revive panel, the "second chance" text, the boss reward and ribbon, the first-play tutorial hand)
+            // the coin prefab placed on the fruit holds the Coin script; each knife holds its near-miss collider "CloseColider"
+            new Entry("GameScene", "GameScene", "GameView", "GameModel", "GameController", "MainGame") { lists = { ["targetSetList"] = 14, ["knifeSetList"] = 10, ["wallSetList"] = 15, ["coinList"] = 10 }, inactive = { "wormDialogPanel.self", "menuGroup.dialog", "attemptGroup", "shareGroup.panel", "creditsPanel", "revivePanel.self", "secondChanceObj", "bossRewardGroup", "bossRibbon.group", "tutorialGroup.self" }, prefabs = { ["coinObj"] = new[] { "Coin" } }, parts = { ["color/CloseColider"] = new[] { "CloseColiderScript", "UnityEngine.PolygonCollider2D" } } },
+            // the fruit's collider (GameView.targetGroup.target)
+            new Entry("Target", "Target"),
+            new Entry("StoreCanvas", "StoreView", "StoreModel", "StoreController") { lists = { ["wallItemSetList"] = 15 } },
+            // the menu's close icon shows only while the menu is open
+            new Entry("Menu", "Menu") { inactive = { "menuImg[1]" } },
             new Entry("StageIntro", "StageIntro"),
             new Entry("HomeScene", "HomeScene"),
             new Entry("IapManager", "IapManager"),
@@ -41,6 +54,12 @@ public static class SceneTable
             new Entry("Main Camera", "UnityEngine.Camera") { tag = "MainCamera" },
             new Entry("EventSystem", "UnityEngine.EventSystems.EventSystem"),
         }),
+    };
+
+    /// <summary>The prefabs under Resources that hold a script on their root (by name → component type names).</summary>
+    public static readonly Dictionary<string, string[]> ResourcePrefabs = new Dictionary<string, string[]>
+    {
+        ["OGCrossSellAdPrefab"] = new[] { "OGCrossSellPrefabScript" },
     };
 
     static readonly Dictionary<string, Type> s_types = new Dictionary<string, Type>();
@@ -70,7 +89,7 @@ public static class SceneTable
                 if (t == null) Debug.LogWarning("Scene " + Scenes[index].name + ": no component type " + n + " for " + e.path);
                 else types.Add(t);
             }
-            objects.Add(new SceneObject(e.path, types.ToArray()) { tag = e.tag });
+            objects.Add(new SceneObject(e.path, types.ToArray()) { tag = e.tag, lists = e.lists, inactive = e.inactive, prefabs = e.prefabs.ToDictionary(p => p.Key, p => p.Value.Select(FindType).Where(t => t != null).ToArray()), parts = e.parts.ToDictionary(p => p.Key, p => p.Value.Select(FindType).Where(t => t != null).ToArray()) });
         }
         EngineLoop.BuildScene(objects);
     }
@@ -113,6 +132,7 @@ public static class HostCommands
         EngineLoop.Reset();
         EngineLoop.SceneNames = SceneTable.Scenes.Select(s => s.name).ToArray();
         EngineLoop.SceneBuilder = SceneTable.Build;
+        EngineLoop.ResourcePrefabs = SceneTable.ResourcePrefabs.ToDictionary(p => p.Key, p => p.Value.Select(SceneTable.FindType).Where(t => t != null).ToArray());
         EngineLoop.LoadScene(0);
     }
 
@@ -132,18 +152,27 @@ public static class HostCommands
                 break;
             case "send":
                 if (words.Count < 3) { Console.WriteLine("[Host] send <object> <Method> [arg]"); return true; }
-                EngineLoop.SendMessageTo(words[1], words[2], words.Count > 3 ? Rest(line, 3) : null);
+                var labelled = EngineLoop.FindObject(words[1]) == null ? Labelled(words[1]) : null;
+                if (labelled != null) labelled.SendMessage(words[2], words.Count > 3 ? Rest(line, 3) : null);
+                else EngineLoop.SendMessageTo(words[1], words[2], words.Count > 3 ? Rest(line, 3) : null);
                 break;
             case "trigger":
             case "collide":
                 if (words.Count < 3) { Console.WriteLine("[Host] " + cmd + " <object> <object>"); return true; }
                 var a = Find(words[1]); var b = Find(words[2]);
                 if (a == null || b == null) return true;
+                // two objects of one name (e.g. two stuck knives): the first one and the newest other one
+                if (a == b) b = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).LastOrDefault(g => g != a && g.name == a.name) ?? b;
                 if (cmd == "trigger") EngineLoop.Trigger(a, b); else EngineLoop.Collide(a, b);
                 break;
             case "key":
                 if (words.Count < 2 || !Enum.TryParse<KeyCode>(words[1], true, out var key)) { Console.WriteLine("[Host] key <KeyCode>"); return true; }
                 EngineLoop.PressKey(key);
+                break;
+            case "pointer":
+                if (words.Count < 3 || !float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var px)
+                    || !float.TryParse(words[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var py)) { Console.WriteLine("[Host] pointer <x> <y>"); return true; }
+                EngineLoop.Pointer(px, py);
                 break;
             case "pause": EngineLoop.Pause(true); break;
             case "resume": EngineLoop.Pause(false); break;
@@ -164,6 +193,13 @@ public static class HostCommands
         var go = EngineLoop.FindObject(name);
         if (go == null) Console.WriteLine("[Host] no object named " + name);
         return go;
+    }
+
+    /// <summary>An object named by what it shows (a button or title by its label, as a player sees it): the shown one holding a Text that reads <paramref name="label"/>.</summary>
+    static GameObject Labelled(string label)
+    {
+        var text = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().FirstOrDefault(t => t.text == label && t.gameObject.activeInHierarchy);
+        return text != null ? text.gameObject : null;
     }
 
     /// <summary>The screen as far as the game's text shows it: the object's active state and the Text of it and its children.</summary>

@@ -65,6 +65,7 @@ public static class Play
                     object value = f.GetValue(null);
                     if (value == null || value is string || f.FieldType.IsValueType) { statics.Add((f, () => value)); continue; }
                     if (value is UnityEngine.Object || value is Delegate) { statics.Add((f, () => null)); continue; }
+                    if (value is YieldInstruction) { statics.Add((f, () => value)); continue; } // e.g. WaitFor.s1: shared, never changed
                     string json = Newtonsoft.Json.JsonConvert.SerializeObject(value);
                     var t = value.GetType();
                     statics.Add((f, () => Newtonsoft.Json.JsonConvert.DeserializeObject(json, t)));

@@ -195,7 +195,6 @@ public class OGDatastore : BasePlugin, IOGDatastore
                     Debug.LogErrorFormat(
                         "Failed to deserialize DB. Probably db XML contains type that cannot be cast to type in Model.\nCheck if you have changed your data type for your db schema. Error:\n" +
                         e.Message);
-                    return null;
                 }
             }
             catch (Exception e)

@@ -712,6 +712,7 @@ public class StoreModel : MonoBehaviour
 
     IEnumerator CloseStore()
     {
+        GameStatus.isStoreShowing = false;
         yield return new WaitUntil(() =>
         {
             return canCloseStore;

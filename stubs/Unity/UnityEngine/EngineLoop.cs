@@ -7,6 +7,7 @@
 //                                          WaitUntil...), Invoke timers, LateUpdate, WaitForEndOfFrame, end-of-frame Destroy,
 //                                          scene loads, quit; then time advances by 1/60 s (scaled by Time.timeScale).
 //   EngineLoop.SceneBuilder                Action<int>: builds the scene of a build index (set by the host); SceneNames: names by index.
+//   EngineLoop.ResourcePrefabs             the root components of the prefabs that Resources.Load answers (by name; set by the host).
 //   EngineLoop.LoadScene(int index)        unload the scene's objects (not DontDestroyOnLoad ones) and build scene <index> now.
 //   EngineLoop.BuildScene(IEnumerable<SceneObject>)  create objects + components without Awake, fill serialized fields
 //                                          (scene links first, then blank placeholders), then Awake+OnEnable in order; Start next frame.
@@ -14,6 +15,7 @@
 //   EngineLoop.SendMessageTo(string obj, string method, string arg)   Unity's SendMessage with the argument converted to the parameter type.
 //   EngineLoop.Trigger(GameObject a, GameObject b) / Collide(a, b)   OnTriggerEnter2D / OnCollisionEnter2D on both sides.
 //   EngineLoop.PressKey(KeyCode key)       the key is down during the next frame.
+//   EngineLoop.Pointer(float x, float y)   the touch is at screen position (x, y) (Input.mousePosition).
 //   EngineLoop.Pause(bool paused)          OnApplicationFocus/OnApplicationPause on every behaviour of active objects.
 //   EngineLoop.Type(string text)           the open on-screen keyboard gets <text> and is done.
 //   EngineLoop.Quit() / IsQuitting         OnApplicationQuit, destroy all, PlayerPrefs saved.
@@ -34,6 +36,14 @@ namespace UnityEngine
         public Type[] components;
         public string tag;
         public bool active = true;
+        /// <summary>How many items the scene holds in a list field of this object's components (by field name); others get the placeholder count.</summary>
+        public Dictionary<string, int> lists = new Dictionary<string, int>();
+        /// <summary>The placeholders under this object (by name, e.g. "menuImg[1]", or by field path, e.g. "wormDialogPanel.self") that the scene holds inactive.</summary>
+        public HashSet<string> inactive = new HashSet<string>();
+        /// <summary>The prefabs that GameObject fields of this object's components hold (by field name): the components of the prefab's root.</summary>
+        public Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>();
+        /// <summary>The child each placeholder item of a field holds (by "field/child", e.g. "color/CloseColider"): that child's components.</summary>
+        public Dictionary<string, Type[]> parts = new Dictionary<string, Type[]>();
         public SceneObject(string path, params Type[] components) { this.path = path; this.components = components ?? new Type[0]; }
     }
 
@@ -53,6 +63,8 @@ namespace UnityEngine
 
         public static Action<int> SceneBuilder;
         public static string[] SceneNames = new string[0];
+        /// <summary>The components of the root of each prefab under Resources (by name), as the project's assets hold them (set by the host).</summary>
+        public static Dictionary<string, Type[]> ResourcePrefabs = new Dictionary<string, Type[]>();
         public static int PlaceholderListCount = 8;
         public static int PlaceholderDepth = 4;
         public static NetworkReachability InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -387,13 +399,47 @@ namespace UnityEngine
                     built.Add(go);
                 }
                 foreach (var go in built) { go.m_placeholder = true; go.m_depth = 0; }
-                Placeholders.BeginScene(built, comps);
+                Placeholders.BeginScene(built, comps, built.Select((g, i) => (g, entries[i].lists)).ToList());
+                Placeholders.ScenePrefabs(built.Select((g, i) => (g, entries[i].prefabs)).ToList());
                 try { foreach (var c in comps) Placeholders.FillComponent(c); }
                 finally { Placeholders.EndScene(); }
+                for (int i = 0; i < entries.Count; i++) foreach (var p in entries[i].parts) AddParts(built[i].transform, p.Key, p.Value);
                 for (int i = 0; i < entries.Count; i++) if (!entries[i].active) built[i].m_active = false;
+                for (int i = 0; i < entries.Count; i++) if (entries[i].inactive.Count > 0) HideHeld(built[i].transform, entries[i].inactive);
+                for (int i = 0; i < entries.Count; i++) foreach (var p in entries[i].inactive.Where(n => n.Contains('.'))) HideField(built[i], p);
             }
             finally { EndDefer(); }
             return built;
+        }
+
+        static void AddParts(Transform t, string key, Type[] types)
+        {
+            string group = "[" + key.Substring(0, key.IndexOf('/')) + "]", child = key.Substring(key.IndexOf('/') + 1);
+            foreach (var c in t.m_children.ToArray())
+            {
+                if (c.m_go.m_placeholder && c.m_go.name == group)
+                    foreach (var item in c.m_children.ToArray())
+                    {
+                        var part = Placeholders.NewChild(item, child).gameObject;
+                        foreach (var type in types) AddComponent(part, type, true);
+                    }
+                AddParts(c, key, types);
+            }
+        }
+
+        static void HideHeld(Transform t, HashSet<string> names)
+        {
+            foreach (var c in t.m_children) { if (c.m_go.m_placeholder && names.Contains(c.m_go.name)) c.m_go.m_active = false; HideHeld(c, names); }
+        }
+
+        static void HideField(GameObject go, string path)
+        {
+            foreach (var c in go.m_components)
+            {
+                object v = c;
+                foreach (var name in path.Split('.')) v = v?.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(v);
+                if (v is GameObject held) held.m_active = false;
+            }
         }
 
         static GameObject MakePath(string path)
@@ -498,6 +544,7 @@ namespace UnityEngine
         }
 
         public static void PressKey(KeyCode key) => Input.Press(key);
+        public static void Pointer(float x, float y) => Input.mousePosition = new Vector3(x, y, 0f);
         public static void Type(string text) => TouchScreenKeyboard.HostType(text);
 
         public static void Pause(bool paused)

@@ -216,6 +216,7 @@ namespace UnityEngine
             if (systemTypeInstance == typeof(GameObject) || typeof(Component).IsAssignableFrom(systemTypeInstance) || systemTypeInstance == typeof(Object))
             {
                 var go = new GameObject(name, true, true) { m_placeholder = true };
+                if (EngineLoop.ResourcePrefabs.TryGetValue(name, out var held)) foreach (var t in held) go.AddComponent(t);
                 asset = go;
                 if (typeof(Component).IsAssignableFrom(systemTypeInstance)) asset = go.GetComponent(systemTypeInstance);
             }

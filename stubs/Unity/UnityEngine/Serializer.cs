@@ -82,8 +82,26 @@ namespace UnityEngine
         static List<GameObject> s_sceneObjects;
         static List<Component> s_sceneComponents;
 
-        internal static void BeginScene(List<GameObject> objects, List<Component> components) { s_sceneObjects = objects; s_sceneComponents = components; }
-        internal static void EndScene() { s_sceneObjects = null; s_sceneComponents = null; }
+        static List<(GameObject go, Dictionary<string, int> lists)> s_sceneLists;
+
+        internal static void BeginScene(List<GameObject> objects, List<Component> components, List<(GameObject, Dictionary<string, int>)> lists = null) { s_sceneObjects = objects; s_sceneComponents = components; s_sceneLists = lists; }
+        internal static void EndScene() { s_sceneObjects = null; s_sceneComponents = null; s_sceneLists = null; s_scenePrefabs = null; }
+
+        static List<(GameObject go, Dictionary<string, Type[]> prefabs)> s_scenePrefabs;
+        internal static void ScenePrefabs(List<(GameObject, Dictionary<string, Type[]>)> prefabs) => s_scenePrefabs = prefabs;
+
+        /// <summary>The prefab asset a scene object's field holds, as the scene says (its root's components, their fields blank placeholders); null when none.</summary>
+        static GameObject Prefab(GameObject host, string field, string name)
+        {
+            var held = s_scenePrefabs?.FirstOrDefault(x => x.go == host).prefabs;
+            if (held == null || !held.TryGetValue(field, out var types)) return null;
+            var prefab = new GameObject(name, true, true) { m_placeholder = true };
+            var scene = (s_sceneObjects, s_sceneComponents);
+            s_sceneObjects = null; s_sceneComponents = null;
+            try { foreach (var t in types) prefab.AddComponent(t); }
+            finally { (s_sceneObjects, s_sceneComponents) = scene; }
+            return prefab;
+        }
 
         internal static Transform NewChild(Transform parent, string name)
         {
@@ -125,6 +143,8 @@ namespace UnityEngine
                 if (list == null)
                 {
                     int n = shown && depth <= EngineLoop.PlaceholderDepth ? EngineLoop.PlaceholderListCount : 0;
+                    var held = s_sceneLists?.FirstOrDefault(x => x.go == host).lists;
+                    if (held != null && held.TryGetValue(field, out var count)) n = count;
                     list = t.IsArray ? (IList)Array.CreateInstance(et, n) : (IList)Activator.CreateInstance(t);
                     if (!t.IsArray) for (int i = 0; i < n; i++) list.Add(et.IsValueType ? Activator.CreateInstance(et) : null);
                 }
@@ -167,7 +187,7 @@ namespace UnityEngine
             GameObject named = null;
             if (!element && s_sceneObjects != null) named = s_sceneObjects.FirstOrDefault(g => !g.m_destroyed && Norm(g.name) == Norm(name));
             if (t == typeof(GameObject))
-                return named ?? NewField(host, field, name).gameObject;
+                return named ?? Prefab(host, field, name) ?? NewField(host, field, name).gameObject;
             if (typeof(Component).IsAssignableFrom(t))
             {
                 if (named != null)

@@ -36,7 +36,7 @@ public class OGPromotion : BasePlugin, IOGPromotion
 
 	private void HandleOnKeyboardDoneEvent(string text)
 	{
-		if (Convert.ToBoolean(PlayerPrefs.GetInt(text)))
+		if (Convert.ToBoolean(PlayerPrefs.GetInt(text.ToUpper())))
 		{
 			if (this.m_callback != null)
 			{

@@ -491,6 +491,7 @@ public partial class GameModel : MonoBehaviour
         }
         canSaveDB = -1;
         yield return null;
+        for (int i = 0; i < 3; i++) yield return StartCoroutine("CanSaveDB");
     }
     public void SetShotStaticKnife()
     {

@@ -1,0 +1,247 @@
+using System;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class MenuTests
+{
+    static Audios Audio => GameMgr.Instance.Audios;
+    static OGBackdoorPanelScript Panel => UnityEngine.Object.FindObjectOfType<OGBackdoorPanelScript>();
+    static bool Shown(string text) => UnityEngine.Object.FindObjectsOfType<Text>().Any(t => t.text == text);
+    static JObject Saved => JObject.Parse(PlayerPrefs.GetString("GameDb"));
+
+    static bool Ready() => GameStatus.stayInScene == StayInScene.Game && GameStatus.canShot && !GameStatus.isPause && !GameStatus.isHomeShowing;
+
+    // The first launch shows the home screen over stage 1: a tap on it starts the game.
+    static void StartFromHome()
+    {
+        Play.Until(() => GameStatus.stayInScene == StayInScene.Home);
+        Play.Do("send HomeScene OnPointerUp");
+        Play.Until(Ready);
+    }
+
+    // Every knife of the stage thrown, once it is ready, and stuck in the fruit.
+    static void ClearStage()
+    {
+        Play.Until(Ready);
+        int stage = Play.Db.nowStageOrder;
+        while (GameStatus.nowKnifeLeft > 0) Play.Do("send GameScene TapScreen", "frames 5", "trigger \"color[0](Clone)\" Target", "frames 10");
+        Play.Until(() => Play.Db.nowStageOrder == stage + 1);
+    }
+
+    [Fact]
+    public void KnobGestureOpensTheBackdoorWhoseButtonsRunTheirActions()
+    {
+        Play.Boot();
+        int coins = Play.Db.coinHoldCount;
+
+        Play.Do("send OGBackdoorKnob OnKnobPointerDown", "send OGBackdoorKnob OnKnobDrag 900,0", "send OGBackdoorKnob OnKnobDrag 0,600");
+        Assert.True(TechMgr.Backdoor.IsAuthorized);
+        Assert.True(Panel.view.activeSelf);
+        Assert.True(Shown("[ GameMgr ]") && Shown("[ OGDatastore ]") && Shown("[ OGRateUs ]"));
+        Assert.False(Shown("Add 500 Coins"));
+
+        Play.Do("send \"[ GameMgr ]\" OnTitleClick", "send \"Add 500 Coins\" Press", "send \"Unlock All Stage\" Press");
+        Assert.Equal(coins + 500, Play.Db.coinHoldCount);
+        Assert.Equal(OGTuner.globalParam.stageMaxNum - 1, Play.Db.highestStageOrderStay);
+        Assert.Equal("Command Sent", Panel.statusText.text);
+
+        Play.Do("send \"[ GameMgr ]\" OnTitleClick");
+        Assert.False(Shown("Add 500 Coins"));
+
+        Play.Do("send OGBackdoorPanel Hide");
+        Assert.False(Panel.view.activeSelf);
+    }
+
+    [Theory]
+    [InlineData("send OGBackdoorKnob OnKnobPointerDown", "send OGBackdoorKnob OnKnobDrag 1499,0")]
+    [InlineData("send OGBackdoorKnob OnKnobPointerDown", "send OGBackdoorKnob OnKnobDrag 1000,0", "send OGBackdoorKnob OnKnobPointerUp", "send OGBackdoorKnob OnKnobDrag 1000,0")]
+    [InlineData("send OGBackdoorKnob OnKnobDrag 2000,0")]
+    public void KnobGestureShortOfItsDistanceKeepsTheBackdoorShut(params string[] gesture)
+    {
+        Play.Boot();
+
+        Play.Do(gesture);
+
+        Assert.False(TechMgr.Backdoor.IsAuthorized);
+        Assert.False(Panel.view.activeSelf);
+    }
+
+    [Fact]
+    public void BackdoorResetDeletesTheSavedGameAndQuits()
+    {
+        Play.Boot();
+        Play.Do("pause", "resume");
+        Assert.Contains("GameDb", File.ReadAllText(Path.Combine(Play.DataPath, "PlayerPrefs.json")));
+
+        Play.Do("send OGBackdoorKnob OnKnobPointerDown", "send OGBackdoorKnob OnKnobDrag 1500,0",
+                "send \"[ GameMgr ]\" OnTitleClick", "send \"Reset all Game Data & Reload\" Press");
+
+        Assert.True(EngineLoop.IsQuitting);
+        Assert.DoesNotContain("GameDb", File.ReadAllText(Path.Combine(Play.DataPath, "PlayerPrefs.json")));
+    }
+
+    [Fact]
+    public void PauseMenuPausesSwitchesSoundOpensRateAndCreditsAndResumes()
+    {
+        Play.Boot();
+        StartFromHome();
+
+        Play.Do("send Menu OnMenuBtnDown", "frames 40");
+        Assert.True(GameStatus.isPause);
+        Assert.Equal(StayInScene.Menu, GameStatus.stayInScene);
+        Assert.Equal(1, Play.Db.menuShowCount);
+
+        Application.lastOpenedURL = null;
+        Play.Do("send Menu OnOptionBtnDown 1", "send Menu OnOptionBtnUp 1", "send Menu OnOptionBtnDown 2", "send Menu OnOptionBtnUp 2",
+                "send Menu OnOptionBtnDown 3", "send Menu OnOptionBtnUp 3");
+        Assert.False(Audio.isBgmEnabled() || Play.Db.enableBgm);
+        Assert.False(Audio.isSfxEnabled() || Play.Db.enableSfx);
+        Assert.StartsWith("https://market.android.com/details?id=", Application.lastOpenedURL);
+
+        Play.Do("send Menu OnCreditsBtnDown", "frames 60");
+        Assert.Equal(StayInScene.Credits, GameStatus.stayInScene);
+        Assert.InRange(GameScene.view.creditsPanel.GetComponent<ScrollRect>().verticalNormalizedPosition, 0.8f, 0.99f);
+        Play.Do("send Menu OnCreditsBtnClick");
+        Assert.False(GameScene.view.creditsPanel.activeSelf);
+
+        Play.Do("send Menu OnCancel true", "frames 40");
+        Assert.False(GameStatus.isPause);
+        Assert.Equal(StayInScene.Game, GameStatus.stayInScene);
+        Assert.False((bool)Saved["enableBgm"] || (bool)Saved["enableSfx"]);
+
+        Play.Do("send Menu OnMenuBtnDown", "frames 40", "send Menu OnOptionBtnDown 0", "send Menu OnOptionBtnUp 0");
+        Play.Until(() => GameStatus.stayInScene == StayInScene.Home);
+        Assert.True(GameStatus.isHomeShowing);
+        Assert.False(GameStatus.isMenuShowing);
+    }
+
+    [Fact]
+    public void LevelSelectStepsAndRepeatsWithinTheReachedStagesThenSetsUpTheChosenOne()
+    {
+        Play.Boot();
+        StartFromHome();
+        for (int i = 0; i < 4; i++) ClearStage();
+        Play.Until(() => GameStatus.stayInScene == StayInScene.Intro);
+        Play.Do("send StageIntro OnIntroOkBtnDown");
+        ClearStage();
+        Play.Until(Ready);
+
+        Play.Do("send Menu OnMenuBtnDown", "frames 40", "send Menu OnStageBtnDown true", "send Menu OnStageBtnUp true");
+        Assert.Equal(5, Play.Db.nowStageOrder);
+
+        Play.Do("send Menu OnStageBtnDown false", "frames 60", "send Menu OnStageBtnUp false");
+        Assert.Equal(0, Play.Db.nowStageOrder);
+        Assert.Equal("1", Menu.instance.stageNumberObj.GetComponent<Text>().text);
+
+        Play.Do("send Menu OnStageBtnDown true", "send Menu OnStageBtnUp true", "send Menu OnCancel true");
+        Play.Until(Ready);
+        Assert.Equal((1, 5), (Play.Db.nowStageOrder, Play.Db.highestStageOrderStay));
+        Assert.Equal(Play.Stage.knifeLeft, GameStatus.nowKnifeLeft);
+        Assert.Equal("2", GameScene.view.stageNumberText.text);
+    }
+
+    [Theory]
+    [InlineData(100, 1800, 1)]
+    [InlineData(1000, 100, -1)]
+    public void HomeScreenDragPicksTheSpinAndReleaseStartsTheGame(float x, float y, int spin)
+    {
+        Play.Boot();
+        Play.Until(() => GameStatus.stayInScene == StayInScene.Home);
+
+        Play.Do("pointer " + x + " " + y, "send HomeScene OnPointerDrag", "send HomeScene OnPointerUp");
+        Play.Until(() => GameStatus.stayInScene == StayInScene.Game && !GameStatus.isHomeShowing);
+
+        Assert.Equal(spin, Math.Sign(MainGame.nowRotateSpeed));
+        Assert.True(GameStatus.canRotate && GameStatus.canLoadBanner);
+        Play.Do("frames 1");
+        Assert.Null(EngineLoop.FindObject("HomeScene"));
+    }
+
+    [Fact]
+    public void HardWonStageOffersTheSharePhotoAndConfirmSharesTheScreenshotForCoins()
+    {
+        Play.Boot();
+        StartFromHome();
+        TechMgr.Remote.Config.ShareShowFromStageNum = 1;
+        GameStatus.stageDataList[0].failCount = Play.Db.ShareShowFailCount + 1;
+        int shareFails = Play.Db.ShareShowFailCount, coins = Play.Db.coinHoldCount;
+        var phone = new System.Collections.Generic.List<string>();
+        Application.LogCallback log = (text, stack, type) => phone.Add(text);
+        Application.logMessageReceived += log;
+
+        ClearStage();
+        Play.Until(() => GameScene.view.shareGroup.panel.activeSelf && Play.Db.shareSessionList.Count == 1);
+        Play.Do("send GameScene OnShareConfirmBtnDown");
+        Play.Until(() => !GameScene.view.shareGroup.panel.activeSelf && Play.Db.coinHoldCount == coins + OGTuner.globalParam.ShareRewardCoins, 900);
+        Application.logMessageReceived -= log;
+
+        string png = Path.Combine(Play.DataPath, "Screenshot.png");
+        Assert.Contains(phone, l => l.StartsWith("[Android] com.rentelor.OGNativeHelper.ShareCustomImage(") && l.Contains(png));
+        Assert.True(File.Exists(png));
+        var session = Play.Db.shareSessionList[0];
+        Assert.True(session.response);
+        Assert.Equal((0, shareFails + 1), (session.stageOrder, session.failCount));
+    }
+
+    [Theory]
+    [InlineData(0, false)]
+    [InlineData(1, true)]
+    public void SharePhotoNeedsMoreFailsThanItsCountAndCancelClosesItUnpaid(int failsOver, bool offered)
+    {
+        Play.Boot();
+        StartFromHome();
+        TechMgr.Remote.Config.ShareShowFromStageNum = 1;
+        int shareFails = Play.Db.ShareShowFailCount, coins = Play.Db.coinHoldCount;
+        GameStatus.stageDataList[0].failCount = shareFails + failsOver;
+
+        ClearStage();
+        Play.Do("frames 60");
+        Assert.Equal(offered, GameScene.view.shareGroup.panel.activeSelf);
+        Play.Do("send GameScene OnShareCancelBtnDown");
+        Play.Until(() => !GameStatus.isSharePhotoShowing && Ready());
+
+        Assert.False(GameScene.view.shareGroup.panel.activeSelf);
+        Assert.Equal(coins, Play.Db.coinHoldCount);
+        Assert.Equal(offered ? 1 : 0, Play.Db.shareSessionList.Count(s => !s.response));
+        Assert.Equal(shareFails + (offered ? 3 : 0), Play.Db.ShareShowFailCount);
+    }
+
+    [Theory]
+    [InlineData(8, false)]
+    [InlineData(9, true)]
+    public void RetryShowsTheAttemptCountAndSkipNoticeOnTheTenthAttempt(int failsBefore, bool shown)
+    {
+        Play.Boot();
+        StartFromHome();
+        GameStatus.stageDataList[0].failCount = failsBefore;
+
+        Play.Do("send GameScene TapScreen", "frames 5", "trigger \"color[0](Clone)\" Target", "frames 10",
+                "send GameScene TapScreen", "frames 5", "trigger \"color[0](Clone)\" \"Player Static\"");
+        Play.Until(() => GameStatus.stayInScene == StayInScene.Fail);
+        Play.Do("send GameScene TapScreen");
+        Play.Until(Ready);
+
+        Assert.Equal(shown, Shown("10th attempt"));
+        Assert.Equal(shown, GameScene.view.menuGroup.dialog.activeSelf && Shown("Skip Level?"));
+    }
+
+    [Fact]
+    public void ClearingAStageWithCoinsLeftShowsTheLevelMenuBubble()
+    {
+        Play.Boot();
+        StartFromHome();
+
+        for (int i = 0; i < 3; i++) ClearStage();
+        Assert.False(GameScene.view.menuGroup.dialog.activeSelf);
+        ClearStage();
+        Play.Until(() => GameStatus.stayInScene == StayInScene.Intro);
+
+        Assert.True(GameStatus.stageDataList[3].coinLeft > 0);
+        Assert.True(GameScene.view.menuGroup.dialog.activeSelf && Shown("Level Menu"));
+        Assert.Equal(1, Play.Db.menuBtnDialogShowCount);
+    }
+}

@@ -1,0 +1,389 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The OG plug-ins' jobs against the OGServer stand-in: datastore, remote config, country, cloud data, cross-sell, promotion, rate-us.</summary>
+public class TechTests : IDisposable
+{
+    readonly List<string> log = new List<string>();
+
+    public TechTests() { Application.logMessageReceived += OnLog; }
+
+    void OnLog(string line, string stack, LogType type) { lock (log) log.Add(line); }
+
+    public void Dispose()
+    {
+        Application.logMessageReceived -= OnLog;
+        Environment.SetEnvironmentVariable("OG_SERVER_API_KEY", null);
+        Environment.SetEnvironmentVariable("OG_DATASTORE_XML", null);
+    }
+
+    bool Logged(string text) { lock (log) return log.Any(l => l.Contains(text)); }
+
+    // the phone sent to the background, then the app started again on the same data
+    static void Relaunch(bool toGame = true)
+    {
+        Play.Do("pause");
+        Play.Boot(Play.DataPath, toGame);
+    }
+
+    // the knob gesture that opens the backdoor panel, then a plug-in's title to unfold its buttons
+    static void Backdoor(string title) =>
+        Play.Do("send OGBackdoorKnob OnKnobPointerDown", "send OGBackdoorKnob OnKnobDrag 1600,0", "send \"" + title + "\" OnTitleClick");
+
+    static void Press(string button) => Play.Do("send \"" + button + "\" Press", "frames 3");
+
+    static JObject Saved(string model)
+    {
+        Play.Do("pause");
+        var prefs = JObject.Parse(File.ReadAllText(Path.Combine(Play.DataPath, "PlayerPrefs.json")));
+        return JObject.Parse((string)prefs[model]);
+    }
+
+    // what the server stand-in keeps of what it was sent
+    static string StoredText(string file)
+    {
+        var path = Path.Combine(Play.Server.StoreDir, file);
+        return File.Exists(path) ? File.ReadAllText(path) : "";
+    }
+
+    static JObject Stored(string file) => StoredText(file) == "" ? new JObject() : JObject.Parse(StoredText(file));
+
+    static string AlertTitle => Alert.instance.panel.activeSelf ? Alert.instance.titleText.text : null;
+
+    // the client's api_key (the server stand-in took its own when it started)
+    static string ClientApiKey
+    {
+        set
+        {
+            if (Play.Server == null) Play.Boot();
+            Environment.SetEnvironmentVariable("OG_SERVER_API_KEY", value);
+        }
+    }
+
+    // --- 1. datastore ---
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void ModelsAreSavedAndLoadedOnTheNextStart(bool asXml)
+    {
+        Environment.SetEnvironmentVariable("OG_DATASTORE_XML", asXml ? "1" : null);
+        Play.Boot();
+        string guid = TechMgr.Analytics.m_autoDb.userGuid;
+
+        Relaunch();
+
+        Assert.Equal(2, Play.Db.appOpenCount);
+        Assert.Equal(2, TechMgr.Stats.db.numOfSessions);
+        Assert.Equal(guid, TechMgr.Analytics.m_autoDb.userGuid);
+        Assert.StartsWith(asXml ? "<?xml" : "{", PlayerPrefs.GetString("GameDb"));
+    }
+
+    [Fact]
+    public void AnUnreadableModelIsReplacedByANewOne()
+    {
+        Play.Boot();
+        Play.Do("pause");
+        var prefs = Path.Combine(Play.DataPath, "PlayerPrefs.json");
+        var json = JObject.Parse(File.ReadAllText(prefs));
+        json["GameDb"] = "{\"appOpenCount\":\"many\"";
+        File.WriteAllText(prefs, json.ToString());
+
+        Play.Boot(Play.DataPath);
+
+        Assert.True(Logged("Failed to deserialize DB"));
+        Assert.Equal(1, Play.Db.appOpenCount);
+        Assert.Equal(2, TechMgr.Stats.db.numOfSessions);
+    }
+
+    [Fact]
+    public void DeleteAllDataResetsEveryModel()
+    {
+        Play.Boot();
+        Relaunch();
+        Backdoor("[ OGDatastore ]");
+
+        Press("Reset all Data");
+        Relaunch();
+
+        Assert.Equal(1, Play.Db.appOpenCount);
+        Assert.Equal(1, TechMgr.Stats.db.numOfSessions);
+    }
+
+    // --- 2. remote config ---
+
+    static string RemoteConfigFile => Path.Combine(Play.DataPath, "OGRemote", "RemoteConfig.xml");
+
+    [Fact]
+    public void RemoteConfigIsDownloadedOnceAndTheGameReadsIt()
+    {
+        Play.Boot();
+        Assert.True(File.Exists(RemoteConfigFile));
+        var written = File.GetLastWriteTimeUtc(RemoteConfigFile);
+
+        Relaunch();
+
+        Assert.Equal(written, File.GetLastWriteTimeUtc(RemoteConfigFile));
+        Assert.Equal("live", TechMgr.Remote.Config.ConfigSource);
+        Assert.Equal(12, TechMgr.Remote.Config.ConfigVersion);
+        Assert.Equal("http://share.example/game", TechMgr.Remote.Config.ShareLink_Android); // what the share job posts
+        Assert.True(TechMgr.Stats.db.isUserAlreadyBeSampled);                               // a listener of the refresh
+    }
+
+    [Fact]
+    public void AnOldConfigThatFailsToParseIsReplacedFromTheServer()
+    {
+        Play.Boot();
+        File.WriteAllText(RemoteConfigFile, "<RemoteConfig><ConfigVersion>twelve</ConfigVersion>");
+        File.SetLastWriteTime(RemoteConfigFile, DateTime.Now.AddHours(-5));
+
+        Relaunch();
+
+        Assert.True(Logged("Failed to serialize this xml"));
+        Assert.Equal(12, TechMgr.Remote.Config.ConfigVersion);
+        Assert.Contains("<ConfigVersion>12</ConfigVersion>", File.ReadAllText(RemoteConfigFile));
+    }
+
+    // --- 3. country detection ---
+
+    [Fact]
+    public void CountryIsDetectedOnceThenAnsweredFromTheSavedResult()
+    {
+        Play.Boot();                      // the first launch samples the user once the remote config arrives
+        Firebase.Analytics.FirebaseAnalytics.UserProperties.Remove("country");
+        Relaunch();
+        Play.Until(() => TechMgr.Geoip.m_db.isDetectSuccess);
+        Play.Do("frames 2");
+        Assert.Equal("JP", Firebase.Analytics.FirebaseAnalytics.UserProperties["country"]);
+
+        Backdoor("[ OGGeoip ]");
+        Play.Do("send \"Detect Country\" Press");   // no frame passes: no request could have been answered
+
+        Assert.True(Logged("DetectCountry isDetectSuccess True"));
+        var saved = Saved("GeoipDb");
+        Assert.Equal("JP", (string)saved["country"]["iso_code"]);
+        Assert.Equal("Japan", (string)saved["country"]["names"]["en"]);
+    }
+
+    [Fact]
+    public void AFailedLookupIsNotSavedAndIsAskedAgain()
+    {
+        Play.Boot();
+        var port = Environment.GetEnvironmentVariable("OG_SERVER_PORT");
+        Play.Do("pause");
+        Environment.SetEnvironmentVariable("OG_SERVER_PORT", "1");   // nothing listens there
+        try { Play.Boot(Play.DataPath); Play.Do("frames 10"); }
+        finally { Environment.SetEnvironmentVariable("OG_SERVER_PORT", port); }
+        Assert.False(TechMgr.Geoip.m_db.isDetectSuccess);
+
+        Backdoor("[ OGGeoip ]");
+        Press("Detect Country");
+
+        Assert.True(TechMgr.Geoip.m_db.isDetectSuccess);
+        Assert.True(Logged("DetectCountry isDetectSuccess True"));
+    }
+
+    // --- 4. cloud data ---
+
+    [Fact]
+    public void CloudDataRoundTripsThroughTheServer()
+    {
+        Play.Boot();
+        Backdoor("[ OGCloudData ]");
+
+        Press("Put Data to Server");
+        Play.Do("type best", "frames 40", "type 4200", "frames 3");
+        Press("Get Data from Server");
+        Play.Do("type best", "frames 3");
+        Press("Put Multiple Data from Server");
+        Press("Get Multiple Data from Server");
+        Press("Get Data from Server (not find)");
+
+        Assert.Equal("4200", (string)Stored("cloud-data.json")["knifeshot:best"]);
+        Assert.True(Logged("[OGCloudData] Get Data From Server : 4200"));
+        Assert.True(Logged("[OGCloudData] G.M.D. key: key2 data: 319"));
+        Assert.True(Logged("[OGCloudData] Get Data From Server error : DataNotFound"));
+    }
+
+    [Fact]
+    public void TooLargeOrTooManyValuesAreRefusedBeforeSending()
+    {
+        Play.Boot();
+        var errors = new List<string>();
+        var many = Enumerable.Range(0, 101).ToDictionary(i => "k" + i, i => "v");
+
+        TechMgr.CloudData.PutUserData("big", new string('x', 1000001), errors.Add);
+        TechMgr.CloudData.PutMultipleUserData(new Dictionary<string, string> { ["big2"] = new string('x', 1000001) }, errors.Add);
+        TechMgr.CloudData.PutMultipleUserData(many, errors.Add);
+        Play.Do("frames 3");
+
+        Assert.Equal(new[] { "DataTooLarge", "DataTooLarge", "TooMuchData" }, errors);
+        Assert.Null(Stored("cloud-data.json")["knifeshot:big"]);
+        Assert.Null(Stored("cloud-data.json")["knifeshot:k0"]);
+    }
+
+    // --- 5. cross-sell ---
+
+    static CsAppData CsApp(string sku) => TechMgr.Datastore.GetModel<OGCrossSellDb>().appData.First(a => a.sku == sku);
+
+    // the second launch's home screen shows the first ready app of the "knife" priority list
+    [Theory]
+    [InlineData("OpenButtonClicked")]
+    [InlineData("CloseButtonClicked")]
+    public void CrossSellAdShowsOnTheHomeScreenAndItsButtonsWork(string button)
+    {
+        Play.Boot();
+        Assert.True(File.Exists(Path.Combine(Play.DataPath, "CrossSell", "dartmaster_portrait.png")));
+        Relaunch(false);
+        var ad = TechMgr.CrossSell.prefabController;
+        Play.Until(() => ad.view.activeSelf);
+        Assert.Equal(1, CsApp("dartmaster").impressionCount);
+        Assert.Equal("dartmaster", Play.Db.crossSellSessionList.Last().appSku);
+
+        Play.Do("send \"OGCrossSellAdPrefab(Clone)\" " + button, "frames 60");
+
+        bool tick = button == "OpenButtonClicked";
+        Assert.False(ad.view.activeSelf);
+        Assert.Equal(tick, Play.Db.crossSellSessionList.Last().isSelectYes);
+        Assert.Equal(tick ? 1 : 0, CsApp("dartmaster").clickCount);
+        Assert.Equal(tick ? "market://details?id=com.rentelor.dartmaster" : null, Application.lastOpenedURL);
+        Assert.True(GameMgr.Instance.isCrossSellEnd);
+    }
+
+    [Fact]
+    public void ABadApiKeyKeepsCrossSellWithoutConfigUntilAResumeFetchesIt()
+    {
+        ClientApiKey = "not-the-key";
+        Play.Boot();
+        var config = Path.Combine(Play.DataPath, "CrossSell", "OGCrossSellConfig.xml");
+        Assert.False(File.Exists(config));
+        Assert.False(TechMgr.CrossSell.ShowFullAd());    // which tries the download again, with the same key
+        Play.Do("frames 3");
+        Assert.False(File.Exists(config));
+
+        ClientApiKey = null;
+        Play.Do("pause", "resume", "frames 5");
+
+        Assert.True(File.Exists(config));
+        Assert.Equal(CsAppStatus.ReadyToServe, CsApp("dartmaster").status);
+    }
+
+    // --- 6. promotion code ---
+
+    void Redeem(string code)
+    {
+        Press("Promotion Code");
+        Play.Do("type " + code, "frames 3");
+    }
+
+    static int Redemptions(string code) => (int?)Stored("promotion-redemptions.json")[code] ?? 0;
+
+    [Fact]
+    public void PromotionCodeIsRedeemedOnceThenRefusedWithoutAskingTheServer()
+    {
+        Play.Boot();
+        Backdoor("[ OGPromotion ]");
+        int before = Redemptions("KNIFE100");
+
+        Redeem("knife100");
+
+        Assert.Equal(before + 1, Redemptions("KNIFE100"));
+        Assert.True(Logged("We have added 100 coins for you!"));
+        Assert.Equal(1, PlayerPrefs.GetInt("KNIFE100"));
+
+        Redeem("knife100");
+
+        Assert.True(Logged("Code already redeemed"));
+        Assert.Equal(before + 1, Redemptions("KNIFE100"));
+    }
+
+    [Theory]
+    [InlineData("NOSUCH99", "Code is Invalid")]
+    [InlineData("SUMMER18", "Sorry, this code has expired.\nExpiry Date: 2018-08-31.")]
+    public void AnUnusableCodeIsRefused(string code, string shown)
+    {
+        Play.Boot();
+        Backdoor("[ OGPromotion ]");
+
+        Redeem(code);
+
+        Assert.True(Logged(shown));
+        Assert.Equal(0, PlayerPrefs.GetInt(code));
+    }
+
+    // --- 7. rate us ---
+
+    // a player past stage 15 with <minutes> in the app clears stage 2 (the first configured minute is 8)
+    static void ClearAStageAfter(float minutes = 8)
+    {
+        Play.Boot();
+        Play.Db.highestStageOrderStay = 20;
+        Play.Db.nowStageOrder = 1;
+        TechMgr.Stats.db.appTimeInSeconds = minutes * 60;
+        Relaunch();
+        while (GameStatus.nowKnifeLeft > 0)
+        {
+            Play.Do("send GameScene TapScreen", "frames 10");
+            Play.Do("trigger \"" + GameScene.model.lastUsedKnife.name + "\" Target");
+        }
+        Play.Until(() => AlertTitle != null || (Play.Db.nowStageOrder == 2 && GameStatus.canShot), 1200);
+    }
+
+    [Fact]
+    public void RateUsWaitsForTheConfiguredAppTime()
+    {
+        ClearAStageAfter(7.5f);
+
+        Assert.Null(AlertTitle);
+        Assert.Equal(0, TechMgr.Stats.db.RateUsShowCount);
+    }
+
+    [Fact]
+    public void RateUsYesShowsTheTutorialOpensTheStoreAndPaysTheIncentCoins()
+    {
+        ClearAStageAfter();
+        Assert.Equal("Enjoying Knife Shot?", AlertTitle);
+        Assert.Equal("Rate us 5 stars and get 50 coins for free!", Alert.instance.messageText.text);
+        int coins = Play.Db.coinHoldCount;
+
+        Play.Do("send Alert OnBtnDown 1");
+        var tutorial = UnityEngine.Object.FindObjectOfType<OGRateUsTutorialController>();
+        Assert.True(tutorial.Canvas.activeSelf);
+        Play.Until(() => tutorial.ActionGoAppStoreBtn.activeInHierarchy, 900);
+        Play.Do("send \"OGRateUsTutorialPrefab(Clone)\" OnGoAppStoreBtnClicked");
+        Play.Until(() => Application.lastOpenedURL != null);
+        Assert.Equal("market://details?id=com.rentelor.knifeshot", Application.lastOpenedURL);
+
+        Play.Do("pause", "resume");          // back from the store
+        Play.Until(() => AlertTitle == "Thank You!");
+        Play.Do("send Alert OnBtnDown 1");
+
+        Play.Until(() => Play.Db.coinHoldCount == coins + 50);
+        Assert.True(Play.Db.isAlreadyRateUs);
+        Assert.Equal(1, TechMgr.Stats.db.RateUsShowCount);
+    }
+
+    [Fact]
+    public void RateUsNoAsksForFeedbackThatReachesTheServerEvenAfterABadApiKey()
+    {
+        ClearAStageAfter();
+        Play.Do("send Alert OnBtnDown 0");
+        Play.Until(() => AlertTitle == "Help us improve?");
+        ClientApiKey = "not-the-key";
+        string comment = "More knives please " + Guid.NewGuid().ToString("N");
+
+        Play.Do("send Alert OnBtnDown 1", "frames 2", "type " + comment, "frames 5");
+
+        Assert.Equal("Feedback Sent!", AlertTitle);
+        Assert.DoesNotContain(comment, StoredText("feedback.json"));
+        ClientApiKey = null;
+        Play.Do("pause", "resume", "frames 5");
+        Assert.Contains(comment, StoredText("feedback.json"));
+        Assert.Equal(0, Saved("OGRateUsDb")["numOfPendingFeedbacksToServer"].Value<int>());
+    }
+}
