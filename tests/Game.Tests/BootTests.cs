@@ -14,6 +14,6 @@ public class BootTests
         Assert.Equal(0, Play.Db.nowStageOrder);
         Assert.Equal(Play.Stage.knifeLeft, GameStatus.nowKnifeLeft);
         Play.Do("pause");
-        Assert.Contains("GameDb", File.ReadAllText(Path.Combine(Play.DataPath, "PlayerPrefs.json")));
+        Assert.Contains("GameDb", File.ReadAllText(Play.PrefsFile));
     }
 }

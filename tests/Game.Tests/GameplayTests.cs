@@ -1,5 +1,4 @@
 using System.Linq;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -7,42 +6,11 @@ public class GameplayTests
 {
     static Audios Audio => GameMgr.Instance.Audios;
     static bool Played(AudioClip clip) => Audio.AudioSources.Any(s => s.clip == clip);
-    static bool ReadyToThrow() => GameStatus.stayInScene == StayInScene.Game && GameStatus.canShot && !GameStatus.isHomeShowing && !GameStatus.isPause;
-
-    // the launch (with the player's progress at <stage>, 0-based, as saved on the phone) to the title screen,
-    // and the player's release on it that starts play
-    static void Start(int stage = 0, bool devBuild = false)
-    {
-        Play.Boot(toGame: false);
-        OGKey.IsDevMode = devBuild;
-        Play.Db.highestStageOrderStay = Play.Db.nowStageOrder = stage;
-        Play.Until(() => GameStatus.stayInScene == StayInScene.Home, 900);
-        Play.Do("send HomeScene OnPointerUp");
-        Play.Until(ReadyToThrow);
-    }
-
-    // the knife in flight, as the physics engine names it
-    static string Thrown => GameScene.model.lastUsedKnife.name;
-
-    // a tap, the knife's flight, and the physics report of it entering the fruit
-    static void ThrowIntoFruit()
-    {
-        Play.Do("send GameScene TapScreen", "frames 10");
-        Play.Do("trigger \"" + Thrown + "\" Target");
-    }
-
-    // every knife of the stage into the fruit, then the next stage ready
-    static void ClearStage()
-    {
-        int next = Play.Db.nowStageOrder + 1;
-        while (GameStatus.nowKnifeLeft > 0) ThrowIntoFruit();
-        Play.Until(() => Play.Db.nowStageOrder == next && ReadyToThrow(), 1200);
-    }
 
     [Fact]
     public void TapThrowsAKnife()
     {
-        Start();
+        Play.StartPlay();
         int left = GameStatus.nowKnifeLeft;
 
         Play.Do("send GameScene TapScreen");
@@ -55,12 +23,12 @@ public class GameplayTests
     [Fact]
     public void ThrownKnifeSticksInTheFruit()
     {
-        Start(25); // the gift bar counts from GlobalParameters.GiftShowFromStageNum (24) + 1
+        Play.StartPlay(25); // the gift bar counts from GlobalParameters.GiftShowFromStageNum (24) + 1
         int gift = GiftMgr.instance.giftBarAddCount;
-        Play.Do("send GameScene TapScreen", "frames 10");
+        Play.Throw();
         var knife = GameScene.model.lastUsedKnife;
 
-        Play.Do("trigger \"" + Thrown + "\" Target");
+        Play.Do("trigger \"" + Play.Thrown + "\" Target");
 
         Assert.Equal(GameScene.view.targetGroup.rotateTransform, knife.transform.parent);
         Assert.Equal("Player Static", knife.name);
@@ -71,32 +39,24 @@ public class GameplayTests
     [Fact]
     public void LastKnifeClearsTheStageAndTheNextIsSaved()
     {
-        Start();
+        Play.StartPlay();
 
-        ClearStage();
+        Play.ClearStage();
 
         Assert.Equal(1, Play.Db.highestStageOrderStay);
         Assert.Equal(Play.Stage.knifeLeft, GameStatus.nowKnifeLeft);
-        var saved = JObject.Parse(PlayerPrefs.GetString("GameDb"));
+        var saved = Play.Prefs();
         Assert.Equal(1, (int)saved["nowStageOrder"]);
         Assert.Equal(1, (int)saved["highestStageOrderStay"]);
-    }
-
-    // a knife stuck in the fruit, then the next one thrown into it
-    static void HitAStuckKnife()
-    {
-        ThrowIntoFruit();
-        string stuck = "GameScene/[rotate]/rotate/Player Static";
-        Play.Do("send GameScene TapScreen", "frames 10", "trigger \"" + Thrown + "\" \"" + stuck + "\"");
     }
 
     [Fact]
     public void KnifeHittingAKnifeFailsTheStage()
     {
-        Start();
-        HitAStuckKnife();
+        Play.StartPlay();
+        Play.HitAStuckKnife();
 
-        Play.Until(() => GameStatus.stayInScene == StayInScene.Fail);
+        Play.Until(StayInScene.Fail);
         Assert.True(GameStatus.isFail);
         Assert.Equal(1, GameStatus.stageDataList[0].failCount);
         Assert.Equal(new[] { 2 }, GameStatus.stageDataList[0].shotCountWhenFailList);
@@ -108,13 +68,13 @@ public class GameplayTests
     [Fact]
     public void TapAfterAFailSetsTheSameStageUpAgain()
     {
-        Start(3); // stage 4: one static knife
-        HitAStuckKnife();
-        Play.Until(() => GameStatus.stayInScene == StayInScene.Fail);
+        Play.StartPlay(3); // stage 4: one static knife
+        Play.HitAStuckKnife();
+        Play.Until(StayInScene.Fail);
 
         Play.Do("send GameScene TapScreen");
 
-        Play.Until(ReadyToThrow, 900);
+        Play.Until(Play.Ready, 900);
         Assert.Equal(3, Play.Db.nowStageOrder);
         Assert.False(GameStatus.isFail);
         Assert.Equal(Play.Stage.knifeLeft, GameStatus.nowKnifeLeft);
@@ -127,14 +87,14 @@ public class GameplayTests
     [Fact]
     public void LastKnifeFailRevivedByVideoPlaysOn()
     {
-        Start(6); // stage 7: from stage 7 the last knife's fail offers a revive
-        while (GameStatus.nowKnifeLeft > 1) ThrowIntoFruit();
+        Play.StartPlay(6); // stage 7: from stage 7 the last knife's fail offers a revive
+        while (GameStatus.nowKnifeLeft > 1) Play.ThrowIntoFruit();
         var first = GameScene.view.targetGroup.rotateTransform.Cast<Transform>().First(t => t.name == "Player Static").gameObject;
-        Play.Do("send GameScene TapScreen", "frames 10");
+        Play.Throw();
         var last = GameScene.model.lastUsedKnife;
         // the physics step reports the last knife entering the fruit and touching the first stuck knife
-        Play.Do("trigger \"" + Thrown + "\" Target", "trigger \"Player Static\" \"Player Static\"");
-        Play.Until(() => GameStatus.stayInScene == StayInScene.Revive);
+        Play.Do("trigger \"" + Play.Thrown + "\" Target", "trigger \"Player Static\" \"Player Static\"");
+        Play.Until(StayInScene.Revive);
         Assert.True(GameScene.view.revivePanel.self.activeSelf);
         Assert.Single(Play.Db.reviveSessionList);
 
@@ -151,11 +111,11 @@ public class GameplayTests
     [Fact]
     public void TimerStageFailsWhenTheTimeRunsOut()
     {
-        Start(22); // stage 23: 15 s
-        Play.Do("send GameScene TapScreen", "frames 10", "trigger \"" + Thrown + "\" Target");
+        Play.StartPlay(22); // stage 23: 15 s
+        Play.ThrowIntoFruit();
         Assert.Equal("Time:" + Play.Stage.timer, GameScene.view.timerText.text);
 
-        Play.Until(() => GameStatus.stayInScene == StayInScene.Fail, 60 * (Play.Stage.timer + 2));
+        Play.Until(StayInScene.Fail, 60 * (Play.Stage.timer + 2));
 
         Assert.True(GameStatus.isTimeUp);
         Assert.Equal("Time:0", GameScene.view.timerText.text);
@@ -166,13 +126,13 @@ public class GameplayTests
     [Fact]
     public void KnifeHittingACoinEarnsIt()
     {
-        Start(2);
-        ClearStage(); // stage 4: coins beside its static knife
+        Play.StartPlay(2);
+        Play.ClearStage(); // stage 4: coins beside its static knife
         int coins = Play.Db.coinHoldCount, left = GameStatus.stageDataList[3].coinLeft;
         Assert.True(left > 0);
-        Play.Do("send GameScene TapScreen", "frames 10");
+        Play.Throw();
 
-        Play.Do("trigger \"" + Thrown + "\" \"coinObj(Clone)\"");
+        Play.Do("trigger \"" + Play.Thrown + "\" \"coinObj(Clone)\"");
 
         Play.Until(() => Play.Db.coinHoldCount == coins + 1 && !GameScene.model.isGettingCoin, 120);
         Assert.Equal(left - 1, GameStatus.stageDataList[3].coinLeft);
@@ -183,16 +143,16 @@ public class GameplayTests
     [Fact]
     public void BossStageShowsItsRibbonAndClearingItUnlocksItsKnife()
     {
-        Start(7);
-        while (GameStatus.nowKnifeLeft > 0) ThrowIntoFruit();
+        Play.StartPlay(7);
+        Play.ThrowAllIntoFruit();
         Play.Until(() => GameScene.view.bossRibbon.group.activeSelf && GameScene.view.bossRibbon.btn.activeSelf, 600);
         Assert.Equal("Special Level 1", GameScene.view.bossRibbon.titleText.GetComponent<UnityEngine.UI.Text>().text);
         Assert.True(GameStatus.isBossStage);
         Play.Do("send GameScene OnBossRibbonBtnDown");
-        Play.Until(() => Play.Db.nowStageOrder == 8 && ReadyToThrow(), 600);
+        Play.Until(() => Play.Db.nowStageOrder == 8 && Play.Ready(), 600);
 
-        while (GameStatus.nowKnifeLeft > 0) ThrowIntoFruit();
-        Play.Until(() => GameStatus.stayInScene == StayInScene.BossReward, 600);
+        Play.ThrowAllIntoFruit();
+        Play.Until(StayInScene.BossReward, 600);
         int knife = GameScene.storeModel.BossKnifeOrder(0);
         Assert.True(Play.Db.bossRewardUnlockList[0]);
         Assert.True(Play.Db.isSoldKnifeFrame[knife]);
@@ -201,7 +161,7 @@ public class GameplayTests
 
         Play.Do("send GameScene OnBossRewardBtnDown");
 
-        Play.Until(() => Play.Db.nowStageOrder == 9 && ReadyToThrow(), 600);
+        Play.Until(() => Play.Db.nowStageOrder == 9 && Play.Ready(), 600);
         Assert.Equal(knife, Play.Db.selectedKnifeFrame);
         Assert.False(GameScene.view.bossRewardGroup.activeSelf);
     }
@@ -211,10 +171,10 @@ public class GameplayTests
     [InlineData("OnBossGoShopBtnDown", true)]
     public void BossRewardPanelExitAndShopButtons(string button, bool storeOpens)
     {
-        Start(8);
+        Play.StartPlay(8);
         int knife = Play.Db.selectedKnifeFrame;
-        while (GameStatus.nowKnifeLeft > 0) ThrowIntoFruit();
-        Play.Until(() => GameStatus.stayInScene == StayInScene.BossReward, 600);
+        Play.ThrowAllIntoFruit();
+        Play.Until(StayInScene.BossReward, 600);
 
         Play.Do("send GameScene " + button, "frames 300");
 
@@ -227,17 +187,17 @@ public class GameplayTests
     [Fact]
     public void GimmickIntroCardShowsOnEnteringItsStageAndOkClosesIt()
     {
-        Start(3);
-        while (GameStatus.nowKnifeLeft > 0) ThrowIntoFruit();
+        Play.StartPlay(3);
+        Play.ThrowAllIntoFruit();
 
-        Play.Until(() => GameStatus.stayInScene == StayInScene.Intro, 600); // stage 5: the speed/direction switch
+        Play.Until(StayInScene.Intro, 600); // stage 5: the speed/direction switch
         Assert.True(GameScene.view.stageIntroGroup.activeSelf);
         Assert.Contains("change rotation direction or speed periodically", StageIntro.instance.introText.text);
         Assert.True(StageIntro.instance.reverseGroup.activeSelf);
 
         Play.Do("send StageIntro OnIntroOkBtnDown");
 
-        Play.Until(() => Play.Db.nowStageOrder == 4 && ReadyToThrow(), 300);
+        Play.Until(() => Play.Db.nowStageOrder == 4 && Play.Ready(), 300);
         Assert.False(GameScene.view.stageIntroGroup.activeSelf);
         Assert.False(GameStatus.isIntroShowing);
     }
@@ -245,14 +205,15 @@ public class GameplayTests
     [Fact]
     public void NearMissesShowRiskyText()
     {
-        Start();
-        ThrowIntoFruit();
+        Play.StartPlay();
+        Play.ThrowIntoFruit();
         for (int n = 1; n <= 2; n++)
         {
             // the knife's near-miss collider passes a stuck knife's, then the knife enters the fruit
-            Play.Do("send GameScene TapScreen", "frames 10", "trigger \"" + Thrown + "/CloseColider\" \"Player Static/CloseColider\"", "frames 10");
+            Play.Throw();
+            Play.Do("trigger \"" + Play.Thrown + "/CloseColider\" \"Player Static/CloseColider\"", "frames 10");
             Assert.Equal(n == 1 ? "Risky!" : "Risky x 2!", GameScene.view.closeText.text);
-            Play.Do("trigger \"" + Thrown + "\" Target");
+            Play.Do("trigger \"" + Play.Thrown + "\" Target");
         }
         Assert.Equal(2, GameScene.model.riskyCount);
     }
@@ -264,28 +225,24 @@ public class GameplayTests
     [InlineData(StayInScene.Home)]
     public void BackKeyDoesWhatTheScreenShownAsks(StayInScene scene)
     {
-        if (scene == StayInScene.Home)
-        {
-            Play.Boot(toGame: false);
-            Play.Until(() => GameStatus.stayInScene == StayInScene.Home, 900);
-        }
-        else Start();
-        if (scene == StayInScene.Menu) { Play.Do("key Escape"); Play.Until(() => GameStatus.stayInScene == StayInScene.Menu); }
-        if (scene == StayInScene.Fail) { HitAStuckKnife(); Play.Until(() => GameStatus.stayInScene == StayInScene.Fail); }
+        if (scene == StayInScene.Home) Play.BootToTitle();
+        else Play.StartPlay();
+        if (scene == StayInScene.Menu) { Play.Do("key Escape"); Play.Until(StayInScene.Menu); }
+        if (scene == StayInScene.Fail) { Play.HitAStuckKnife(); Play.Until(StayInScene.Fail); }
 
         Play.Do("key Escape");
 
         switch (scene)
         {
             case StayInScene.Game: // the pause menu opens
-                Play.Until(() => GameStatus.stayInScene == StayInScene.Menu);
+                Play.Until(StayInScene.Menu);
                 Assert.True(GameStatus.isPause && GameStatus.isMenuShowing);
                 break;
             case StayInScene.Menu: // it closes and play resumes
-                Play.Until(() => !GameStatus.isMenuShowing && ReadyToThrow());
+                Play.Until(() => !GameStatus.isMenuShowing && Play.Ready());
                 break;
             case StayInScene.Fail: // the stage is retried
-                Play.Until(() => !GameStatus.isFail && ReadyToThrow(), 900);
+                Play.Until(() => !GameStatus.isFail && Play.Ready(), 900);
                 Assert.Equal(Play.Stage.knifeLeft, GameStatus.nowKnifeLeft);
                 break;
             case StayInScene.Home: // the app quits
@@ -298,11 +255,11 @@ public class GameplayTests
     [Fact]
     public void FirstPlayTutorialShowsUntilStageOneIsPassed()
     {
-        Start();
+        Play.StartPlay();
         var tutorial = GameScene.view.tutorialGroup.self;
         Play.Until(() => tutorial.activeSelf, 60); // the hand shows half a second into play
 
-        ClearStage();
+        Play.ClearStage();
 
         Play.Do("frames 120");
         Assert.True(tutorial == null); // destroyed
@@ -313,7 +270,7 @@ public class GameplayTests
     [InlineData(false)]
     public void DevPanelClearsAndSkipsStagesInADevBuildOnly(bool devBuild)
     {
-        Start(devBuild: devBuild);
+        Play.StartPlay(setup: _ => OGKey.IsDevMode = devBuild);
         if (!devBuild)
         {
             Assert.Null(EngineLoop.FindObject("DevCanvas"));
@@ -322,11 +279,11 @@ public class GameplayTests
         Play.Db.coinHoldCount = 30;
 
         Play.Do("send DevCanvas OnClearBtnDown");
-        Play.Until(() => Play.Db.nowStageOrder == 1 && ReadyToThrow(), 900);
+        Play.Until(() => Play.Db.nowStageOrder == 1 && Play.Ready(), 900);
         Assert.Equal(1, Play.Db.highestStageOrderStay);
 
         Play.Do("send DevCanvas OnTestBtnDown");
-        Play.Until(() => Play.Db.nowStageOrder == 2 && ReadyToThrow(), 900);
+        Play.Until(() => Play.Db.nowStageOrder == 2 && Play.Ready(), 900);
         Assert.Equal(0, Play.Db.coinHoldCount);
     }
 }

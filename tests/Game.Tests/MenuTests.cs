@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -11,26 +10,6 @@ public class MenuTests
     static Audios Audio => GameMgr.Instance.Audios;
     static OGBackdoorPanelScript Panel => UnityEngine.Object.FindObjectOfType<OGBackdoorPanelScript>();
     static bool Shown(string text) => UnityEngine.Object.FindObjectsOfType<Text>().Any(t => t.text == text);
-    static JObject Saved => JObject.Parse(PlayerPrefs.GetString("GameDb"));
-
-    static bool Ready() => GameStatus.stayInScene == StayInScene.Game && GameStatus.canShot && !GameStatus.isPause && !GameStatus.isHomeShowing;
-
-    // The first launch shows the home screen over stage 1: a tap on it starts the game.
-    static void StartFromHome()
-    {
-        Play.Until(() => GameStatus.stayInScene == StayInScene.Home);
-        Play.Do("send HomeScene OnPointerUp");
-        Play.Until(Ready);
-    }
-
-    // Every knife of the stage thrown, once it is ready, and stuck in the fruit.
-    static void ClearStage()
-    {
-        Play.Until(Ready);
-        int stage = Play.Db.nowStageOrder;
-        while (GameStatus.nowKnifeLeft > 0) Play.Do("send GameScene TapScreen", "frames 5", "trigger \"color[0](Clone)\" Target", "frames 10");
-        Play.Until(() => Play.Db.nowStageOrder == stage + 1);
-    }
 
     [Fact]
     public void KnobGestureOpensTheBackdoorWhoseButtonsRunTheirActions()
@@ -75,20 +54,19 @@ public class MenuTests
     {
         Play.Boot();
         Play.Do("pause", "resume");
-        Assert.Contains("GameDb", File.ReadAllText(Path.Combine(Play.DataPath, "PlayerPrefs.json")));
+        Assert.Contains("GameDb", File.ReadAllText(Play.PrefsFile));
 
-        Play.Do("send OGBackdoorKnob OnKnobPointerDown", "send OGBackdoorKnob OnKnobDrag 1500,0",
-                "send \"[ GameMgr ]\" OnTitleClick", "send \"Reset all Game Data & Reload\" Press");
+        Play.OpenBackdoor("[ GameMgr ]");
+        Play.Press("Reset all Game Data & Reload");
 
         Assert.True(EngineLoop.IsQuitting);
-        Assert.DoesNotContain("GameDb", File.ReadAllText(Path.Combine(Play.DataPath, "PlayerPrefs.json")));
+        Assert.DoesNotContain("GameDb", File.ReadAllText(Play.PrefsFile));
     }
 
     [Fact]
     public void PauseMenuPausesSwitchesSoundOpensRateAndCreditsAndResumes()
     {
-        Play.Boot();
-        StartFromHome();
+        Play.StartPlay();
 
         Play.Do("send Menu OnMenuBtnDown", "frames 40");
         Assert.True(GameStatus.isPause);
@@ -111,10 +89,10 @@ public class MenuTests
         Play.Do("send Menu OnCancel true", "frames 40");
         Assert.False(GameStatus.isPause);
         Assert.Equal(StayInScene.Game, GameStatus.stayInScene);
-        Assert.False((bool)Saved["enableBgm"] || (bool)Saved["enableSfx"]);
+        Assert.False((bool)Play.Prefs()["enableBgm"] || (bool)Play.Prefs()["enableSfx"]);
 
         Play.Do("send Menu OnMenuBtnDown", "frames 40", "send Menu OnOptionBtnDown 0", "send Menu OnOptionBtnUp 0");
-        Play.Until(() => GameStatus.stayInScene == StayInScene.Home);
+        Play.Until(StayInScene.Home);
         Assert.True(GameStatus.isHomeShowing);
         Assert.False(GameStatus.isMenuShowing);
     }
@@ -122,13 +100,11 @@ public class MenuTests
     [Fact]
     public void LevelSelectStepsAndRepeatsWithinTheReachedStagesThenSetsUpTheChosenOne()
     {
-        Play.Boot();
-        StartFromHome();
-        for (int i = 0; i < 4; i++) ClearStage();
-        Play.Until(() => GameStatus.stayInScene == StayInScene.Intro);
+        Play.StartPlay();
+        for (int i = 0; i < 4; i++) Play.ClearStage(false);
+        Play.Until(StayInScene.Intro);
         Play.Do("send StageIntro OnIntroOkBtnDown");
-        ClearStage();
-        Play.Until(Ready);
+        Play.ClearStage();
 
         Play.Do("send Menu OnMenuBtnDown", "frames 40", "send Menu OnStageBtnDown true", "send Menu OnStageBtnUp true");
         Assert.Equal(5, Play.Db.nowStageOrder);
@@ -138,7 +114,7 @@ public class MenuTests
         Assert.Equal("1", Menu.instance.stageNumberObj.GetComponent<Text>().text);
 
         Play.Do("send Menu OnStageBtnDown true", "send Menu OnStageBtnUp true", "send Menu OnCancel true");
-        Play.Until(Ready);
+        Play.Until(Play.Ready);
         Assert.Equal((1, 5), (Play.Db.nowStageOrder, Play.Db.highestStageOrderStay));
         Assert.Equal(Play.Stage.knifeLeft, GameStatus.nowKnifeLeft);
         Assert.Equal("2", GameScene.view.stageNumberText.text);
@@ -149,8 +125,7 @@ public class MenuTests
     [InlineData(1000, 100, -1)]
     public void HomeScreenDragPicksTheSpinAndReleaseStartsTheGame(float x, float y, int spin)
     {
-        Play.Boot();
-        Play.Until(() => GameStatus.stayInScene == StayInScene.Home);
+        Play.BootToTitle();
 
         Play.Do("pointer " + x + " " + y, "send HomeScene OnPointerDrag", "send HomeScene OnPointerUp");
         Play.Until(() => GameStatus.stayInScene == StayInScene.Game && !GameStatus.isHomeShowing);
@@ -164,23 +139,18 @@ public class MenuTests
     [Fact]
     public void HardWonStageOffersTheSharePhotoAndConfirmSharesTheScreenshotForCoins()
     {
-        Play.Boot();
-        StartFromHome();
+        Play.StartPlay();
         TechMgr.Remote.Config.ShareShowFromStageNum = 1;
         GameStatus.stageDataList[0].failCount = Play.Db.ShareShowFailCount + 1;
         int shareFails = Play.Db.ShareShowFailCount, coins = Play.Db.coinHoldCount;
-        var phone = new System.Collections.Generic.List<string>();
-        Application.LogCallback log = (text, stack, type) => phone.Add(text);
-        Application.logMessageReceived += log;
 
-        ClearStage();
+        Play.ClearStage(false);
         Play.Until(() => GameScene.view.shareGroup.panel.activeSelf && Play.Db.shareSessionList.Count == 1);
         Play.Do("send GameScene OnShareConfirmBtnDown");
         Play.Until(() => !GameScene.view.shareGroup.panel.activeSelf && Play.Db.coinHoldCount == coins + OGTuner.globalParam.ShareRewardCoins, 900);
-        Application.logMessageReceived -= log;
 
         string png = Path.Combine(Play.DataPath, "Screenshot.png");
-        Assert.Contains(phone, l => l.StartsWith("[Android] com.rentelor.OGNativeHelper.ShareCustomImage(") && l.Contains(png));
+        Assert.Contains(Play.Log, l => l.StartsWith("[Android] com.rentelor.OGNativeHelper.ShareCustomImage(") && l.Contains(png));
         Assert.True(File.Exists(png));
         var session = Play.Db.shareSessionList[0];
         Assert.True(session.response);
@@ -192,17 +162,16 @@ public class MenuTests
     [InlineData(1, true)]
     public void SharePhotoNeedsMoreFailsThanItsCountAndCancelClosesItUnpaid(int failsOver, bool offered)
     {
-        Play.Boot();
-        StartFromHome();
+        Play.StartPlay();
         TechMgr.Remote.Config.ShareShowFromStageNum = 1;
         int shareFails = Play.Db.ShareShowFailCount, coins = Play.Db.coinHoldCount;
         GameStatus.stageDataList[0].failCount = shareFails + failsOver;
 
-        ClearStage();
+        Play.ClearStage(false);
         Play.Do("frames 60");
         Assert.Equal(offered, GameScene.view.shareGroup.panel.activeSelf);
         Play.Do("send GameScene OnShareCancelBtnDown");
-        Play.Until(() => !GameStatus.isSharePhotoShowing && Ready());
+        Play.Until(() => !GameStatus.isSharePhotoShowing && Play.Ready());
 
         Assert.False(GameScene.view.shareGroup.panel.activeSelf);
         Assert.Equal(coins, Play.Db.coinHoldCount);
@@ -215,15 +184,13 @@ public class MenuTests
     [InlineData(9, true)]
     public void RetryShowsTheAttemptCountAndSkipNoticeOnTheTenthAttempt(int failsBefore, bool shown)
     {
-        Play.Boot();
-        StartFromHome();
+        Play.StartPlay();
         GameStatus.stageDataList[0].failCount = failsBefore;
 
-        Play.Do("send GameScene TapScreen", "frames 5", "trigger \"color[0](Clone)\" Target", "frames 10",
-                "send GameScene TapScreen", "frames 5", "trigger \"color[0](Clone)\" \"Player Static\"");
-        Play.Until(() => GameStatus.stayInScene == StayInScene.Fail);
+        Play.HitAStuckKnife();
+        Play.Until(StayInScene.Fail);
         Play.Do("send GameScene TapScreen");
-        Play.Until(Ready);
+        Play.Until(Play.Ready);
 
         Assert.Equal(shown, Shown("10th attempt"));
         Assert.Equal(shown, GameScene.view.menuGroup.dialog.activeSelf && Shown("Skip Level?"));
@@ -232,13 +199,12 @@ public class MenuTests
     [Fact]
     public void ClearingAStageWithCoinsLeftShowsTheLevelMenuBubble()
     {
-        Play.Boot();
-        StartFromHome();
+        Play.StartPlay();
 
-        for (int i = 0; i < 3; i++) ClearStage();
+        for (int i = 0; i < 3; i++) Play.ClearStage();
         Assert.False(GameScene.view.menuGroup.dialog.activeSelf);
-        ClearStage();
-        Play.Until(() => GameStatus.stayInScene == StayInScene.Intro);
+        Play.ClearStage(false);
+        Play.Until(StayInScene.Intro);
 
         Assert.True(GameStatus.stageDataList[3].coinLeft > 0);
         Assert.True(GameScene.view.menuGroup.dialog.activeSelf && Shown("Level Menu"));

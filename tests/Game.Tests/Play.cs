@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -31,7 +32,9 @@ public static class Play
             server.Start();
             Environment.SetEnvironmentVariable("OG_SERVER_PORT", server.Port.ToString());
             Snapshot();
+            Application.logMessageReceived += OnLog;
         }
+        if (dataPath == null) lock (log) log.Clear();
         ResetStatics();
         DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "knife-test-" + Guid.NewGuid().ToString("N"));
         HostCommands.Boot(DataPath);
@@ -53,6 +56,98 @@ public static class Play
         }
         Assert.True(condition(), "condition not reached in " + max + " frames");
     }
+
+    public static void Until(StayInScene scene, int max = 600) => Until(() => GameStatus.stayInScene == scene, max);
+
+    /// <summary>Stage play shown, nothing over it: a tap throws.</summary>
+    public static bool Ready() => GameStatus.stayInScene == StayInScene.Game && GameStatus.canShot && !GameStatus.isHomeShowing && !GameStatus.isPause;
+
+    /// <summary>The launch of a phone whose saved progress is at <paramref name="stage"/> (0-based) with <paramref name="coins"/>
+    /// (and what <paramref name="setup"/> adds) up to the title screen.</summary>
+    public static void BootToTitle(int stage = 0, int coins = 0, Action<GameDb> setup = null)
+    {
+        Boot(toGame: false);
+        Db.highestStageOrderStay = Db.nowStageOrder = stage;
+        Db.coinHoldCount = coins;
+        setup?.Invoke(Db);
+        Until(StayInScene.Home, 900);
+    }
+
+    /// <summary><see cref="BootToTitle"/>, then the player's release on the title screen that starts play.</summary>
+    public static void StartPlay(int stage = 0, int coins = 0, Action<GameDb> setup = null)
+    {
+        BootToTitle(stage, coins, setup);
+        Do("send HomeScene OnPointerUp");
+        Until(Ready);
+    }
+
+    /// <summary>The knife in flight, as the physics engine names it.</summary>
+    public static string Thrown => GameScene.model.lastUsedKnife.name;
+
+    /// <summary>A tap and the knife's flight.</summary>
+    public static void Throw() => Do("send GameScene TapScreen", "frames 10");
+
+    /// <summary>A throw and the physics report of the knife entering the fruit.</summary>
+    public static void ThrowIntoFruit()
+    {
+        Throw();
+        Do("trigger \"" + Thrown + "\" Target");
+    }
+
+    /// <summary>Every knife left thrown into the fruit; returns the throws.</summary>
+    public static int ThrowAllIntoFruit()
+    {
+        int hits = 0;
+        for (; GameStatus.nowKnifeLeft > 0; hits++) ThrowIntoFruit();
+        return hits;
+    }
+
+    /// <summary>A knife stuck in the fruit, then the next one thrown into it.</summary>
+    public static void HitAStuckKnife()
+    {
+        ThrowIntoFruit();
+        Throw();
+        Do("trigger \"" + Thrown + "\" \"GameScene/[rotate]/rotate/Player Static\"");
+    }
+
+    /// <summary>Every knife of the stage thrown into the fruit once it is ready; returns the throws. Waits for the next
+    /// stage, ready to throw unless a card or panel is to show over it (<paramref name="ready"/> false).</summary>
+    public static int ClearStage(bool ready = true)
+    {
+        Until(Ready);
+        int next = Db.nowStageOrder + 1, hits = ThrowAllIntoFruit();
+        Until(() => Db.nowStageOrder == next && (!ready || Ready()), 1200);
+        return hits;
+    }
+
+    /// <summary>The knob gesture that opens the backdoor panel, then a plug-in's title to unfold its buttons.</summary>
+    public static void OpenBackdoor(string title) =>
+        Do("send OGBackdoorKnob OnKnobPointerDown", "send OGBackdoorKnob OnKnobDrag 1600,0", "send \"" + title + "\" OnTitleClick");
+
+    public static void Press(string button) => Do("send \"" + button + "\" Press", "frames 3");
+
+    public static string AlertTitle => Alert.instance.panel.activeSelf ? Alert.instance.titleText.text : null;
+
+    public static string PrefsFile => Path.Combine(DataPath, "PlayerPrefs.json");
+
+    /// <summary>A model as the phone keeps it on disk once the OS sends the app to the background.</summary>
+    public static JObject Saved(string model = "GameDb")
+    {
+        Do("pause");
+        return JObject.Parse((string)JObject.Parse(File.ReadAllText(PrefsFile))[model]);
+    }
+
+    /// <summary>A model as the game itself last saved it (no pause).</summary>
+    public static JObject Prefs(string model = "GameDb") => JObject.Parse(PlayerPrefs.GetString(model));
+
+    static readonly List<string> log = new List<string>();
+
+    /// <summary>The lines the app logged since the fresh phone booted.</summary>
+    public static string[] Log { get { lock (log) return log.ToArray(); } }
+
+    public static bool Logged(string text) => Log.Any(l => l.Contains(text));
+
+    static void OnLog(string line, string stack, LogType type) { lock (log) log.Add(line); }
 
     // The app's statics as a fresh launch has them: each test boots a new "process".
     static void Snapshot()

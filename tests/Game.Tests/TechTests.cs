@@ -9,39 +9,17 @@ using Xunit;
 /// <summary>The OG plug-ins' jobs against the OGServer stand-in: datastore, remote config, country, cloud data, cross-sell, promotion, rate-us.</summary>
 public class TechTests : IDisposable
 {
-    readonly List<string> log = new List<string>();
-
-    public TechTests() { Application.logMessageReceived += OnLog; }
-
-    void OnLog(string line, string stack, LogType type) { lock (log) log.Add(line); }
-
     public void Dispose()
     {
-        Application.logMessageReceived -= OnLog;
         Environment.SetEnvironmentVariable("OG_SERVER_API_KEY", null);
         Environment.SetEnvironmentVariable("OG_DATASTORE_XML", null);
     }
-
-    bool Logged(string text) { lock (log) return log.Any(l => l.Contains(text)); }
 
     // the phone sent to the background, then the app started again on the same data
     static void Relaunch(bool toGame = true)
     {
         Play.Do("pause");
         Play.Boot(Play.DataPath, toGame);
-    }
-
-    // the knob gesture that opens the backdoor panel, then a plug-in's title to unfold its buttons
-    static void Backdoor(string title) =>
-        Play.Do("send OGBackdoorKnob OnKnobPointerDown", "send OGBackdoorKnob OnKnobDrag 1600,0", "send \"" + title + "\" OnTitleClick");
-
-    static void Press(string button) => Play.Do("send \"" + button + "\" Press", "frames 3");
-
-    static JObject Saved(string model)
-    {
-        Play.Do("pause");
-        var prefs = JObject.Parse(File.ReadAllText(Path.Combine(Play.DataPath, "PlayerPrefs.json")));
-        return JObject.Parse((string)prefs[model]);
     }
 
     // what the server stand-in keeps of what it was sent
@@ -52,8 +30,6 @@ public class TechTests : IDisposable
     }
 
     static JObject Stored(string file) => StoredText(file) == "" ? new JObject() : JObject.Parse(StoredText(file));
-
-    static string AlertTitle => Alert.instance.panel.activeSelf ? Alert.instance.titleText.text : null;
 
     // the client's api_key (the server stand-in took its own when it started)
     static string ClientApiKey
@@ -89,14 +65,14 @@ public class TechTests : IDisposable
     {
         Play.Boot();
         Play.Do("pause");
-        var prefs = Path.Combine(Play.DataPath, "PlayerPrefs.json");
+        var prefs = Play.PrefsFile;
         var json = JObject.Parse(File.ReadAllText(prefs));
         json["GameDb"] = "{\"appOpenCount\":\"many\"";
         File.WriteAllText(prefs, json.ToString());
 
         Play.Boot(Play.DataPath);
 
-        Assert.True(Logged("Failed to deserialize DB"));
+        Assert.True(Play.Logged("Failed to deserialize DB"));
         Assert.Equal(1, Play.Db.appOpenCount);
         Assert.Equal(2, TechMgr.Stats.db.numOfSessions);
     }
@@ -106,9 +82,9 @@ public class TechTests : IDisposable
     {
         Play.Boot();
         Relaunch();
-        Backdoor("[ OGDatastore ]");
+        Play.OpenBackdoor("[ OGDatastore ]");
 
-        Press("Reset all Data");
+        Play.Press("Reset all Data");
         Relaunch();
 
         Assert.Equal(1, Play.Db.appOpenCount);
@@ -144,7 +120,7 @@ public class TechTests : IDisposable
 
         Relaunch();
 
-        Assert.True(Logged("Failed to serialize this xml"));
+        Assert.True(Play.Logged("Failed to serialize this xml"));
         Assert.Equal(12, TechMgr.Remote.Config.ConfigVersion);
         Assert.Contains("<ConfigVersion>12</ConfigVersion>", File.ReadAllText(RemoteConfigFile));
     }
@@ -161,11 +137,11 @@ public class TechTests : IDisposable
         Play.Do("frames 2");
         Assert.Equal("JP", Firebase.Analytics.FirebaseAnalytics.UserProperties["country"]);
 
-        Backdoor("[ OGGeoip ]");
+        Play.OpenBackdoor("[ OGGeoip ]");
         Play.Do("send \"Detect Country\" Press");   // no frame passes: no request could have been answered
 
-        Assert.True(Logged("DetectCountry isDetectSuccess True"));
-        var saved = Saved("GeoipDb");
+        Assert.True(Play.Logged("DetectCountry isDetectSuccess True"));
+        var saved = Play.Saved("GeoipDb");
         Assert.Equal("JP", (string)saved["country"]["iso_code"]);
         Assert.Equal("Japan", (string)saved["country"]["names"]["en"]);
     }
@@ -181,11 +157,11 @@ public class TechTests : IDisposable
         finally { Environment.SetEnvironmentVariable("OG_SERVER_PORT", port); }
         Assert.False(TechMgr.Geoip.m_db.isDetectSuccess);
 
-        Backdoor("[ OGGeoip ]");
-        Press("Detect Country");
+        Play.OpenBackdoor("[ OGGeoip ]");
+        Play.Press("Detect Country");
 
         Assert.True(TechMgr.Geoip.m_db.isDetectSuccess);
-        Assert.True(Logged("DetectCountry isDetectSuccess True"));
+        Assert.True(Play.Logged("DetectCountry isDetectSuccess True"));
     }
 
     // --- 4. cloud data ---
@@ -194,20 +170,20 @@ public class TechTests : IDisposable
     public void CloudDataRoundTripsThroughTheServer()
     {
         Play.Boot();
-        Backdoor("[ OGCloudData ]");
+        Play.OpenBackdoor("[ OGCloudData ]");
 
-        Press("Put Data to Server");
+        Play.Press("Put Data to Server");
         Play.Do("type best", "frames 40", "type 4200", "frames 3");
-        Press("Get Data from Server");
+        Play.Press("Get Data from Server");
         Play.Do("type best", "frames 3");
-        Press("Put Multiple Data from Server");
-        Press("Get Multiple Data from Server");
-        Press("Get Data from Server (not find)");
+        Play.Press("Put Multiple Data from Server");
+        Play.Press("Get Multiple Data from Server");
+        Play.Press("Get Data from Server (not find)");
 
         Assert.Equal("4200", (string)Stored("cloud-data.json")["knifeshot:best"]);
-        Assert.True(Logged("[OGCloudData] Get Data From Server : 4200"));
-        Assert.True(Logged("[OGCloudData] G.M.D. key: key2 data: 319"));
-        Assert.True(Logged("[OGCloudData] Get Data From Server error : DataNotFound"));
+        Assert.True(Play.Logged("[OGCloudData] Get Data From Server : 4200"));
+        Assert.True(Play.Logged("[OGCloudData] G.M.D. key: key2 data: 319"));
+        Assert.True(Play.Logged("[OGCloudData] Get Data From Server error : DataNotFound"));
     }
 
     [Fact]
@@ -277,7 +253,7 @@ public class TechTests : IDisposable
 
     void Redeem(string code)
     {
-        Press("Promotion Code");
+        Play.Press("Promotion Code");
         Play.Do("type " + code, "frames 3");
     }
 
@@ -287,18 +263,18 @@ public class TechTests : IDisposable
     public void PromotionCodeIsRedeemedOnceThenRefusedWithoutAskingTheServer()
     {
         Play.Boot();
-        Backdoor("[ OGPromotion ]");
+        Play.OpenBackdoor("[ OGPromotion ]");
         int before = Redemptions("KNIFE100");
 
         Redeem("knife100");
 
         Assert.Equal(before + 1, Redemptions("KNIFE100"));
-        Assert.True(Logged("We have added 100 coins for you!"));
+        Assert.True(Play.Logged("We have added 100 coins for you!"));
         Assert.Equal(1, PlayerPrefs.GetInt("KNIFE100"));
 
         Redeem("knife100");
 
-        Assert.True(Logged("Code already redeemed"));
+        Assert.True(Play.Logged("Code already redeemed"));
         Assert.Equal(before + 1, Redemptions("KNIFE100"));
     }
 
@@ -308,11 +284,11 @@ public class TechTests : IDisposable
     public void AnUnusableCodeIsRefused(string code, string shown)
     {
         Play.Boot();
-        Backdoor("[ OGPromotion ]");
+        Play.OpenBackdoor("[ OGPromotion ]");
 
         Redeem(code);
 
-        Assert.True(Logged(shown));
+        Assert.True(Play.Logged(shown));
         Assert.Equal(0, PlayerPrefs.GetInt(code));
     }
 
@@ -326,12 +302,8 @@ public class TechTests : IDisposable
         Play.Db.nowStageOrder = 1;
         TechMgr.Stats.db.appTimeInSeconds = minutes * 60;
         Relaunch();
-        while (GameStatus.nowKnifeLeft > 0)
-        {
-            Play.Do("send GameScene TapScreen", "frames 10");
-            Play.Do("trigger \"" + GameScene.model.lastUsedKnife.name + "\" Target");
-        }
-        Play.Until(() => AlertTitle != null || (Play.Db.nowStageOrder == 2 && GameStatus.canShot), 1200);
+        Play.ThrowAllIntoFruit();
+        Play.Until(() => Play.AlertTitle != null || (Play.Db.nowStageOrder == 2 && GameStatus.canShot), 1200);
     }
 
     [Fact]
@@ -339,7 +311,7 @@ public class TechTests : IDisposable
     {
         ClearAStageAfter(7.5f);
 
-        Assert.Null(AlertTitle);
+        Assert.Null(Play.AlertTitle);
         Assert.Equal(0, TechMgr.Stats.db.RateUsShowCount);
     }
 
@@ -347,7 +319,7 @@ public class TechTests : IDisposable
     public void RateUsYesShowsTheTutorialOpensTheStoreAndPaysTheIncentCoins()
     {
         ClearAStageAfter();
-        Assert.Equal("Enjoying Knife Shot?", AlertTitle);
+        Assert.Equal("Enjoying Knife Shot?", Play.AlertTitle);
         Assert.Equal("Rate us 5 stars and get 50 coins for free!", Alert.instance.messageText.text);
         int coins = Play.Db.coinHoldCount;
 
@@ -360,7 +332,7 @@ public class TechTests : IDisposable
         Assert.Equal("market://details?id=com.rentelor.knifeshot", Application.lastOpenedURL);
 
         Play.Do("pause", "resume");          // back from the store
-        Play.Until(() => AlertTitle == "Thank You!");
+        Play.Until(() => Play.AlertTitle == "Thank You!");
         Play.Do("send Alert OnBtnDown 1");
 
         Play.Until(() => Play.Db.coinHoldCount == coins + 50);
@@ -373,17 +345,17 @@ public class TechTests : IDisposable
     {
         ClearAStageAfter();
         Play.Do("send Alert OnBtnDown 0");
-        Play.Until(() => AlertTitle == "Help us improve?");
+        Play.Until(() => Play.AlertTitle == "Help us improve?");
         ClientApiKey = "not-the-key";
         string comment = "More knives please " + Guid.NewGuid().ToString("N");
 
         Play.Do("send Alert OnBtnDown 1", "frames 2", "type " + comment, "frames 5");
 
-        Assert.Equal("Feedback Sent!", AlertTitle);
+        Assert.Equal("Feedback Sent!", Play.AlertTitle);
         Assert.DoesNotContain(comment, StoredText("feedback.json"));
         ClientApiKey = null;
         Play.Do("pause", "resume", "frames 5");
         Assert.Contains(comment, StoredText("feedback.json"));
-        Assert.Equal(0, Saved("OGRateUsDb")["numOfPendingFeedbacksToServer"].Value<int>());
+        Assert.Equal(0, Play.Saved("OGRateUsDb")["numOfPendingFeedbacksToServer"].Value<int>());
     }
 }
