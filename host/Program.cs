@@ -35,9 +35,9 @@ public static class SceneTable
         ("Game", new[]
         {
             // the scene's sets of fruits, knives (3 colours each) and walls, as the store's item lists (GlobalParameters) count them,
-            // and the video reward's coins (videoRewardCoinObjCount)
-            // (the worm's free-coin dialog shows only when the worm is tapped; the menu notice bubble, the attempt count, the share photo
-            // and the credits only when the game shows them; so the revive panel, the "second chance" text, the boss reward and ribbon, the first-play tutorial hand)
+            // and the video reward's coins (videoRewardCoinObjCount);
+            // held inactive until the game shows them: the worm's free-coin dialog, the menu notice bubble, the attempt count, the share photo,
+            // the credits, the revive panel, the "second chance" text, the boss reward and ribbon, the first-play tutorial hand;
             // the coin prefab placed on the fruit holds the Coin script; each knife holds its near-miss collider "CloseColider"
             new Entry("GameScene", "GameScene", "GameView", "GameModel", "GameController", "MainGame") { lists = { ["targetSetList"] = 14, ["knifeSetList"] = 10, ["wallSetList"] = 15, ["coinList"] = 10 }, inactive = { "wormDialogPanel.self", "menuGroup.dialog", "attemptGroup", "shareGroup.panel", "creditsPanel", "revivePanel.self", "secondChanceObj", "bossRewardGroup", "bossRibbon.group", "tutorialGroup.self" }, prefabs = { ["coinObj"] = new[] { "Coin" } }, parts = { ["color/CloseColider"] = new[] { "CloseColiderScript", "UnityEngine.PolygonCollider2D" } } },
             // the fruit's collider (GameView.targetGroup.target)
@@ -130,7 +130,6 @@ public static class HostCommands
     {
         EngineLoop.SetDataPath(dataPath);
         EngineLoop.Reset();
-        EngineLoop.SceneNames = SceneTable.Scenes.Select(s => s.name).ToArray();
         EngineLoop.SceneBuilder = SceneTable.Build;
         EngineLoop.ResourcePrefabs = SceneTable.ResourcePrefabs.ToDictionary(p => p.Key, p => p.Value.Select(SceneTable.FindType).Where(t => t != null).ToArray());
         EngineLoop.LoadScene(0);

@@ -12,9 +12,6 @@ namespace Facebook.Unity
 
 	public interface IResult
 	{
-		string Error { get; }
-		bool Cancelled { get; }
-		string RawResult { get; }
 	}
 
 	public interface ILoginResult : IResult
@@ -23,9 +20,6 @@ namespace Facebook.Unity
 
 	sealed class LoginResult : ILoginResult
 	{
-		public string Error { get { return null; } }
-		public bool Cancelled { get { return true; } }
-		public string RawResult { get { return "{\"cancelled\":true}"; } }
 	}
 
 	public static class FB

@@ -199,6 +199,17 @@ public class LeanTween : MonoBehaviour
 		return Push(go, true, time, () => from = read(), r => write(Lerp(from, to, r)));
 	}
 
+	// One axis (0 = x, 1 = y) of a position that read gives and write sets.
+	static LTDescr TweenAxis(GameObject go, float time, Func<Vector3> read, Action<Vector3> write, int axis, float to)
+	{
+		return TweenFloat(go, time, () => read()[axis], v =>
+		{
+			Vector3 p = read();
+			p[axis] = v;
+			write(p);
+		}, to);
+	}
+
 	// Shortest way round, as LeanTween turns angles.
 	static float ClosestRot(float from, float to)
 	{
@@ -228,11 +239,7 @@ public class LeanTween : MonoBehaviour
 
 	public static LTDescr moveX(GameObject gameObject, float to, float time)
 	{
-		return TweenFloat(gameObject, time, () => gameObject.transform.position.x, v =>
-		{
-			Vector3 p = gameObject.transform.position;
-			gameObject.transform.position = new Vector3(v, p.y, p.z);
-		}, to);
+		return TweenAxis(gameObject, time, () => gameObject.transform.position, p => gameObject.transform.position = p, 0, to);
 	}
 
 	public static LTDescr moveX(RectTransform rectTrans, float to, float time)
@@ -245,11 +252,7 @@ public class LeanTween : MonoBehaviour
 
 	public static LTDescr moveY(GameObject gameObject, float to, float time)
 	{
-		return TweenFloat(gameObject, time, () => gameObject.transform.position.y, v =>
-		{
-			Vector3 p = gameObject.transform.position;
-			gameObject.transform.position = new Vector3(p.x, v, p.z);
-		}, to);
+		return TweenAxis(gameObject, time, () => gameObject.transform.position, p => gameObject.transform.position = p, 1, to);
 	}
 
 	public static LTDescr moveLocal(GameObject gameObject, Vector3 to, float time)
@@ -259,20 +262,12 @@ public class LeanTween : MonoBehaviour
 
 	public static LTDescr moveLocalX(GameObject gameObject, float to, float time)
 	{
-		return TweenFloat(gameObject, time, () => gameObject.transform.localPosition.x, v =>
-		{
-			Vector3 p = gameObject.transform.localPosition;
-			gameObject.transform.localPosition = new Vector3(v, p.y, p.z);
-		}, to);
+		return TweenAxis(gameObject, time, () => gameObject.transform.localPosition, p => gameObject.transform.localPosition = p, 0, to);
 	}
 
 	public static LTDescr moveLocalY(GameObject gameObject, float to, float time)
 	{
-		return TweenFloat(gameObject, time, () => gameObject.transform.localPosition.y, v =>
-		{
-			Vector3 p = gameObject.transform.localPosition;
-			gameObject.transform.localPosition = new Vector3(p.x, v, p.z);
-		}, to);
+		return TweenAxis(gameObject, time, () => gameObject.transform.localPosition, p => gameObject.transform.localPosition = p, 1, to);
 	}
 
 	public static LTDescr rotate(GameObject gameObject, Vector3 to, float time)

@@ -36,8 +36,6 @@ namespace SimpleJSON
 
 		public override string ToString() { return "JSONNode"; }
 
-		public static implicit operator JSONNode(string s) { return new JSONData(s); }
-
 		public static implicit operator string(JSONNode d) { return d == null ? null : d.Value; }
 
 		public static bool operator ==(JSONNode a, object b)

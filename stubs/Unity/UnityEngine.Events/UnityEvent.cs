@@ -6,7 +6,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     // Runtime listeners only: as in Unity, Instantiate does not copy them to the clone.
     public abstract class UnityEventBase
@@ -29,11 +28,6 @@ namespace UnityEngine.Events
                 m_Listeners.RemoveAt(i);
         }
 
-        public void RemoveAllListeners()
-        {
-            m_Listeners.Clear();
-        }
-
         protected Delegate[] Calls()
         {
             return m_Listeners.ToArray();
@@ -43,7 +37,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { AddCall(call); }
-        public void RemoveListener(UnityAction call) { RemoveCall(call); }
 
         public void Invoke()
         {
@@ -61,18 +54,6 @@ namespace UnityEngine.Events
         {
             foreach (UnityAction<T0> call in Calls())
                 call(arg0);
-        }
-    }
-
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
-
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            foreach (UnityAction<T0, T1> call in Calls())
-                call(arg0, arg1);
         }
     }
 }

@@ -8,8 +8,6 @@ namespace UnityEngine.Networking
     public class DownloadHandler
     {
         internal byte[] m_Data;
-
-        public byte[] data { get { return m_Data; } }
         public string text { get { return m_Data == null ? null : Encoding.UTF8.GetString(m_Data); } }
     }
 
@@ -62,7 +60,6 @@ namespace UnityEngine.Networking
         }
 
         public bool isDone { get { return m_Exchange != null && m_Exchange.done; } }
-        public long responseCode { get { return m_Exchange == null ? 0 : m_Exchange.status; } }
         public bool isNetworkError { get { return isDone && m_Exchange.failure != null; } }
         public bool isHttpError { get { return isDone && m_Exchange.failure == null && m_Exchange.status >= 400; } }
 

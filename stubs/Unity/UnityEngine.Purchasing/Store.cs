@@ -7,15 +7,14 @@ namespace UnityEngine.Purchasing
 	public enum ProductType
 	{
 		Consumable,
-		NonConsumable,
-		Subscription
+		NonConsumable
 	}
 
 	// The store the app buys from; answers on a later frame.
 	public static class Store
 	{
 		// Frames the store takes to answer.
-		public static int answerFrames = 2;
+		const int AnswerFrames = 2;
 
 		static readonly Dictionary<string, ProductType> paid = new Dictionary<string, ProductType>();
 
@@ -23,7 +22,7 @@ namespace UnityEngine.Purchasing
 		public static void Purchase(string productId, Action<bool, string> onDone)
 		{
 			Debug.Log("[Store] purchase " + productId);
-			Runner.Add(() =>
+			Later.Frames(AnswerFrames, () =>
 			{
 				ProductType type = ProductType.Consumable;
 				bool ok = productId != null && paid.TryGetValue(productId, out type);
@@ -33,11 +32,11 @@ namespace UnityEngine.Purchasing
 			});
 		}
 
-		// Restores the account's paid non-consumables and subscriptions: onDone(true, their ids), empty when none is paid.
+		// Restores the account's paid non-consumables: onDone(true, their ids), empty when none is paid.
 		public static void Restore(Action<bool, List<string>> onDone)
 		{
 			Debug.Log("[Store] restore");
-			Runner.Add(() =>
+			Later.Frames(AnswerFrames, () =>
 			{
 				List<string> restored = new List<string>();
 				foreach (KeyValuePair<string, ProductType> p in paid)
@@ -57,46 +56,6 @@ namespace UnityEngine.Purchasing
 		public static void Clear()
 		{
 			paid.Clear();
-		}
-
-		sealed class Runner : MonoBehaviour
-		{
-			static Runner runner;
-			static readonly List<KeyValuePair<int, Action>> pending = new List<KeyValuePair<int, Action>>();
-
-			internal static void Add(Action action)
-			{
-				if (runner == null)
-				{
-					pending.Clear();
-					GameObject host = new GameObject("~Store");
-					DontDestroyOnLoad(host);
-					runner = host.AddComponent<Runner>();
-				}
-				pending.Add(new KeyValuePair<int, Action>(Math.Max(1, answerFrames), action));
-			}
-
-			void Update()
-			{
-				if (this != runner) return;
-				KeyValuePair<int, Action>[] now = pending.ToArray();
-				pending.Clear();
-				foreach (KeyValuePair<int, Action> p in now)
-				{
-					if (p.Key > 1) pending.Add(new KeyValuePair<int, Action>(p.Key - 1, p.Value));
-					else
-					{
-						try
-						{
-							p.Value();
-						}
-						catch (Exception e)
-						{
-							Debug.LogException(e);
-						}
-					}
-				}
-			}
 		}
 	}
 }

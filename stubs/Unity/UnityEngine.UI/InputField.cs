@@ -21,15 +21,6 @@ namespace UnityEngine.UI
         TouchScreenKeyboard m_Keyboard;
         string m_OriginalText;
 
-        // A tap on the field (the host's `send <field> ActivateInputField`) opens the keyboard with the current text.
-        public void ActivateInputField()
-        {
-            if (!IsInteractable() || m_Keyboard != null)
-                return;
-            m_OriginalText = m_Text;
-            m_Keyboard = TouchScreenKeyboard.Open(m_Text, TouchScreenKeyboardType.Default, false, false, false, false, string.Empty);
-        }
-
         public void DeactivateInputField()
         {
             if (m_Keyboard == null)

@@ -33,16 +33,12 @@ namespace UnityEngine
             Log(m_className + "." + methodName, args);
             return Answer<T>(methodName, args);
         }
-        public void CallStatic(string methodName, params object[] args) => Log(m_className + "." + methodName, args);
         public T CallStatic<T>(string methodName, params object[] args)
         {
             Log(m_className + "." + methodName, args);
             return Answer<T>(methodName, args);
         }
-        public T Get<T>(string fieldName) { Debug.Log("[Android] " + m_className + "." + fieldName); return Answer<T>(fieldName, null); }
         public T GetStatic<T>(string fieldName) { Debug.Log("[Android] " + m_className + "." + fieldName); return Answer<T>(fieldName, null); }
-        public void Set<T>(string fieldName, T val) => Log(m_className + "." + fieldName + " =", new object[] { val });
-        public void SetStatic<T>(string fieldName, T val) => Log(m_className + "." + fieldName + " =", new object[] { val });
 
         T Answer<T>(string member, object[] args)
         {
@@ -67,8 +63,6 @@ namespace UnityEngine
             File.WriteAllText(path, id);
             return id;
         }
-
-        public IntPtr GetRawObject() => IntPtr.Zero;
         public void Dispose() { }
     }
 
@@ -77,11 +71,11 @@ namespace UnityEngine
         public AndroidJavaClass(string className) : base(className) { }
     }
 
-    public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress, NintendoNetworkAccount, Social, Search, DecimalPad, OneTimeCode }
+    public enum TouchScreenKeyboardType { Default }
 
     public class TouchScreenKeyboard
     {
-        public enum Status { Visible, Done, Canceled, LostFocus }
+        public enum Status { Visible, Done, Canceled }
         static TouchScreenKeyboard s_open;
         internal static void ResetState() => s_open = null;
 
@@ -91,9 +85,6 @@ namespace UnityEngine
         public bool done => status == Status.Done;
         public bool wasCanceled => status == Status.Canceled;
         public int characterLimit { get; set; }
-        public static bool isSupported => true;
-        public static bool visible => s_open != null && s_open.active;
-        public static bool hideInput { get; set; }
 
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default, bool autocorrection = true,
             bool multiline = false, bool secure = false, bool alert = false, string textPlaceholder = "", int characterLimit = 0)

@@ -1,20 +1,11 @@
-// Plain stand-in for Unity's Animator: no animation runs; it records the state played on each layer and the parameters set.
+// Plain stand-in for Unity's Animator: no animation runs; it records the layers a state was played on and the parameters set.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public struct AnimatorStateInfo
-    {
-        internal string m_Name;
-        internal float m_NormalizedTime;
-
-        public bool IsName(string name) { return m_Name == name; }
-        public float normalizedTime { get { return m_NormalizedTime; } }
-    }
-
     public class Animator : Behaviour
     {
-        readonly Dictionary<int, AnimatorStateInfo> m_States = new Dictionary<int, AnimatorStateInfo>();
+        readonly HashSet<int> m_Layers = new HashSet<int>();
         readonly Dictionary<string, int> m_Integers = new Dictionary<string, int>();
 
         public float speed { get; set; } = 1f;
@@ -25,7 +16,7 @@ namespace UnityEngine
             get
             {
                 int count = 1;
-                foreach (int layer in m_States.Keys)
+                foreach (int layer in m_Layers)
                     if (layer + 1 > count)
                         count = layer + 1;
                 return count;
@@ -34,16 +25,7 @@ namespace UnityEngine
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
-            int index = layer < 0 ? 0 : layer;
-            float time = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
-            m_States[index] = new AnimatorStateInfo { m_Name = stateName, m_NormalizedTime = time };
-        }
-
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            AnimatorStateInfo info;
-            m_States.TryGetValue(layerIndex, out info);
-            return info;
+            m_Layers.Add(layer < 0 ? 0 : layer);
         }
 
         public void SetInteger(string name, int value) { m_Integers[name] = value; }

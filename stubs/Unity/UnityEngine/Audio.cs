@@ -12,15 +12,6 @@ namespace UnityEngine
         {
             get { return m_Frequency > 0 ? (float)m_Samples / m_Frequency : 0f; }
         }
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            AudioClip clip = new AudioClip();
-            clip.name = name;
-            clip.m_Samples = lengthSamples;
-            clip.m_Frequency = frequency;
-            return clip;
-        }
     }
 
     public class AudioSource : Behaviour

@@ -3,10 +3,10 @@
 // Engine API (the host and tests use only these):
 //   EngineLoop.SetDataPath(string dir)     Application.persistentDataPath (null: env UNITY_PERSISTENT_DATA_PATH or <temp>/knife-game); reloads PlayerPrefs.
 //   EngineLoop.Reset()                     drop every object (no messages), time/frame to 0, input/keyboard/quit cleared, PlayerPrefs reloaded from disk.
-//   EngineLoop.Frame() / Frames(int n)     one frame in Unity's order: Start (pending), Update, coroutines (yield null, WaitForSeconds,
+//   EngineLoop.Frame() / Frames(int n)     one frame in Unity's order: Start (pending), Update, plug-in answers, coroutines (yield null, WaitForSeconds,
 //                                          WaitUntil...), Invoke timers, LateUpdate, WaitForEndOfFrame, end-of-frame Destroy,
 //                                          scene loads, quit; then time advances by 1/60 s (scaled by Time.timeScale).
-//   EngineLoop.SceneBuilder                Action<int>: builds the scene of a build index (set by the host); SceneNames: names by index.
+//   EngineLoop.SceneBuilder                Action<int>: builds the scene of a build index (set by the host).
 //   EngineLoop.ResourcePrefabs             the root components of the prefabs that Resources.Load answers (by name; set by the host).
 //   EngineLoop.LoadScene(int index)        unload the scene's objects (not DontDestroyOnLoad ones) and build scene <index> now.
 //   EngineLoop.BuildScene(IEnumerable<SceneObject>)  create objects + components without Awake, fill serialized fields
@@ -54,15 +54,12 @@ namespace UnityEngine
         static readonly Stack<List<Component>> s_defer = new Stack<List<Component>>();
         static readonly List<(Object obj, double at)> s_pendingDestroy = new List<(Object, double)>();
         static readonly List<AsyncOperation> s_asyncOps = new List<AsyncOperation>();
-        static int s_pendingScene = -1;
         static bool s_quitRequested, s_quitting;
         internal static bool s_inFrame;
         internal static int s_phase;          // 0 start, 1 update, 2 coroutines, 3 late, 4 end of frame, 5 after
-        internal static int s_activeScene = -1;
         internal static string s_dataPath;
 
         public static Action<int> SceneBuilder;
-        public static string[] SceneNames = new string[0];
         /// <summary>The components of the root of each prefab under Resources (by name), as the project's assets hold them (set by the host).</summary>
         public static Dictionary<string, Type[]> ResourcePrefabs = new Dictionary<string, Type[]>();
         public static int PlaceholderListCount = 8;
@@ -91,15 +88,15 @@ namespace UnityEngine
             lock (s_background) s_background.Clear();
             Coroutines.Clear();
             Invokes.Clear();
-            s_pendingScene = -1;
+            Later.Clear();
             s_quitRequested = s_quitting = false;
             s_inFrame = false;
-            s_activeScene = -1;
             Time.ResetClock();
             Input.ResetState();
             TouchScreenKeyboard.ResetState();
             Resources.ResetState();
             AndroidJavaObject.ResetState();
+            AppLovin.ResetState();
             Application.lastOpenedURL = null;
             Random.InitState(0);
             if (s_dataPath == null) SetDataPath(null); else PlayerPrefs.Load();
@@ -150,6 +147,7 @@ namespace UnityEngine
                 s_phase = 1;
                 foreach (var b in s_behaviours.ToArray())
                     if (!b.m_destroyed && b.m_started && b.m_enabled && b.m_go.activeInHierarchy) Messages.Call(b, "Update");
+                Later.Run();
                 s_phase = 2;
                 Coroutines.RunPhase(false);
                 Invokes.Run();
@@ -167,7 +165,6 @@ namespace UnityEngine
             {
                 s_inFrame = false;
                 Time.Advance();
-                Input.EndFrame();
             }
             if (s_quitRequested) Quit();
         }
@@ -190,9 +187,6 @@ namespace UnityEngine
             }
             if (type == typeof(Transform)) return go.transform;
             if (type == typeof(RectTransform)) return ToRect(go);
-            foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var rt in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (rt != null && go.GetComponents(rt).Length == 0 && !rt.IsAbstract) AddComponent(go, rt, fill);
             var c = CreateComponentRaw(go, type);
             if (c == null) return null;
             if (fill) Placeholders.FillComponent(c);
@@ -342,9 +336,6 @@ namespace UnityEngine
             c.m_destroyed = true;
             c.m_go.m_components.Remove(c);
         }
-
-        // ---------------- scenes ----------------
-        internal static void RequestSceneLoad(int index) { s_pendingScene = index; }
         internal static AsyncOperation RequestSceneLoadAsync(int index)
         {
             var op = new AsyncOperation { m_onActivate = () => LoadScene(index) };
@@ -354,7 +345,6 @@ namespace UnityEngine
 
         static void RunSceneLoads()
         {
-            if (s_pendingScene >= 0) { int i = s_pendingScene; s_pendingScene = -1; LoadScene(i); }
             foreach (var op in s_asyncOps.ToArray())
             {
                 if (op.m_framesLeft > 0) { op.m_framesLeft--; op.m_progress = 0.9f; continue; }
@@ -369,14 +359,10 @@ namespace UnityEngine
         {
             foreach (var go in s_objects.Where(g => !g.m_destroyed && g.transform.m_parent == null && !g.m_dontDestroy).ToArray())
                 DestroyNow(go);
-            s_activeScene = index;
             Time.s_levelLoadTime = Time.s_time;
             if (SceneBuilder == null) { Debug.LogWarning("No scene builder: scene " + index + " is empty."); return; }
             SceneBuilder(index);
         }
-
-        public static List<GameObject> BuildScene(IEnumerable<(string path, Type[] components)> objects) =>
-            BuildScene(objects.Select(o => new SceneObject(o.path, o.components)));
 
         public static List<GameObject> BuildScene(IEnumerable<SceneObject> objects)
         {
@@ -506,42 +492,11 @@ namespace UnityEngine
 
         public static void Collide(GameObject a, GameObject b)
         {
-            var ca = ColliderOf(a); var cb = ColliderOf(b);
-            if (a.activeInHierarchy) Deliver(a, "OnCollisionEnter2D", MakeCollision(cb, ca), true, true);
-            if (b.activeInHierarchy) Deliver(b, "OnCollisionEnter2D", MakeCollision(ca, cb), true, true);
+            if (a.activeInHierarchy) Deliver(a, "OnCollisionEnter2D", new Collision2D(), true, true);
+            if (b.activeInHierarchy) Deliver(b, "OnCollisionEnter2D", new Collision2D(), true, true);
         }
 
-        static Collider2D ColliderOf(GameObject go)
-        {
-            var c = go.GetComponents<Collider2D>().FirstOrDefault();
-            if (c != null) return c;
-            var t = typeof(Collider2D);
-            if (t.IsAbstract)
-                t = t.Assembly.GetTypes().Where(x => t.IsAssignableFrom(x) && !x.IsAbstract).OrderBy(x => x.Name == "BoxCollider2D" ? 0 : 1).FirstOrDefault();
-            return t == null ? null : (Collider2D)AddComponent(go, t, false);
-        }
-
-        static Collision2D MakeCollision(Collider2D other, Collider2D self)
-        {
-            object col;
-            try { col = Activator.CreateInstance(typeof(Collision2D), true); }
-            catch { col = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(Collision2D)); }
-            void Set(string n, object v)
-            {
-                if (v == null) return;
-                for (var t = col.GetType(); t != null; t = t.BaseType)
-                {
-                    const BindingFlags f = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-                    var fi = t.GetField(n, f) ?? t.GetField("m_" + char.ToUpper(n[0]) + n.Substring(1), f) ?? t.GetField("<" + n + ">k__BackingField", f);
-                    if (fi != null && fi.FieldType.IsInstanceOfType(v)) { fi.SetValue(col, v); return; }
-                    var pi = t.GetProperty(n, f);
-                    if (pi != null && pi.CanWrite && pi.PropertyType.IsInstanceOfType(v)) { pi.SetValue(col, v); return; }
-                }
-            }
-            Set("collider", other); Set("otherCollider", self);
-            Set("gameObject", other?.gameObject); Set("transform", other?.transform);
-            return (Collision2D)col;
-        }
+        static Collider2D ColliderOf(GameObject go) => go.GetComponents<Collider2D>().FirstOrDefault() ?? (Collider2D)AddComponent(go, typeof(Collider2D), false);
 
         public static void PressKey(KeyCode key) => Input.Press(key);
         public static void Pointer(float x, float y) => Input.mousePosition = new Vector3(x, y, 0f);

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -19,10 +18,6 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false, false) { }
-        public GameObject(string name, params Type[] components) : this(name, false, false)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
 
         internal GameObject(string name, bool rect, bool asset)
         {
@@ -46,7 +41,6 @@ namespace UnityEngine
                 return true;
             }
         }
-        public bool isStatic { get; set; }
         public string tag { get => m_tag; set => m_tag = string.IsNullOrEmpty(value) ? "Untagged" : value; }
         public int layer
         {
@@ -54,7 +48,6 @@ namespace UnityEngine
             set { if (value < 0 || value > 31) { Debug.LogError("A game object can only be in one layer. The layer needs to be in the range [0...31]"); return; } m_layer = value; }
         }
         public bool CompareTag(string t) => m_tag == t;
-        public UnityEngine.SceneManagement.Scene scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene();
 
         public void SetActive(bool value)
         {
@@ -73,12 +66,6 @@ namespace UnityEngine
             foreach (var c in m_components) if (!c.m_destroyed && type.IsInstanceOfType(c)) return c;
             return PlaceholderAdd(type);
         }
-        public Component GetComponent(string type)
-        {
-            foreach (var c in m_components) if (!c.m_destroyed && c.GetType().Name == type) return c;
-            return null;
-        }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null && !(component is Object o && IsNull(o)); }
 
         internal Component PlaceholderAdd(Type type)
         {
@@ -89,20 +76,16 @@ namespace UnityEngine
 
         public T[] GetComponents<T>() => m_components.Where(c => !c.m_destroyed && c is T).Cast<T>().ToArray();
         public Component[] GetComponents(Type type) => m_components.Where(c => !c.m_destroyed && type.IsInstanceOfType(c)).ToArray();
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             var found = FindInTree(type, includeInactive, true).FirstOrDefault();
             if (found != null) return found;
             return (includeInactive || activeInHierarchy || m_asset) ? PlaceholderAdd(type) : null;
         }
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => FindInTree(typeof(T), includeInactive, false).Cast<T>().ToArray();
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => FindInTree(type, includeInactive, false).ToArray();
 
         IEnumerable<Component> FindInTree(Type type, bool includeInactive, bool first)
         {
@@ -114,20 +97,6 @@ namespace UnityEngine
                 foreach (var c in go.m_components) if (!c.m_destroyed && type.IsInstanceOfType(c)) yield return c;
                 foreach (var ch in go.transform.m_children) stack.Add(ch.m_go);
             }
-        }
-
-        public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
-        public Component GetComponentInParent(Type type)
-        {
-            for (var t = transform; t != null; t = t.m_parent)
-                foreach (var c in t.m_go.m_components) if (!c.m_destroyed && type.IsInstanceOfType(c)) return c;
-            return PlaceholderAdd(type);
-        }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (var t = transform; t != null; t = t.m_parent) list.AddRange(t.m_go.GetComponents<T>());
-            return list.ToArray();
         }
 
         // ---- find ----
@@ -150,30 +119,14 @@ namespace UnityEngine
             }
             return !rooted || t == null;
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) => EngineLoop.s_objects.FirstOrDefault(g => !g.m_destroyed && g.activeInHierarchy && g.m_tag == tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => EngineLoop.s_objects.Where(g => !g.m_destroyed && g.activeInHierarchy && g.m_tag == tag).ToArray();
 
         // ---- messages ----
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        public void SendMessage(string methodName) => SendMessage(methodName, null);
+        public void SendMessage(string methodName, object value)
         {
             if (!activeInHierarchy) return;
-            bool any = EngineLoop.Deliver(this, methodName, value, true, value != null);
-            if (!any && options == SendMessageOptions.RequireReceiver)
+            if (!EngineLoop.Deliver(this, methodName, value, true, value != null))
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = false;
-            foreach (var go in transform.m_children.Select(c => c.m_go).ToArray()) go.BroadcastMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-            if (activeInHierarchy) any = EngineLoop.Deliver(this, methodName, parameter, true, parameter != null);
-        }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            for (var t = transform; t != null; t = t.m_parent) if (t.m_go.activeInHierarchy) EngineLoop.Deliver(t.m_go, methodName, value, true, value != null);
         }
     }
 }

@@ -4,7 +4,6 @@ namespace UnityEngine
     public enum RigidbodyType2D
     {
         Dynamic = 0,
-        Kinematic = 1,
         Static = 2
     }
 
@@ -41,17 +40,8 @@ namespace UnityEngine
     {
     }
 
+    // The contact a collision message carries (the code reads nothing of it).
     public class Collision2D
     {
-        public Collision2D(Collider2D collider, Collider2D otherCollider)
-        {
-            this.collider = collider;
-            this.otherCollider = otherCollider;
-        }
-
-        public Collider2D collider { get; private set; }
-        public Collider2D otherCollider { get; private set; }
-        public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 }

@@ -16,17 +16,10 @@ namespace UnityEngine
 
         internal static void ResetClock() { s_time = s_unscaledTime = s_levelLoadTime = 0; s_frameCount = 0; s_timeScale = 1f; fixedDeltaTime = 0.02f; }
         internal static void Advance() { s_time += Step * s_timeScale; s_unscaledTime += Step; }
-
-        public static float time => (float)s_time;
         public static float deltaTime => (float)(Step * s_timeScale);
-        public static float unscaledTime => (float)s_unscaledTime;
         public static float unscaledDeltaTime => (float)Step;
-        public static float smoothDeltaTime => deltaTime;
-        public static float timeSinceLevelLoad => (float)(s_time - s_levelLoadTime);
         public static float realtimeSinceStartup => (float)s_unscaledTime;
-        public static float fixedTime => (float)s_time;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static int frameCount => s_frameCount;
         public static float timeScale
         {
             get => s_timeScale;
@@ -38,8 +31,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild => true;
-
         static void Write(LogType type, string text, string stack = "")
         {
             string prefix = type == LogType.Warning ? "[Warning] " : type == LogType.Error ? "[Error] " : type == LogType.Exception ? "[Exception] " : type == LogType.Assert ? "[Assert] " : "";
@@ -50,17 +41,11 @@ namespace UnityEngine
         static string Fmt(string f, object[] a) => string.Format(CultureInfo.InvariantCulture, f, a);
 
         public static void Log(object message) => Write(LogType.Log, Str(message));
-        public static void Log(object message, Object context) => Write(LogType.Log, Str(message));
         public static void LogFormat(string format, params object[] args) => Write(LogType.Log, Fmt(format, args));
-        public static void LogFormat(Object context, string format, params object[] args) => Write(LogType.Log, Fmt(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, Str(message));
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, Str(message));
         public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, Fmt(format, args));
-        public static void LogWarningFormat(Object context, string format, params object[] args) => Write(LogType.Warning, Fmt(format, args));
         public static void LogError(object message) => Write(LogType.Error, Str(message));
-        public static void LogError(object message, Object context) => Write(LogType.Error, Str(message));
         public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, Fmt(format, args));
-        public static void LogErrorFormat(Object context, string format, params object[] args) => Write(LogType.Error, Fmt(format, args));
         public static void LogException(Exception exception) => LogException(exception, null);
         public static void LogException(Exception exception, Object context)
         {
@@ -69,13 +54,10 @@ namespace UnityEngine
             var frame = frames.FirstOrDefault(s => !s.StartsWith("at System.")) ?? frames.FirstOrDefault() ?? "";
             Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message + (frame.Length > 0 ? " (" + frame + ")" : ""), exception.StackTrace ?? "");
         }
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, Str(message)); }
-        public static void Assert(bool condition, string message) { if (!condition) Write(LogType.Assert, message); }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork = 2 }
 
     public static class Application
     {
@@ -96,8 +78,6 @@ namespace UnityEngine
             }
         }
         public static bool isEditor => false;
-        public static bool isPlaying => true;
-        public static bool isMobilePlatform => true;
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static int targetFrameRate { get; set; } = -1;
         public static NetworkReachability internetReachability => EngineLoop.InternetReachability;
@@ -132,7 +112,6 @@ namespace UnityEngine
                 {
                     var v = p.Value;
                     if (v.Type == Newtonsoft.Json.Linq.JTokenType.Integer) s_values[p.Name] = (int)(long)v;
-                    else if (v.Type == Newtonsoft.Json.Linq.JTokenType.Float) s_values[p.Name] = (float)(double)v;
                     else s_values[p.Name] = (string)v;
                 }
             }
@@ -143,60 +122,39 @@ namespace UnityEngine
         {
             var o = new Newtonsoft.Json.Linq.JObject();
             foreach (var kv in s_values)
-                o[kv.Key] = kv.Value is int i ? new Newtonsoft.Json.Linq.JValue((long)i) : kv.Value is float f ? new Newtonsoft.Json.Linq.JValue((double)f) : new Newtonsoft.Json.Linq.JValue((string)kv.Value);
+                o[kv.Key] = kv.Value is int i ? new Newtonsoft.Json.Linq.JValue((long)i) : new Newtonsoft.Json.Linq.JValue((string)kv.Value);
             File.WriteAllText(FilePath, o.ToString());
         }
 
         public static void SetInt(string key, int value) => s_values[key] = value;
-        public static void SetFloat(string key, float value) => s_values[key] = value;
         public static void SetString(string key, string value) => s_values[key] = value ?? "";
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => s_values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) => s_values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => s_values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => s_values.ContainsKey(key);
-        public static void DeleteKey(string key) => s_values.Remove(key);
         public static void DeleteAll() => s_values.Clear();
     }
-
-    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
 
     public static class Screen
     {
         public static int width => 1080;
         public static int height => 1920;
         public static float dpi => 420f;
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
     }
 
-    public enum KeyCode
-    {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319,
-        Mouse0 = 323, Mouse1, Mouse2,
-    }
+    public enum KeyCode { Escape = 27 }
 
     public static class Input
     {
-        static readonly HashSet<KeyCode> s_pending = new HashSet<KeyCode>(), s_down = new HashSet<KeyCode>(), s_up = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> s_pending = new HashSet<KeyCode>(), s_down = new HashSet<KeyCode>();
         public static Vector3 mousePosition { get; internal set; } = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
 
-        internal static void ResetState() { s_pending.Clear(); s_down.Clear(); s_up.Clear(); mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f); }
+        internal static void ResetState() { s_pending.Clear(); s_down.Clear(); mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f); }
         internal static void Press(KeyCode k) => s_pending.Add(k);
         internal static void BeginFrame() { s_down.Clear(); s_down.UnionWith(s_pending); s_pending.Clear(); }
-        internal static void EndFrame() { s_up.Clear(); s_up.UnionWith(s_down); }
 
         public static bool GetKeyDown(KeyCode key) => s_down.Contains(key);
-        public static bool GetKey(KeyCode key) => s_down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => s_up.Contains(key) && !s_down.Contains(key);
-        public static bool anyKeyDown => s_down.Count > 0;
-        public static bool GetMouseButtonDown(int button) => s_down.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButton(int button) => s_down.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
     }
 
     public static class Resources
@@ -224,18 +182,11 @@ namespace UnityEngine
             else { asset = (Object)Serialization.NewInstance(systemTypeInstance); asset.m_name = name; }
             return s_loaded[key] = asset;
         }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
     }
 
     public sealed class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
-        public float fieldOfView = 60f;
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
-        public int cullingMask = -1;
-        public float depth;
 
         public static Camera main
         {
@@ -250,10 +201,6 @@ namespace UnityEngine
                 return camera;
             }
         }
-
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
-        public float aspect => (float)Screen.width / Screen.height;
         float UnitsPerPixel => 2f * orthographicSize / Screen.height;
 
         public Vector3 ScreenToWorldPoint(Vector3 p)
@@ -267,7 +214,5 @@ namespace UnityEngine
             var c = transform.position;
             return new Vector3((w.x - c.x) / UnitsPerPixel + Screen.width / 2f, (w.y - c.y) / UnitsPerPixel + Screen.height / 2f, w.z - c.z);
         }
-        public Vector3 WorldToViewportPoint(Vector3 w) { var s = WorldToScreenPoint(w); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
-        public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / Screen.width, p.y / Screen.height, p.z);
     }
 }

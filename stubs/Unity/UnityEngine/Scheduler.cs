@@ -1,4 +1,5 @@
-// Plain stand-in for Unity's message dispatch (by reflection, any access level), coroutine scheduler and Invoke timers.
+// Plain stand-in for Unity's message dispatch (by reflection, any access level), coroutine scheduler and Invoke timers,
+// and the frame queue on which the plug-in stand-ins answer (a later frame, on the main thread).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -224,11 +225,8 @@ namespace UnityEngine
             s_running.Remove(co);
             if (co.m_child != null) Kill(co.m_child);
         }
-
-        internal static void Stop(Coroutine co) => Kill(co);
         internal static void StopAll(MonoBehaviour mb) { foreach (var co in s_running.Where(c => c.m_owner == (object)mb).ToArray()) Kill(co); }
         internal static void StopByName(MonoBehaviour mb, string name) { foreach (var co in s_running.Where(c => c.m_owner == (object)mb && c.m_methodName == name).ToArray()) Kill(co); }
-        internal static void StopByRoutine(MonoBehaviour mb, IEnumerator e) { foreach (var co in s_running.Where(c => c.m_owner == (object)mb && c.m_routine == e).ToArray()) Kill(co); }
     }
 
     internal static class Invokes
@@ -254,8 +252,6 @@ namespace UnityEngine
             foreach (var p in s_list.Where(p => p.owner == (object)mb && (name == null || p.name == name)).ToArray()) { p.cancelled = true; s_list.Remove(p); }
         }
 
-        internal static bool IsInvoking(MonoBehaviour mb, string name) => s_list.Any(p => p.owner == (object)mb && (name == null || p.name == name));
-
         internal static void Run()
         {
             foreach (var p in s_list.ToArray())
@@ -265,6 +261,35 @@ namespace UnityEngine
                 if (p.due > Time.s_time + 1e-9) continue;
                 if (p.rate > 0) p.due += p.rate; else { s_list.Remove(p); p.cancelled = true; }
                 Messages.Invoke(p.owner, p.method, null);
+            }
+        }
+    }
+
+    /// <summary>Work a plug-in stand-in hands to the main thread: it runs in a later frame, once its condition holds; EngineLoop.Reset drops it.</summary>
+    internal static class Later
+    {
+        static readonly List<(int after, Func<bool> ready, Action action)> s_list = new List<(int, Func<bool>, Action)>();
+
+        internal static void Clear() => s_list.Clear();
+
+        /// <summary>Runs <paramref name="action"/> in the first frame after this one in which <paramref name="ready"/> holds.</summary>
+        internal static void When(Func<bool> ready, Action action) => s_list.Add((Time.s_frameCount, ready, action));
+
+        /// <summary>Runs <paramref name="action"/> <paramref name="frames"/> frames (at least one) after this one.</summary>
+        internal static void Frames(int frames, Action action)
+        {
+            int due = Time.s_frameCount + Math.Max(1, frames);
+            When(() => Time.s_frameCount >= due, action);
+        }
+
+        internal static void Run()
+        {
+            foreach (var p in s_list.ToArray())
+            {
+                if (p.after >= Time.s_frameCount || !p.ready()) continue;
+                s_list.Remove(p);
+                try { p.action(); }
+                catch (Exception e) { Debug.LogException(e); }
             }
         }
     }

@@ -34,11 +34,6 @@ namespace UnityEngine
                 m_Data.Append('&');
             m_Data.Append(WebUtility.UrlEncode(fieldName)).Append('=').Append(WebUtility.UrlEncode(value ?? string.Empty));
         }
-
-        public void AddField(string fieldName, int i)
-        {
-            AddField(fieldName, i.ToString());
-        }
     }
 
     public class WWW : CustomYieldInstruction, IDisposable
@@ -51,14 +46,6 @@ namespace UnityEngine
         {
         }
 
-        public WWW(string url, byte[] postData) : this(url, postData, null)
-        {
-        }
-
-        public WWW(string url, WWWForm form) : this(url, form.data, form.headers)
-        {
-        }
-
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
@@ -68,11 +55,6 @@ namespace UnityEngine
         public override bool keepWaiting
         {
             get { return !m_Exchange.done; }
-        }
-
-        public bool isDone
-        {
-            get { return m_Exchange.done; }
         }
 
         // null on success; "404 Not Found" style on an HTTP error; the failure's message when no answer came.
