@@ -39,7 +39,14 @@ public static class SceneTable
             // held inactive until the game shows them: the worm's free-coin dialog, the menu notice bubble, the attempt count, the share photo,
             // the credits, the revive panel, the "second chance" text, the boss reward and ribbon, the first-play tutorial hand;
             // the coin prefab placed on the fruit holds the Coin script; each knife holds its near-miss collider "CloseColider"
-            new Entry("GameScene", "GameScene", "GameView", "GameModel", "GameController", "MainGame") { lists = { ["targetSetList"] = 14, ["knifeSetList"] = 10, ["wallSetList"] = 15, ["coinList"] = 10 }, inactive = { "wormDialogPanel.self", "menuGroup.dialog", "attemptGroup", "shareGroup.panel", "creditsPanel", "revivePanel.self", "secondChanceObj", "bossRewardGroup", "bossRibbon.group", "tutorialGroup.self" }, prefabs = { ["coinObj"] = new[] { "Coin" } }, parts = { ["color/CloseColider"] = new[] { "CloseColiderScript", "UnityEngine.PolygonCollider2D" } } },
+            new Entry("GameScene", "GameScene", "GameView", "GameModel", "GameController", "MainGame")
+            {
+                lists = { ["targetSetList"] = 14, ["knifeSetList"] = 10, ["wallSetList"] = 15, ["coinList"] = 10 },
+                inactive = { "wormDialogPanel.self", "menuGroup.dialog", "attemptGroup", "shareGroup.panel", "creditsPanel",
+                             "revivePanel.self", "secondChanceObj", "bossRewardGroup", "bossRibbon.group", "tutorialGroup.self" },
+                prefabs = { ["coinObj"] = new[] { "Coin" } },
+                parts = { ["color/CloseColider"] = new[] { "CloseColiderScript", "UnityEngine.PolygonCollider2D" } },
+            },
             // the fruit's collider (GameView.targetGroup.target)
             new Entry("Target", "Target"),
             new Entry("StoreCanvas", "StoreView", "StoreModel", "StoreController") { lists = { ["wallItemSetList"] = 15 } },
