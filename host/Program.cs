@@ -18,6 +18,7 @@ public static class SceneTable
         public HashSet<string> inactive = new HashSet<string>();
         public Dictionary<string, string[]> prefabs = new Dictionary<string, string[]>();
         public Dictionary<string, string[]> parts = new Dictionary<string, string[]>();
+        public Dictionary<string, string> places = new Dictionary<string, string>();
         public Entry(string path, params string[] components) { this.path = path; this.components = components; }
     }
 
@@ -35,21 +36,29 @@ public static class SceneTable
         ("Game", new[]
         {
             // the scene's sets of fruits, knives (3 colours each) and walls, as the store's item lists (GlobalParameters) count them,
-            // and the video reward's coins (videoRewardCoinObjCount);
+            // the video reward's coins (videoRewardCoinObjCount) and the revive panel's nine masks the fruit is eaten through;
             // held inactive until the game shows them: the worm's free-coin dialog, the menu notice bubble, the attempt count, the share photo,
-            // the credits, the revive panel, the "second chance" text, the boss reward and ribbon, the first-play tutorial hand;
+            // the credits, the revive panel, the "second chance" text, the boss reward and ribbon, the first-play tutorial hand, the store-button tutorial;
             // the coin prefab placed on the fruit holds the Coin script; each knife holds its near-miss collider "CloseColider"
             new Entry("GameScene", "GameScene", "GameView", "GameModel", "GameController", "MainGame")
             {
-                lists = { ["targetSetList"] = 14, ["knifeSetList"] = 10, ["wallSetList"] = 15, ["coinList"] = 10 },
+                lists = { ["targetSetList"] = 14, ["knifeSetList"] = 10, ["wallSetList"] = 15, ["coinList"] = 10, ["mask"] = 9 },
                 inactive = { "wormDialogPanel.self", "menuGroup.dialog", "attemptGroup", "shareGroup.panel", "creditsPanel",
-                             "revivePanel.self", "secondChanceObj", "bossRewardGroup", "bossRibbon.group", "tutorialGroup.self" },
+                             "revivePanel.self", "secondChanceObj", "bossRewardGroup", "bossRibbon.group", "tutorialGroup.self", "storeBtnLight", "storeBtnTutorialMask" },
                 prefabs = { ["coinObj"] = new[] { "Coin" } },
                 parts = { ["color/CloseColider"] = new[] { "CloseColiderScript", "UnityEngine.PolygonCollider2D" } },
             },
             // the fruit's collider (GameView.targetGroup.target)
             new Entry("Target", "Target"),
-            new Entry("StoreCanvas", "StoreView", "StoreModel", "StoreController") { lists = { ["wallItemSetList"] = 15 } },
+            // the store button and its badge sit in the first group, which the store keeps shown when it closes;
+            // the badge, the store-tutorial notice and the worm's free-coin button show only when the game shows them
+            new Entry("StoreCanvas", "StoreView", "StoreModel", "StoreController")
+            {
+                lists = { ["wallItemSetList"] = 15 },
+                places = { ["enterBtn"] = "Panel/Enter Button", ["noticeObj"] = "Panel/Enter Button/noticeObj", ["noticeShadowObj"] = "Panel/Enter Button/noticeShadowObj",
+                           ["noticeText"] = "Panel/Enter Button/noticeObj/noticeText", ["btnNotice"] = "Panel/Enter Button/btnNotice" },
+                inactive = { "noticeObj", "noticeShadowObj", "btnNotice", "wormFreeCoinBtn" },
+            },
             // the menu's close icon shows only while the menu is open
             new Entry("Menu", "Menu") { inactive = { "menuImg[1]" } },
             new Entry("StageIntro", "StageIntro"),
@@ -96,7 +105,7 @@ public static class SceneTable
                 if (t == null) Debug.LogWarning("Scene " + Scenes[index].name + ": no component type " + n + " for " + e.path);
                 else types.Add(t);
             }
-            objects.Add(new SceneObject(e.path, types.ToArray()) { tag = e.tag, lists = e.lists, inactive = e.inactive, prefabs = e.prefabs.ToDictionary(p => p.Key, p => p.Value.Select(FindType).Where(t => t != null).ToArray()), parts = e.parts.ToDictionary(p => p.Key, p => p.Value.Select(FindType).Where(t => t != null).ToArray()) });
+            objects.Add(new SceneObject(e.path, types.ToArray()) { tag = e.tag, lists = e.lists, inactive = e.inactive, prefabs = e.prefabs.ToDictionary(p => p.Key, p => p.Value.Select(FindType).Where(t => t != null).ToArray()), parts = e.parts.ToDictionary(p => p.Key, p => p.Value.Select(FindType).Where(t => t != null).ToArray()), places = e.places });
         }
         EngineLoop.BuildScene(objects);
     }
@@ -158,9 +167,7 @@ public static class HostCommands
                 break;
             case "send":
                 if (words.Count < 3) { Console.WriteLine("[Host] send <object> <Method> [arg]"); return true; }
-                var labelled = EngineLoop.FindObject(words[1]) == null ? Labelled(words[1]) : null;
-                if (labelled != null) labelled.SendMessage(words[2], words.Count > 3 ? Rest(line, 3) : null);
-                else EngineLoop.SendMessageTo(words[1], words[2], words.Count > 3 ? Rest(line, 3) : null);
+                EngineLoop.SendMessageTo(EngineLoop.FindObject(words[1]) ?? Labelled(words[1]), words[1], words[2], words.Count > 3 ? Rest(line, 3) : null);
                 break;
             case "trigger":
             case "collide":

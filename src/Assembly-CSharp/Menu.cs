@@ -333,6 +333,8 @@ public class Menu : MonoBehaviour {
     switch(order) {
       case 0: OnHomeBtnDown(); break;
       case 3: OnRateUsBtnDown(); break;
+      case 4: OnFbBtnDown(); break;
+      case 5: OnCreditsBtnDown(); break;
     }
   }
 

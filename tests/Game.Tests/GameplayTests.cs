@@ -84,8 +84,10 @@ public class GameplayTests
         Assert.Equal(1, onFruit.Count(k => GameScene.model.newKnifeList.Contains(k)));
     }
 
-    [Fact]
-    public void LastKnifeFailRevivedByVideoPlaysOn()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void LastKnifeFailOffersARevive(bool watchVideo)
     {
         Play.StartPlay(6); // stage 7: from stage 7 the last knife's fail offers a revive
         while (GameStatus.nowKnifeLeft > 1) Play.ThrowIntoFruit();
@@ -97,6 +99,12 @@ public class GameplayTests
         Play.Until(StayInScene.Revive);
         Assert.True(GameScene.view.revivePanel.self.activeSelf);
         Assert.Single(Play.Db.reviveSessionList);
+        if (!watchVideo) // the offer's countdown runs out: the fail stands
+        {
+            Play.Until(() => GameStatus.stayInScene == StayInScene.Fail && !GameScene.view.revivePanel.self.activeSelf, 900);
+            Assert.False(Play.Db.reviveSessionList[0].isRevive);
+            return;
+        }
 
         Play.Do("send GameScene OnReviveYesBtnDown");
 

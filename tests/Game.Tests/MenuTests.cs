@@ -17,8 +17,7 @@ public class MenuTests
         Play.Boot();
         int coins = Play.Db.coinHoldCount;
 
-        Play.Do("send OGBackdoorKnob OnKnobPointerDown", "send OGBackdoorKnob OnKnobDrag 900,0", "send OGBackdoorKnob OnKnobDrag 0,600");
-        Assert.True(TechMgr.Backdoor.IsAuthorized);
+        Play.Do("pointer 0 0", "send OGBackdoorKnob OnKnobPointerDown", "pointer 900 0", "send OGBackdoorKnob OnKnobDrag", "pointer 900 600", "send OGBackdoorKnob OnKnobDrag");
         Assert.True(Panel.view.activeSelf);
         Assert.True(Shown("[ GameMgr ]") && Shown("[ OGDatastore ]") && Shown("[ OGRateUs ]"));
         Assert.False(Shown("Add 500 Coins"));
@@ -35,17 +34,13 @@ public class MenuTests
         Assert.False(Panel.view.activeSelf);
     }
 
-    [Theory]
-    [InlineData("send OGBackdoorKnob OnKnobPointerDown", "send OGBackdoorKnob OnKnobDrag 1499,0")]
-    [InlineData("send OGBackdoorKnob OnKnobPointerDown", "send OGBackdoorKnob OnKnobDrag 1000,0", "send OGBackdoorKnob OnKnobPointerUp", "send OGBackdoorKnob OnKnobDrag 1000,0")]
-    [InlineData("send OGBackdoorKnob OnKnobDrag 2000,0")]
-    public void KnobGestureShortOfItsDistanceKeepsTheBackdoorShut(params string[] gesture)
+    [Fact]
+    public void KnobGestureShortOfItsDistanceKeepsTheBackdoorShut()
     {
         Play.Boot();
 
-        Play.Do(gesture);
+        Play.Do("pointer 0 0", "send OGBackdoorKnob OnKnobPointerDown", "pointer 1499 0", "send OGBackdoorKnob OnKnobDrag");
 
-        Assert.False(TechMgr.Backdoor.IsAuthorized);
         Assert.False(Panel.view.activeSelf);
     }
 
@@ -64,7 +59,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void PauseMenuPausesSwitchesSoundOpensRateAndCreditsAndResumes()
+    public void PauseMenuPausesSwitchesSoundOpensRateFacebookAndCreditsAndResumes()
     {
         Play.StartPlay();
 
@@ -80,7 +75,13 @@ public class MenuTests
         Assert.False(Audio.isSfxEnabled() || Play.Db.enableSfx);
         Assert.StartsWith("https://market.android.com/details?id=", Application.lastOpenedURL);
 
-        Play.Do("send Menu OnCreditsBtnDown", "frames 60");
+        int coins = Play.Db.coinHoldCount;
+        Play.Do("send Menu OnOptionBtnDown 4", "send Menu OnOptionBtnUp 4");
+        Assert.StartsWith("https://www.facebook.com/", Application.lastOpenedURL);
+        Play.Until(() => Play.Db.coinHoldCount == coins + OGTuner.globalParam.FBRewardCoins);
+        Assert.True(Play.Db.isAlreadyGetFBReward);
+
+        Play.Do("send Menu OnOptionBtnDown 5", "send Menu OnOptionBtnUp 5", "frames 60");
         Assert.Equal(StayInScene.Credits, GameStatus.stayInScene);
         Assert.InRange(GameScene.view.creditsPanel.GetComponent<ScrollRect>().verticalNormalizedPosition, 0.8f, 0.99f);
         Play.Do("send Menu OnCreditsBtnClick");

@@ -122,7 +122,7 @@ public static class Play
 
     /// <summary>The knob gesture that opens the backdoor panel, then a plug-in's title to unfold its buttons.</summary>
     public static void OpenBackdoor(string title) =>
-        Do("send OGBackdoorKnob OnKnobPointerDown", "send OGBackdoorKnob OnKnobDrag 1600,0", "send \"" + title + "\" OnTitleClick");
+        Do("pointer 0 0", "send OGBackdoorKnob OnKnobPointerDown", "pointer 1600 0", "send OGBackdoorKnob OnKnobDrag", "send \"" + title + "\" OnTitleClick");
 
     public static void Press(string button) => Do("send \"" + button + "\" Press", "frames 3");
 

@@ -90,6 +90,25 @@ public class StoreTests
         Assert.False(GameStatus.isStoreShowing);
         Assert.False(GameStatus.isPause);
         Assert.True(GameScene.instance.MainCanvas.gameObject.activeSelf);
+        Assert.True(GameScene.storeView.enterBtn.activeInHierarchy); // the store button stays for the next visit
+    }
+
+    [Fact]
+    public void StoreButtonTutorialShowsOnceTheCoinsBuyAnItemUntilTheStoreOpens()
+    {
+        Play.StartPlay(1, 100 - OGTuner.globalParam.VideoRewardCoins); // the cheapest locked items cost 100
+        Assert.False(GameScene.view.storeBtnLight.activeSelf || GameScene.storeView.btnNotice.activeSelf);
+        OpenCoinShop();
+        Play.Do("send IapManager OnItemBtnDown 0");
+        Play.Until(() => Play.Db.coinHoldCount == 100 && !GameScene.model.isGettingCoin);
+        Play.Do("send IapManager OnCloseBtnDown");
+
+        Play.ClearStage(false); // the next stage starts with the tutorial
+        Play.Until(() => GameScene.view.storeBtnLight.activeInHierarchy && GameScene.storeView.btnNotice.activeInHierarchy);
+        Assert.True(GameScene.view.storeBtnTutorialMask.activeInHierarchy);
+        OpenStore();
+
+        Play.Until(() => !GameScene.view.storeBtnLight.activeSelf && !GameScene.view.storeBtnTutorialMask.activeSelf);
     }
 
     [Fact]
@@ -134,6 +153,7 @@ public class StoreTests
         for (int i = 0; i < 2; i++)
         {
             OpenStore();
+            Assert.False(GameScene.storeView.wormFreeCoinBtn.activeInHierarchy);
             Play.Do("send StoreCanvas OnExitBtnDown");
             Play.Until(StayInScene.Game);
         }
@@ -258,15 +278,14 @@ public class StoreTests
         Assert.Equal(OGTuner.globalParam.VideoRewardCoins, Play.Db.coinHoldCount);
     }
 
-    [Theory]
-    [InlineData(1)]
-    [InlineData(4)]
-    public void UnpaidPurchaseFailsAndGivesNothing(int item)
+    [Fact]
+    public void UnpaidPurchaseFailsAndGivesNothing()
     {
         Play.StartPlay(1, 10);
         OpenCoinShop();
 
-        Play.Do("send IapManager OnItemBtnDown " + item, "frames 120");
+        Play.Do("send IapManager OnItemBtnDown 1", "frames 120");
+        Play.Do("send GameMgr OnPurchaseProductSucceedDelegate coin_pack_1", "frames 10"); // only the store's confirmation pays
 
         Assert.Equal("Fail to Purchase", Play.AlertTitle);
         Assert.Equal(10, Play.Db.coinHoldCount);

@@ -91,6 +91,21 @@ public class TechTests : IDisposable
         Assert.Equal(1, TechMgr.Stats.db.numOfSessions);
     }
 
+    [Fact]
+    public void AStartOnANewDayCountsAnActiveDay()
+    {
+        Play.Boot();
+        var stats = Play.Saved("OGStatsDb");
+        stats["dateTimeLastActive"] = DateTime.UtcNow.AddDays(-1);   // the phone was last used yesterday
+        var prefs = JObject.Parse(File.ReadAllText(Play.PrefsFile));
+        prefs["OGStatsDb"] = stats.ToString();
+        File.WriteAllText(Play.PrefsFile, prefs.ToString());
+
+        Play.Boot(Play.DataPath);
+
+        Assert.Equal(1, TechMgr.Stats.db.numOfDaysActive);
+    }
+
     // --- 2. remote config ---
 
     static string RemoteConfigFile => Path.Combine(Play.DataPath, "OGRemote", "RemoteConfig.xml");

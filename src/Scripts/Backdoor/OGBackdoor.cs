@@ -10,10 +10,6 @@ public class OGBackdoor : BasePlugin, IOGBackdoor {
     private OGBackdoorPanelScript m_panel;
     private bool m_isAuthorized = false;
 
-    public bool IsAuthorized {
-        get { return m_isAuthorized; }
-    }
-
     public override void Init() {
         GameObject knobView = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("OGBackdoorKnob"));
         knobView.name = "OGBackdoorKnob";

@@ -12,6 +12,7 @@ public class OGBackdoorKnobScript : MonoBehaviour {
     public Canvas canvas;
     private bool isPointerDown = false;
     private float totalDistanceMoved = 0f;
+    private Vector3 lastPointerPosition;
 
     private static string UnityVersion {
         get {
@@ -54,20 +55,20 @@ public class OGBackdoorKnobScript : MonoBehaviour {
     public void OnKnobPointerDown() {
         isPointerDown = true;
         totalDistanceMoved = 0f;
+        lastPointerPosition = Input.mousePosition;
         if (!text.text.EndsWith(PointerDownString))
             AddText(PointerDownString);
         StopCoroutine("HideKnobButtonText");
         StartCoroutine("HideKnobButtonText");
     }
 
-    // delta = "dx,dy" in pixels
-    public void OnKnobDrag(string delta) {
+    // the finger's movement since the last pointer event, in pixels
+    public void OnKnobDrag() {
         if (!isPointerDown)
             return;
 
-        string[] xy = delta.Split(',');
-        Vector2 move = new Vector2(float.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture));
-        totalDistanceMoved += move.magnitude;
+        totalDistanceMoved += (Input.mousePosition - lastPointerPosition).magnitude;
+        lastPointerPosition = Input.mousePosition;
 
         if (totalDistanceMoved >= totalDistanceMovedRequired) {
             isPointerDown = false;

@@ -37,7 +37,7 @@ namespace UnityEngine.UI
 
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 
-        void Press()
+        public void Press()
         {
             if (!IsInteractable())
                 return;

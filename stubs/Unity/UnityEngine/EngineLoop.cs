@@ -3,7 +3,7 @@
 // Engine API (the host and tests use only these):
 //   EngineLoop.SetDataPath(string dir)     Application.persistentDataPath (null: env UNITY_PERSISTENT_DATA_PATH or <temp>/knife-game); reloads PlayerPrefs.
 //   EngineLoop.Reset()                     drop every object (no messages), time/frame to 0, input/keyboard/quit cleared, PlayerPrefs reloaded from disk.
-//   EngineLoop.Frame() / Frames(int n)     one frame in Unity's order: Start (pending), Update, plug-in answers, coroutines (yield null, WaitForSeconds,
+//   EngineLoop.Frame() / Frames(int n)     one frame in Unity's order: OnApplicationPause(false) and Start (pending), Update, plug-in answers, coroutines (yield null, WaitForSeconds,
 //                                          WaitUntil...), Invoke timers, LateUpdate, WaitForEndOfFrame, end-of-frame Destroy,
 //                                          scene loads, quit; then time advances by 1/60 s (scaled by Time.timeScale).
 //   EngineLoop.SceneBuilder                Action<int>: builds the scene of a build index (set by the host).
@@ -12,7 +12,8 @@
 //   EngineLoop.BuildScene(IEnumerable<SceneObject>)  create objects + components without Awake, fill serialized fields
 //                                          (scene links first, then blank placeholders), then Awake+OnEnable in order; Start next frame.
 //   EngineLoop.FindObject(string nameOrPath)          a live scene object by name or path, active ones first, else inactive ones.
-//   EngineLoop.SendMessageTo(string obj, string method, string arg)   Unity's SendMessage with the argument converted to the parameter type.
+//   EngineLoop.SendMessageTo(string obj, string method, string arg)   a wired button/event trigger or the phone's message: Unity's SendMessage
+//                                          to public handlers only, the argument converted to the parameter type.
 //   EngineLoop.Trigger(GameObject a, GameObject b) / Collide(a, b)   OnTriggerEnter2D / OnCollisionEnter2D on both sides.
 //   EngineLoop.PressKey(KeyCode key)       the key is down during the next frame.
 //   EngineLoop.Pointer(float x, float y)   the touch is at screen position (x, y) (Input.mousePosition).
@@ -44,6 +45,8 @@ namespace UnityEngine
         public Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>();
         /// <summary>The child each placeholder item of a field holds (by "field/child", e.g. "color/CloseColider"): that child's components.</summary>
         public Dictionary<string, Type[]> parts = new Dictionary<string, Type[]>();
+        /// <summary>Where the scene keeps a field's object under this object (by field name → path, e.g. "enterBtn" → "Panel/Enter Button"), instead of the field's own group.</summary>
+        public Dictionary<string, string> places = new Dictionary<string, string>();
         public SceneObject(string path, params Type[] components) { this.path = path; this.components = components ?? new Type[0]; }
     }
 
@@ -141,6 +144,7 @@ namespace UnityEngine
                     {
                         if (b.m_destroyed || b.m_started || !b.m_enabled || !b.m_go.activeInHierarchy) continue;
                         b.m_started = true;
+                        Messages.CallWith(b, "OnApplicationPause", false); // as Unity does when a behaviour starts, after its Awake
                         Messages.Call(b, "Start");
                     }
                 }
@@ -387,6 +391,7 @@ namespace UnityEngine
                 foreach (var go in built) { go.m_placeholder = true; go.m_depth = 0; }
                 Placeholders.BeginScene(built, comps, built.Select((g, i) => (g, entries[i].lists)).ToList());
                 Placeholders.ScenePrefabs(built.Select((g, i) => (g, entries[i].prefabs)).ToList());
+                Placeholders.ScenePlaces(built.Select((g, i) => (g, entries[i].places)).ToList());
                 try { foreach (var c in comps) Placeholders.FillComponent(c); }
                 finally { Placeholders.EndScene(); }
                 for (int i = 0; i < entries.Count; i++) foreach (var p in entries[i].parts) AddParts(built[i].transform, p.Key, p.Value);
@@ -456,24 +461,26 @@ namespace UnityEngine
             return live.FirstOrDefault(g => g.activeInHierarchy) ?? live.FirstOrDefault();
         }
 
-        public static bool SendMessageTo(string objectName, string method, string arg)
+        public static bool SendMessageTo(string objectName, string method, string arg) => SendMessageTo(FindObject(objectName), objectName, method, arg);
+
+        /// <summary>A wired button, event trigger or the phone's message: reaches public handlers only.</summary>
+        public static bool SendMessageTo(GameObject go, string objectName, string method, string arg)
         {
-            var go = FindObject(objectName);
             if (go == null) { Debug.LogWarning("No object named " + objectName); return false; }
             if (!go.activeInHierarchy) { Debug.LogWarning(objectName + " is inactive: " + method + " not sent"); return false; }
-            bool any = Deliver(go, method, arg, true, arg != null);
+            bool any = Deliver(go, method, arg, true, arg != null, true);
             if (!any) Debug.LogError("SendMessage " + method + " has no receiver!");
             return any;
         }
 
-        /// <summary>Calls <paramref name="method"/> on every MonoBehaviour of <paramref name="go"/> that has it (any access level).</summary>
-        internal static bool Deliver(GameObject go, string method, object arg, bool includeDisabled, bool hasArg)
+        /// <summary>Calls <paramref name="method"/> on every MonoBehaviour of <paramref name="go"/> that has it (any access level unless <paramref name="publicOnly"/>).</summary>
+        internal static bool Deliver(GameObject go, string method, object arg, bool includeDisabled, bool hasArg, bool publicOnly = false)
         {
             bool any = false;
             foreach (var mb in go.m_components.OfType<MonoBehaviour>().ToArray())
             {
                 if (mb.m_destroyed || (!includeDisabled && !mb.m_enabled)) continue;
-                var m = Messages.FindMethod(mb.GetType(), method, hasArg ? 1 : -1);
+                var m = Messages.FindMethod(mb.GetType(), method, hasArg ? 1 : -1, publicOnly);
                 if (m == null) continue;
                 any = true;
                 var ps = m.GetParameters();

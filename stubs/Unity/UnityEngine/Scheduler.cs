@@ -12,19 +12,20 @@ namespace UnityEngine
     internal static class Messages
     {
         const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        static readonly Dictionary<(Type, string, int), MethodInfo> s_cache = new Dictionary<(Type, string, int), MethodInfo>();
+        static readonly Dictionary<(Type, string, int, bool), MethodInfo> s_cache = new Dictionary<(Type, string, int, bool), MethodInfo>();
 
-        /// <summary>argCount: 0 = no parameter, 1 = one parameter preferred (else none), -1 = none preferred (else one).</summary>
-        internal static MethodInfo FindMethod(Type type, string name, int argCount)
+        /// <summary>argCount: 0 = no parameter, 1 = one parameter preferred (else none), -1 = none preferred (else one).
+        /// publicOnly: a handler wired in the scene (button, event trigger) or a message from the phone's side.</summary>
+        internal static MethodInfo FindMethod(Type type, string name, int argCount, bool publicOnly = false)
         {
-            var key = (type, name, argCount);
+            var key = (type, name, argCount, publicOnly);
             if (s_cache.TryGetValue(key, out var found)) return found;
             MethodInfo zero = null, one = null;
             for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
             {
                 foreach (var m in t.GetMethods(All))
                 {
-                    if (m.Name != name || m.IsGenericMethodDefinition) continue;
+                    if (m.Name != name || m.IsGenericMethodDefinition || (publicOnly && !m.IsPublic)) continue;
                     int n = m.GetParameters().Length;
                     if (n == 0 && zero == null) zero = m;
                     else if (n == 1 && one == null) one = m;

@@ -85,7 +85,10 @@ namespace UnityEngine
         static List<(GameObject go, Dictionary<string, int> lists)> s_sceneLists;
 
         internal static void BeginScene(List<GameObject> objects, List<Component> components, List<(GameObject, Dictionary<string, int>)> lists = null) { s_sceneObjects = objects; s_sceneComponents = components; s_sceneLists = lists; }
-        internal static void EndScene() { s_sceneObjects = null; s_sceneComponents = null; s_sceneLists = null; s_scenePrefabs = null; }
+        internal static void EndScene() { s_sceneObjects = null; s_sceneComponents = null; s_sceneLists = null; s_scenePrefabs = null; s_scenePlaces = null; }
+
+        static List<(GameObject go, Dictionary<string, string> places)> s_scenePlaces;
+        internal static void ScenePlaces(List<(GameObject, Dictionary<string, string>)> places) => s_scenePlaces = places;
 
         static List<(GameObject go, Dictionary<string, Type[]> prefabs)> s_scenePrefabs;
         internal static void ScenePrefabs(List<(GameObject, Dictionary<string, Type[]>)> prefabs) => s_scenePrefabs = prefabs;
@@ -170,6 +173,15 @@ namespace UnityEngine
         /// object (a list's items share one group), so that walking up from it (transform.parent) reaches a group, not the scene object.</summary>
         static Transform NewField(GameObject host, string field, string name)
         {
+            var places = s_scenePlaces?.FirstOrDefault(x => x.go == host).places;
+            if (places != null && places.TryGetValue(field, out var path))
+            {
+                // the object the scene keeps at that path under the host (the path's groups made as needed)
+                var at = host.transform;
+                foreach (var part in path.Split('/'))
+                    at = at.m_children.FirstOrDefault(c => c.m_go.m_placeholder && c.m_go.name == part) ?? NewChild(at, part);
+                return at;
+            }
             string groupName = "[" + field + "]";
             Transform group = null;
             foreach (var c in host.transform.m_children) if (c.m_go.m_placeholder && c.m_go.name == groupName) { group = c; break; }
