@@ -79,9 +79,42 @@ public class GameplayTests
         Assert.False(GameStatus.isFail);
         Assert.Equal(Play.Stage.knifeLeft, GameStatus.nowKnifeLeft);
         Assert.Equal(0, GameStatus.nowKnifePoked);
-        var onFruit = GameScene.view.targetGroup.rotateTransform.Cast<Transform>().Select(t => t.gameObject).ToList();
-        Assert.DoesNotContain(onFruit, k => k.name == "Player Static");
-        Assert.Equal(1, onFruit.Count(k => GameScene.model.newKnifeList.Contains(k)));
+        var stuck = GameScene.view.targetGroup.rotateTransform.Cast<Transform>().Select(t => t.gameObject).Where(k => k.name == "Player Static").ToList();
+        Assert.Single(stuck); // the stage's static knife; the knives of the failed try are gone
+        Assert.Contains(stuck[0], GameScene.model.newKnifeList);
+    }
+
+    [Fact]
+    public void KnifeHittingAStaticKnifeFailsTheStage()
+    {
+        Play.StartPlay(3); // stage 4: one static knife placed on the fruit
+        Play.Throw();
+
+        Play.Do("trigger \"" + Play.Thrown + "\" \"Player Static\"");
+
+        Play.Until(StayInScene.Fail);
+        Assert.Equal(1, GameStatus.stageDataList[3].failCount);
+    }
+
+    [Fact]
+    public void InterstitialShowsOnAFailOnceEnoughTriesAndTimeHavePassed()
+    {
+        Play.StartPlay(5); // interstitials from stage 5 on (remote config); the live logic: more than 3 tries and 30 s since the last
+        int last = GameStatus.lastInterstitialShowTime;
+        for (int i = 0; i < 4; i++)
+        {
+            Play.HitAStuckKnife();
+            Play.Until(StayInScene.Fail);
+            Assert.Equal(last, GameStatus.lastInterstitialShowTime); // too soon after the launch
+            Play.Do("send GameScene TapScreen");
+            Play.Until(Play.Ready, 900);
+        }
+
+        Play.Do("frames 1800");
+        Play.HitAStuckKnife();
+        Play.Until(StayInScene.Fail);
+
+        Play.Until(() => GameStatus.lastInterstitialShowTime > last, 60);
     }
 
     [Theory]
@@ -114,6 +147,8 @@ public class GameplayTests
         Assert.True(Play.Db.reviveSessionList[0].isRevive);
         Assert.True(last == null); // the knife of the fail is taken off the fruit
         Assert.False(first == null);
+        Play.Do("key Escape"); // the back key pauses the second chance
+        Play.Until(StayInScene.Menu);
     }
 
     [Fact]
@@ -190,6 +225,8 @@ public class GameplayTests
         Assert.Equal(9, Play.Db.nowStageOrder);
         Assert.Equal(knife, Play.Db.selectedKnifeFrame);
         Assert.False(GameScene.view.bossRewardGroup.activeSelf);
+        Play.Do("key Escape"); // the back key acts on the store or the next stage
+        Play.Until(() => !GameStatus.isStoreShowing && GameStatus.isMenuShowing != storeOpens);
     }
 
     [Fact]

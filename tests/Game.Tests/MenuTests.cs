@@ -14,7 +14,7 @@ public class MenuTests
     [Fact]
     public void KnobGestureOpensTheBackdoorWhoseButtonsRunTheirActions()
     {
-        Play.Boot();
+        Play.StartPlay();
         int coins = Play.Db.coinHoldCount;
 
         Play.Do("pointer 0 0", "send OGBackdoorKnob OnKnobPointerDown", "pointer 900 0", "send OGBackdoorKnob OnKnobDrag", "pointer 900 600", "send OGBackdoorKnob OnKnobDrag");
@@ -27,11 +27,20 @@ public class MenuTests
         Assert.Equal(OGTuner.globalParam.stageMaxNum - 1, Play.Db.highestStageOrderStay);
         Assert.Equal("Command Sent", Panel.statusText.text);
 
-        Play.Do("send \"[ GameMgr ]\" OnTitleClick");
+        Play.Do("send \"jump to final Stage\" Press", "send \"[ GameMgr ]\" OnTitleClick");
         Assert.False(Shown("Add 500 Coins"));
 
         Play.Do("send OGBackdoorPanel Hide");
         Assert.False(Panel.view.activeSelf);
+
+        // the unlocked stages play in this launch: the menu opens on the final stage and steps back to the one before
+        Play.Do("send Menu OnMenuBtnDown", "frames 40");
+        Assert.Equal(1, Play.Db.menuShowCount);
+        Play.Do("send Menu OnStageBtnDown false", "send Menu OnStageBtnUp false", "send Menu OnCancel true");
+        Play.Until(Play.Ready, 900);
+        Assert.Equal(OGTuner.globalParam.stageMaxNum - 2, Play.Db.nowStageOrder);
+        Assert.True(GameScene.view.leftCount.activeSelf);
+        Assert.Equal(Play.Stage.knifeLeft, GameStatus.nowKnifeLeft);
     }
 
     [Fact]

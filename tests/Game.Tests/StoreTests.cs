@@ -79,7 +79,8 @@ public class StoreTests
     [Theory]
     [InlineData("send StoreCanvas OnExitBtnDown")]
     [InlineData("key Escape")]
-    public void ExitingTheStoreResumesTheGame(string exit)
+    [InlineData("send IapManager OnOpenBtnDown", "frames 30", "send IapManager OnCloseBtnDown", "frames 30", "key Escape")] // the coin shop opened over the store
+    public void ExitingTheStoreResumesTheGame(params string[] exit)
     {
         Play.StartPlay(1);
         OpenStore();
@@ -206,19 +207,19 @@ public class StoreTests
     [Fact]
     public void SkippingALevelForCoinsGoesToTheNextStage()
     {
-        Play.StartPlay(1, 50);
+        Play.StartPlay(0, 50); // a fresh phone's first stage: the store has not been set up yet
         int cost = GameStatus.skipCost;
 
         Play.Do("send Menu OnMenuBtnDown", "send Menu OnSkipBtnDown");
         Assert.Equal("Skip Level", Play.AlertTitle);
         Play.Do("send Alert OnBtnDown 1");
-        Play.Until(() => Play.Db.nowStageOrder == 2 && GameStatus.stayInScene == StayInScene.Game);
+        Play.Until(() => Play.Db.nowStageOrder == 1 && Play.Ready());
 
         var db = Play.Saved();
         Assert.Equal(50 - cost, (int)db["coinHoldCount"]);
         Assert.Equal(1, (int)db["skipCount"]);
-        Assert.Equal(2, (int)db["highestStageOrderStay"]);
-        Assert.Equal(0, GameStatus.stageDataList[1].skipOnAttempt);
+        Assert.Equal(1, (int)db["highestStageOrderStay"]);
+        Assert.Equal(0, GameStatus.stageDataList[0].skipOnAttempt);
     }
 
     // --- rules and branches ---

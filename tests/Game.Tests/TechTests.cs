@@ -356,6 +356,21 @@ public class TechTests : IDisposable
     }
 
     [Fact]
+    public void RateUsResetDataForgetsThePrompts()
+    {
+        Play.Boot();
+        Play.OpenBackdoor("[ OGRateUs ]");
+        Play.Press("Show Incent");
+        Play.Do("send Alert OnBtnDown 0");
+        Assert.Equal(1, Play.Saved("OGRateUsDb")["incentPromptedCount"].Value<int>());
+
+        Play.Press("Reset Data");
+        Relaunch();
+
+        Assert.Equal(0, Play.Saved("OGRateUsDb")["incentPromptedCount"].Value<int>());
+    }
+
+    [Fact]
     public void RateUsNoAsksForFeedbackThatReachesTheServerEvenAfterABadApiKey()
     {
         ClearAStageAfter();

@@ -618,6 +618,7 @@ public class OGDatastore : BasePlugin, IOGDatastore
                 File.Delete(filepath);
             }
         }
+        PlayerPrefs.DeleteKey(typeof(T).Name);
         datamodels.Remove(typeof(T).Name);
     }
 

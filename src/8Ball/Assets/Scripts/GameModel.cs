@@ -159,17 +159,19 @@ public partial class GameModel: MonoBehaviour {
 
 					yield return new WaitUntil (() => !GameStatus.isRateUsShowing);
 				}
+			}
 
-				if (GameStatus.enableStore) {
-					if (!GameScene.instance.StoreCanvas.gameObject.activeSelf) {
-						GameScene.view.ActiveStoreUI (true);
+			if (GameStatus.enableStore) {
+				if (!GameScene.instance.StoreCanvas.gameObject.activeSelf) {
+					GameScene.view.ActiveStoreUI (true);
 
-						GameScene.storeView.InitStore ();
+					GameScene.storeView.InitStore ();
 
-						yield return WaitFor.EndOfFrame;
-					}
+					yield return WaitFor.EndOfFrame;
 				}
+			}
 
+			if (!GameStatus.isSkipping) {
 				for (int i = 0; i < OGTuner.globalParam.BossShowInStageNumList.Count; i++) {
 					if (OGTuner.globalParam.BossShowInStageNumList [i] == nowStageOrder) {
 						if (!TechMgr.Datastore.GameDb.bossRewardUnlockList [i]) {//add peculiar reward
@@ -186,6 +188,7 @@ public partial class GameModel: MonoBehaviour {
 							
 							yield return StartCoroutine ("ShowBossRewardPanel");
 							GameScene.view.bossBg.SetActive (false);
+							yield return new WaitUntil (() => !GameStatus.isStoreShowing); // the reward's shop button opens the store
 						}
 						break;
 					}

@@ -91,6 +91,8 @@ public partial class GameModel : MonoBehaviour
                 else break;
             }
             newKnifeList[newKnifeCounter].transform.localPosition = new Vector2(0f, -178f - 173 * (nowParam.targetSize));
+            newKnifeList[newKnifeCounter].name = "Player Static";
+            newKnifeList[newKnifeCounter].tag = "Player";
             newKnifeList[newKnifeCounter].SetActive(true);
             newKnifeList[newKnifeCounter].transform.SetParent(targetGroup.rotateTransform);
             newKnifeList[newKnifeCounter].transform.SetAsFirstSibling();

@@ -86,6 +86,7 @@ public class GameMgr : Singleton<GameMgr>
 				});
 				TechMgr.Backdoor.AddButton ("Unlock All Stage", delegate {
 						TechMgr.Datastore.GameDb.highestStageOrderStay = OGTuner.globalParam.stageMaxNum-1;
+						AddStageDataUpToHighestStage ();
 				});
 				TechMgr.Backdoor.AddButton ("jump to final Stage", delegate {
 						GameScene.model.nowStageOrder = TechMgr.Datastore.GameDb.highestStageOrderStay;
@@ -122,6 +123,14 @@ public class GameMgr : Singleton<GameMgr>
 						IapManager.instance.itemBtnList[4].transform.parent.GetChild(2).gameObject.SetActive(false);
 						TechMgr.Datastore.GameDb.enableAds = false;
 				});
+		}
+
+		// the data of every reached stage, as GameScene.Start adds it
+		void AddStageDataUpToHighestStage ()
+		{
+				while (GameStatus.stageDataList.Count <= TechMgr.Datastore.GameDb.highestStageOrderStay) {
+						GameStatus.stageDataList.Add (new StageData { coinLeft = -1 });
+				}
 		}
 
 		public void OnTunerLoadedDelegate ()

@@ -177,9 +177,9 @@ public class GameStatus : MonoBehaviour {
 			
 			if(TechMgr.Datastore.GameDb.enableAds == true && TechMgr.Datastore.GameDb.highestStageOrderStay >=  TechMgr.Remote.Config.AdInterstitialShowFromStageNum-1)
 			{
-				if(((InterstitialTryShowCount > OGTuner.globalParam.interstitialShowLogic[0]) && (lastInterstitialShowTime >= OGTuner.globalParam.interstitialShowLogic[1]))
-				   || ((InterstitialTryShowCount > OGTuner.globalParam.interstitialShowLogic[2]) && (lastInterstitialShowTime >= OGTuner.globalParam.interstitialShowLogic[3]))
-				   || ((InterstitialTryShowCount > OGTuner.globalParam.interstitialShowLogic[4]) && (lastInterstitialShowTime >= OGTuner.globalParam.interstitialShowLogic[5])))
+				if(((InterstitialTryShowCount > OGTuner.globalParam.interstitialShowLogic[0]) && (TechMgr.Stats.AppTimeInSeconds - lastInterstitialShowTime >= OGTuner.globalParam.interstitialShowLogic[1]))
+				   || ((InterstitialTryShowCount > OGTuner.globalParam.interstitialShowLogic[2]) && (TechMgr.Stats.AppTimeInSeconds - lastInterstitialShowTime >= OGTuner.globalParam.interstitialShowLogic[3]))
+				   || ((InterstitialTryShowCount > OGTuner.globalParam.interstitialShowLogic[4]) && (TechMgr.Stats.AppTimeInSeconds - lastInterstitialShowTime >= OGTuner.globalParam.interstitialShowLogic[5])))
 				{
 					lastInterstitialShowTime = (int)TechMgr.Stats.AppTimeInSeconds;
 					InterstitialTryShowCount = -1;

@@ -349,6 +349,7 @@ public partial class GameModel : MonoBehaviour
         Scenes.ScreenLock(false);
 
         GameStatus.isRevive = false;
+        GameStatus.stayInScene = StayInScene.Game;
 
         GameScene.view.secondChanceObj.SetActive(true);
         GameScene.view.leftCountText.color = new Color(GameScene.view.leftCountText.color.r, GameScene.view.leftCountText.color.g, GameScene.view.leftCountText.color.b, 0);

@@ -140,7 +140,7 @@ public class IapManager : MonoBehaviour
     public void OnCloseBtnDown()
     {
         Scenes.ScreenLock(true);
-        GameStatus.stayInScene = StayInScene.Game;
+        GameStatus.stayInScene = GameStatus.isStoreShowing ? StayInScene.Store : GameStatus.isMenuShowing ? StayInScene.Menu : StayInScene.Game;
 
         StopCoroutine("FreeCoinAnimation");
 
