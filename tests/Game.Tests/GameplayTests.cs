@@ -1,9 +1,12 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class GameplayTests
+public class GameplayTests : IDisposable
 {
+    public void Dispose() => Environment.SetEnvironmentVariable("OG_DEV_MODE", null);
+
     static Audios Audio => GameMgr.Instance.Audios;
     static bool Played(AudioClip clip) => Audio.AudioSources.Any(s => s.clip == clip);
 
@@ -69,12 +72,9 @@ public class GameplayTests
     public void TapAfterAFailSetsTheSameStageUpAgain()
     {
         Play.StartPlay(3); // stage 4: one static knife
-        Play.HitAStuckKnife();
-        Play.Until(StayInScene.Fail);
 
-        Play.Do("send GameScene TapScreen");
+        Play.FailAndRetry(1);
 
-        Play.Until(Play.Ready, 900);
         Assert.Equal(3, Play.Db.nowStageOrder);
         Assert.False(GameStatus.isFail);
         Assert.Equal(Play.Stage.knifeLeft, GameStatus.nowKnifeLeft);
@@ -101,14 +101,8 @@ public class GameplayTests
     {
         Play.StartPlay(5); // interstitials from stage 5 on (remote config); the live logic: more than 3 tries and 30 s since the last
         int last = GameStatus.lastInterstitialShowTime;
-        for (int i = 0; i < 4; i++)
-        {
-            Play.HitAStuckKnife();
-            Play.Until(StayInScene.Fail);
-            Assert.Equal(last, GameStatus.lastInterstitialShowTime); // too soon after the launch
-            Play.Do("send GameScene TapScreen");
-            Play.Until(Play.Ready, 900);
-        }
+        Play.FailAndRetry(4);
+        Assert.Equal(last, GameStatus.lastInterstitialShowTime); // too soon after the launch
 
         Play.Do("frames 1800");
         Play.HitAStuckKnife();
@@ -315,13 +309,16 @@ public class GameplayTests
     [InlineData(false)]
     public void DevPanelClearsAndSkipsStagesInADevBuildOnly(bool devBuild)
     {
-        Play.StartPlay(setup: _ => OGKey.IsDevMode = devBuild);
+        Environment.SetEnvironmentVariable("OG_DEV_MODE", devBuild ? "1" : null);
+        Play.StartPlay();
         if (!devBuild)
         {
             Assert.Null(EngineLoop.FindObject("DevCanvas"));
             return;
         }
-        Play.Db.coinHoldCount = 30;
+        Play.OpenBackdoor("[ GameMgr ]");
+        Play.Press("Add 500 Coins");
+        Play.Do("send OGBackdoorPanel Hide");
 
         Play.Do("send DevCanvas OnClearBtnDown");
         Play.Until(() => Play.Db.nowStageOrder == 1 && Play.Ready(), 900);

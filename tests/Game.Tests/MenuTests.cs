@@ -149,10 +149,9 @@ public class MenuTests
     [Fact]
     public void HardWonStageOffersTheSharePhotoAndConfirmSharesTheScreenshotForCoins()
     {
-        Play.StartPlay();
-        TechMgr.Remote.Config.ShareShowFromStageNum = 1;
-        GameStatus.stageDataList[0].failCount = Play.Db.ShareShowFailCount + 1;
-        int shareFails = Play.Db.ShareShowFailCount, coins = Play.Db.coinHoldCount;
+        Play.StartPlay(4); // stage 5: the share photo is offered from there on (the live config's ShareShowFromStageNum)
+        int stage = Play.Db.nowStageOrder, shareFails = Play.Db.ShareShowFailCount, coins = Play.Db.coinHoldCount;
+        Play.FailAndRetry(shareFails + 1);
 
         Play.ClearStage(false);
         Play.Until(() => GameScene.view.shareGroup.panel.activeSelf && Play.Db.shareSessionList.Count == 1);
@@ -164,7 +163,7 @@ public class MenuTests
         Assert.True(File.Exists(png));
         var session = Play.Db.shareSessionList[0];
         Assert.True(session.response);
-        Assert.Equal((0, shareFails + 1), (session.stageOrder, session.failCount));
+        Assert.Equal((stage, shareFails + 1), (session.stageOrder, session.failCount));
     }
 
     [Theory]
@@ -172,10 +171,9 @@ public class MenuTests
     [InlineData(1, true)]
     public void SharePhotoNeedsMoreFailsThanItsCountAndCancelClosesItUnpaid(int failsOver, bool offered)
     {
-        Play.StartPlay();
-        TechMgr.Remote.Config.ShareShowFromStageNum = 1;
+        Play.StartPlay(4);
         int shareFails = Play.Db.ShareShowFailCount, coins = Play.Db.coinHoldCount;
-        GameStatus.stageDataList[0].failCount = shareFails + failsOver;
+        Play.FailAndRetry(shareFails + failsOver);
 
         Play.ClearStage(false);
         Play.Do("frames 60");
@@ -195,12 +193,8 @@ public class MenuTests
     public void RetryShowsTheAttemptCountAndSkipNoticeOnTheTenthAttempt(int failsBefore, bool shown)
     {
         Play.StartPlay();
-        GameStatus.stageDataList[0].failCount = failsBefore;
 
-        Play.HitAStuckKnife();
-        Play.Until(StayInScene.Fail);
-        Play.Do("send GameScene TapScreen");
-        Play.Until(Play.Ready);
+        Play.FailAndRetry(failsBefore + 1);
 
         Assert.Equal(shown, Shown("10th attempt"));
         Assert.Equal(shown, GameScene.view.menuGroup.dialog.activeSelf && Shown("Skip Level?"));

@@ -110,6 +110,18 @@ public static class Play
         Do("trigger \"" + Thrown + "\" \"GameScene/[rotate]/rotate/Player Static\"");
     }
 
+    /// <summary>The stage failed <paramref name="times"/> times, each by a knife hitting a stuck one, and retried by a tap.</summary>
+    public static void FailAndRetry(int times)
+    {
+        for (int i = 0; i < times; i++)
+        {
+            HitAStuckKnife();
+            Until(StayInScene.Fail);
+            Do("send GameScene TapScreen");
+            Until(Ready, 900);
+        }
+    }
+
     /// <summary>Every knife of the stage thrown into the fruit once it is ready; returns the throws. Waits for the next
     /// stage, ready to throw unless a card or panel is to show over it (<paramref name="ready"/> false).</summary>
     public static int ClearStage(bool ready = true)

@@ -1,4 +1,3 @@
-using System;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -261,22 +260,21 @@ public class StoreTests
     [Fact]
     public void VideoLimitOfTheDayStopsFreeCoins()
     {
-        var today = DateTime.UtcNow;
-        Play.StartPlay(1, setup: db => // one video short of the day's limit, today (the game's day key)
-        {
-            db.todayVideoShowCount = TechMgr.Remote.Config.AdVideoWatchLimitPerDay - 1;
-            db.videoLimitDateTimeDay = today.Year * 365 + today.Month * 30 + today.Day;
-        });
+        Play.StartPlay(1);
         OpenCoinShop();
-        Play.Do("send IapManager OnItemBtnDown 0");
-        Play.Until(() => Play.Db.coinHoldCount == OGTuner.globalParam.VideoRewardCoins && !GameScene.model.isGettingCoin);
+        int limit = TechMgr.Remote.Config.AdVideoWatchLimitPerDay, reward = OGTuner.globalParam.VideoRewardCoins;
+        for (int watched = 1; watched <= limit; watched++)
+        {
+            Play.Do("send IapManager OnItemBtnDown 0");
+            Play.Until(() => Play.Db.coinHoldCount == watched * reward && !GameScene.model.isGettingCoin);
+        }
 
         Play.Do("send IapManager OnItemBtnDown 0", "frames 30");
 
         Assert.Equal("Video Unavailable", Play.AlertTitle);
         Assert.StartsWith("No video is available for today.", Alert.instance.messageText.text);
         Play.Do("frames 120");
-        Assert.Equal(OGTuner.globalParam.VideoRewardCoins, Play.Db.coinHoldCount);
+        Assert.Equal(limit * reward, Play.Db.coinHoldCount);
     }
 
     [Fact]
@@ -300,13 +298,13 @@ public class StoreTests
         Play.StartPlay(5, 10); // banners show from stage 3 on
         Play.ClearStage(); // the banner loads at the next stage and shows at the one after
         Play.ClearStage();
-        Assert.True(AppLovin.IsBannerShowing);
+        Assert.True(GameStatus.isBannerShowing);
         OpenCoinShop();
         Store.MarkPaid("remove_ads");
 
         Play.Do("send IapManager OnItemBtnDown 4", "frames 10");
 
-        Assert.False(AppLovin.IsBannerShowing);
+        Assert.Equal(Vector2.right, GameScene.view.baseLineObj.GetComponent<RectTransform>().anchorMax); // the game's bottom line takes the banner's place
         Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 1), IapManager.instance.itemBtnList[4].GetComponent<UnityEngine.UI.Image>().color);
         var db = Play.Saved();
         Assert.False((bool)db["enableAds"]);

@@ -142,19 +142,27 @@ public class TechTests : IDisposable
 
     // --- 3. country detection ---
 
+    // the app started again on the same data with the studio's server out of reach
+    static void RelaunchWithoutServer()
+    {
+        var port = Environment.GetEnvironmentVariable("OG_SERVER_PORT");
+        Play.Do("pause");
+        Environment.SetEnvironmentVariable("OG_SERVER_PORT", "1");   // nothing listens there
+        try { Play.Boot(Play.DataPath); Play.Do("frames 10"); }
+        finally { Environment.SetEnvironmentVariable("OG_SERVER_PORT", port); }
+    }
+
     [Fact]
     public void CountryIsDetectedOnceThenAnsweredFromTheSavedResult()
     {
-        Play.Boot();                      // the first launch samples the user once the remote config arrives
-        Firebase.Analytics.FirebaseAnalytics.UserProperties.Remove("country");
+        Play.Boot();                      // the first launch downloads the remote config; the next one looks the country up
         Relaunch();
         Play.Until(() => TechMgr.Geoip.m_db.isDetectSuccess);
-        Play.Do("frames 2");
-        Assert.Equal("JP", Firebase.Analytics.FirebaseAnalytics.UserProperties["country"]);
+
+        RelaunchWithoutServer();
 
         Play.OpenBackdoor("[ OGGeoip ]");
         Play.Do("send \"Detect Country\" Press");   // no frame passes: no request could have been answered
-
         Assert.True(Play.Logged("DetectCountry isDetectSuccess True"));
         var saved = Play.Saved("GeoipDb");
         Assert.Equal("JP", (string)saved["country"]["iso_code"]);
@@ -165,11 +173,7 @@ public class TechTests : IDisposable
     public void AFailedLookupIsNotSavedAndIsAskedAgain()
     {
         Play.Boot();
-        var port = Environment.GetEnvironmentVariable("OG_SERVER_PORT");
-        Play.Do("pause");
-        Environment.SetEnvironmentVariable("OG_SERVER_PORT", "1");   // nothing listens there
-        try { Play.Boot(Play.DataPath); Play.Do("frames 10"); }
-        finally { Environment.SetEnvironmentVariable("OG_SERVER_PORT", port); }
+        RelaunchWithoutServer();
         Assert.False(TechMgr.Geoip.m_db.isDetectSuccess);
 
         Play.OpenBackdoor("[ OGGeoip ]");

@@ -1,4 +1,4 @@
-// Stand-in for DragonBones (UnityArmatureComponent and its animation): keeps which animation plays and at what speed.
+// Stand-in for DragonBones (UnityArmatureComponent and its animation): nothing is drawn, so playing an animation does nothing.
 using UnityEngine;
 
 namespace DragonBones
@@ -6,13 +6,9 @@ namespace DragonBones
 	public class Animation
 	{
 		public float timeScale = 1f;
-		public string lastAnimationName;
-		public bool isPlaying;
 
 		public void Play(string animationName)
 		{
-			lastAnimationName = animationName;
-			isPlaying = true;
 		}
 	}
 

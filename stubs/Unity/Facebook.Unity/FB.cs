@@ -24,18 +24,12 @@ namespace Facebook.Unity
 
 	public static class FB
 	{
-		public static bool IsInitialized { get; private set; }
-
 		public static bool IsLoggedIn { get { return false; } }
-
-		public static string AppId { get; private set; }
 
 		public static void Init(string appId, string clientToken = null, bool cookie = true, bool logging = true, bool status = true, bool xfbml = false,
 			bool frictionlessRequests = true, string authResponse = null, string javascriptSDKLocale = "en_US", HideUnityDelegate onHideUnity = null,
 			InitDelegate onInitComplete = null)
 		{
-			AppId = appId;
-			IsInitialized = true;
 			Debug.Log("[Facebook] initialized, app id " + appId);
 			if (onInitComplete != null) onInitComplete();
 		}

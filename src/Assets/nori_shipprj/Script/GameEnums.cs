@@ -1,33 +1,33 @@
 public enum StayInScene
 {
-    Null,
-    Home,
-    Game,
-    Menu,
-    Credits,
-    Store,
-    Iap,
-    Intro,
-    BossReward,
-    Worm,
-    Fail,
-    Revive,
-    Alert
+	Null,
+	Home,
+	Game,
+	Menu,
+	Credits,
+	Store,
+	Iap,
+	Intro,
+	BossReward,
+	Worm,
+	Fail,
+	Revive,
+	Alert
 }
 
 public enum NoticeTag
 {
-    Select,
-    Skip
+	Select,
+	Skip
 }
 
 public enum CoinRewardType
 {
-    Normal,
-    Worm
+	Normal,
+	Worm
 }
 
 public enum Entry
 {
-    StoreBtn
+	StoreBtn
 }

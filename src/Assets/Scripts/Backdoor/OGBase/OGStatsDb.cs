@@ -30,8 +30,4 @@ public class OGStatsDb
     // Analytics sampling
     public bool isUserInSampleRange;
     public bool isUserAlreadyBeSampled;
-
-    public OGStatsDb()
-    {
-    }
 }

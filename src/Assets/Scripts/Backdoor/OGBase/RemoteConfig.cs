@@ -33,8 +33,4 @@ public class RemoteConfig
 
     // Store
     public int StoreBasePrice = 100;
-
-    public RemoteConfig()
-    {
-    }
 }

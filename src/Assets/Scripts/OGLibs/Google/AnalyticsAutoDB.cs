@@ -25,8 +25,4 @@ public class AnalyticsAutoDB
 
     // Events waiting to be posted to the analytics server
     public List<EventData> pendingEvents = new List<EventData>();
-
-    public AnalyticsAutoDB()
-    {
-    }
 }

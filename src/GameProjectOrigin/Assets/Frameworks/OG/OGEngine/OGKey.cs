@@ -20,7 +20,7 @@ public static class OGKey
 
     public static int GameFps = 60;
     public static bool IsPortrait = true;
-    public static bool IsDevMode = Environment.GetEnvironmentVariable("OG_DEV_MODE") == "1"; // a dev build (env OG_DEV_MODE=1)
+    public static bool IsDevMode { get { return Environment.GetEnvironmentVariable("OG_DEV_MODE") == "1"; } } // a dev build (env OG_DEV_MODE=1)
     #endregion
 
     #region Tech switches
