@@ -183,9 +183,13 @@ public static class HostCommands
                 EngineLoop.PressKey(key);
                 break;
             case "pointer":
-                if (words.Count < 3 || !float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var px)
-                    || !float.TryParse(words[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var py)) { Console.WriteLine("[Host] pointer <x> <y>"); return true; }
+                if (!Numbers(words, 1, out var px, out var py)) { Console.WriteLine("[Host] pointer <x> <y>"); return true; }
                 EngineLoop.Pointer(px, py);
+                break;
+            case "drag":
+                if (!Numbers(words, 2, out var dx, out var dy)) { Console.WriteLine("[Host] drag <object> <dx> <dy>"); return true; }
+                var list = Find(words[1]);
+                if (list != null) EngineLoop.Drag(list, dx, dy);
                 break;
             case "pause": EngineLoop.Pause(true); break;
             case "resume": EngineLoop.Pause(false); break;
@@ -199,6 +203,14 @@ public static class HostCommands
             default: Console.WriteLine("[Host] unknown command: " + words[0]); break;
         }
         return !EngineLoop.IsQuitting;
+    }
+
+    /// <summary>The two numbers at <paramref name="at"/> and after it (screen pixels).</summary>
+    static bool Numbers(List<string> words, int at, out float x, out float y)
+    {
+        y = 0f;
+        return float.TryParse(words.ElementAtOrDefault(at), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x)
+            && float.TryParse(words.ElementAtOrDefault(at + 1), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out y);
     }
 
     static GameObject Find(string name)

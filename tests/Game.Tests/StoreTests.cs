@@ -111,6 +111,19 @@ public class StoreTests
         Play.Until(() => !GameScene.view.storeBtnLight.activeSelf && !GameScene.view.storeBtnTutorialMask.activeSelf);
     }
 
+    [Theory]
+    [InlineData(3, true)]  // a new player: the price bubble fades as the list moves
+    [InlineData(4, false)] // a player who has bought an item: it stays
+    public void DraggingTheItemListFadesThePriceBubbleWhileThePlayerHoldsThreeItems(int holding, bool fades)
+    {
+        Play.StartPlay(1, setup: db => db.holdWallCount = holding - 2);
+        OpenStore();
+
+        Play.Do("drag scrollView 0 40");
+
+        Assert.Equal(fades, GameScene.storeModel.isDialogBoxHiding);
+    }
+
     [Fact]
     public void CoinShopOpensAndClosesRecordingASession()
     {

@@ -17,6 +17,7 @@
 //   EngineLoop.Trigger(GameObject a, GameObject b) / Collide(a, b)   OnTriggerEnter2D / OnCollisionEnter2D on both sides.
 //   EngineLoop.PressKey(KeyCode key)       the key is down during the next frame.
 //   EngineLoop.Pointer(float x, float y)   the touch is at screen position (x, y) (Input.mousePosition).
+//   EngineLoop.Drag(GameObject go, float dx, float dy)   a finger drags the ScrollRect on <go> by (dx, dy) screen pixels.
 //   EngineLoop.Pause(bool paused)          OnApplicationFocus/OnApplicationPause on every behaviour of active objects.
 //   EngineLoop.Type(string text)           the open on-screen keyboard gets <text> and is done.
 //   EngineLoop.Quit() / IsQuitting         OnApplicationQuit, destroy all, PlayerPrefs saved.
@@ -507,6 +508,10 @@ namespace UnityEngine
 
         public static void PressKey(KeyCode key) => Input.Press(key);
         public static void Pointer(float x, float y) => Input.mousePosition = new Vector3(x, y, 0f);
+        public static void Drag(GameObject go, float dx, float dy)
+        {
+            if (go.activeInHierarchy) go.GetComponent<UI.ScrollRect>()?.Drag(new Vector2(dx, dy));
+        }
         public static void Type(string text) => TouchScreenKeyboard.HostType(text);
 
         public static void Pause(bool paused)
