@@ -89,6 +89,18 @@ public class TechTests : IDisposable
 
         Assert.Equal(1, Play.Db.appOpenCount);
         Assert.Equal(1, TechMgr.Stats.db.numOfSessions);
+        Assert.False(TechMgr.Analytics.m_autoDb.hasOpenedBackdoor);   // saved by the knob in the frame of the reset
+    }
+
+    [Fact]
+    public void AGameSaveIsOnDiskWhenTheSystemKillsTheApp()
+    {
+        Play.StartPlay();
+        Play.ClearStage();
+
+        Play.Boot(Play.DataPath);   // no pause: the process is gone
+
+        Assert.Equal(1, Play.Db.nowStageOrder);
     }
 
     [Fact]
@@ -124,6 +136,22 @@ public class TechTests : IDisposable
         Assert.Equal(12, TechMgr.Remote.Config.ConfigVersion);
         Assert.Equal("http://share.example/game", TechMgr.Remote.Config.ShareLink_Android); // what the share job posts
         Assert.True(TechMgr.Stats.db.isUserAlreadyBeSampled);                               // a listener of the refresh
+    }
+
+    [Fact]
+    public void AUserLeftOutOfTheSampleStaysOutAndIsAnsweredWithoutALookup()
+    {
+        Play.Boot();
+        TechMgr.Stats.db.isUserInSampleRange = false;   // the first refresh's roll was over the sampling probability
+        File.SetLastWriteTime(RemoteConfigFile, DateTime.Now.AddHours(-5));
+
+        Relaunch();
+        Play.Until(() => File.GetLastWriteTime(RemoteConfigFile) > DateTime.Now.AddHours(-1));
+
+        Assert.False(TechMgr.Stats.db.isUserInSampleRange);
+        Play.OpenBackdoor("[ OGGeoip ]");
+        Play.Press("Detect Country");
+        Assert.True(Play.Logged("DetectCountry isDetectSuccess False"));
     }
 
     [Fact]
@@ -215,9 +243,11 @@ public class TechTests : IDisposable
         TechMgr.CloudData.PutUserData("big", new string('x', 1000001), errors.Add);
         TechMgr.CloudData.PutMultipleUserData(new Dictionary<string, string> { ["big2"] = new string('x', 1000001) }, errors.Add);
         TechMgr.CloudData.PutMultipleUserData(many, errors.Add);
+        OGKey.EnableOGCloudData = false;
+        TechMgr.CloudData.GetMultipleUserData(new List<string> { "best" }, (error, data) => errors.Add(error));
         Play.Do("frames 3");
 
-        Assert.Equal(new[] { "DataTooLarge", "DataTooLarge", "TooMuchData" }, errors);
+        Assert.Equal(new[] { "DataTooLarge", "DataTooLarge", "TooMuchData", "TechNotEnable" }, errors);
         Assert.Null(Stored("cloud-data.json")["knifeshot:big"]);
         Assert.Null(Stored("cloud-data.json")["knifeshot:k0"]);
     }

@@ -106,6 +106,9 @@ namespace NOGCloudData {
 			if (!(OGKey.EnableAllTech && OGKey.EnableOGCloudData)) {
 				if(m_logEnabled)
 					Debug.Log("OGCloudData.GetMultipleUserData() OGKey.EnableAllTech or OGKey.EnableOGCloudData false");
+				if (onGetMultipleUserDataComplete != null) {
+					onGetMultipleUserDataComplete("TechNotEnable", null);
+				}
 				return;
 			}
 			

@@ -58,6 +58,7 @@ namespace NOGCloudData {
 			if (TechMgr.CloudData.LogEnabled) {
 				Debug.LogFormat ("[OGCloudData] {0}: error:{1} text:{2}", gameObject.name, www.error, www.text);
 			}
+			www.Dispose ();
 
 			Destroy (gameObject);
 		}

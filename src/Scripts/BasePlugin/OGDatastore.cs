@@ -392,6 +392,7 @@ public class OGDatastore : BasePlugin, IOGDatastore
         {
             //一定要存檔 直接存
 			SaveModelToDisk(datamodel);
+            PlayerPrefs.Save();
             return;
         }
 
@@ -454,6 +455,7 @@ public class OGDatastore : BasePlugin, IOGDatastore
             {
                 Debug.Log("Already exist model: " + datamodel + " in WaitingSaveArea");
             }
+            waitToSaveDataModels[datamodel.GetType().ToString()] = datamodel;
         }
     }
 
@@ -464,7 +466,8 @@ public class OGDatastore : BasePlugin, IOGDatastore
     {
         foreach (var key in waitToSaveDataModels.Keys)
         {
-            SaveModelToDisk(waitToSaveDataModels[key]);
+            if (datamodels.ContainsValue(waitToSaveDataModels[key]))
+                SaveModelToDisk(waitToSaveDataModels[key]);
         }
 
         waitToSaveDataModels.Clear();
@@ -689,6 +692,7 @@ public class OGDatastore : BasePlugin, IOGDatastore
         if (pauseStatus)
         {
             SaveAllModelsToDisk();
+            PlayerPrefs.Save();
 
             if (m_logEnabled)
             {

@@ -89,8 +89,10 @@ public class OGGeoip : BasePlugin, IOGGeoip {
             return;
         }
 		// fire rate controller
-		if(OGKey.EnableOGAnalytics == false || TechMgr.Stats.db.isUserInSampleRange == false)
+		if(OGKey.EnableOGAnalytics == false || TechMgr.Stats.db.isUserInSampleRange == false) {
+			onCountryDetect(m_db.isDetectSuccess, m_db.country.iso_code, m_db.country.geoname_id, m_db.country.names);
 			return;
+		}
 
 		if (m_db.isDetectSuccess == false) {
 			StartCoroutine("DetectCountryCoroutine",onCountryDetect);

@@ -340,6 +340,7 @@ public class OGNativeHelper : BasePlugin, IOGNativeHelper
             AndroidJavaObject contentResolver = currentActivity.Call<AndroidJavaObject>("getContentResolver");
             AndroidJavaClass secure = new AndroidJavaClass("android.provider.Settings$Secure");
             string android_id = secure.CallStatic<string>("getString", contentResolver, "android_id");
+            secure.Dispose(); contentResolver.Dispose(); currentActivity.Dispose(); unityClass.Dispose();
             return android_id;
 	}
 

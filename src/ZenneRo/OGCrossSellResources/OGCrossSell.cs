@@ -79,6 +79,7 @@ public class OGCrossSell : BasePlugin, IOGCrossSell
 
         // 1. Initialize
 
+        if (prefab != null) Destroy(prefab);
         prefab = Instantiate(Resources.Load<GameObject>("OGCrossSellAdPrefab"));
         prefab.transform.SetParent(transform, false);
         prefab.SetActive(true);
@@ -518,6 +519,7 @@ public class OGCrossSell : BasePlugin, IOGCrossSell
                     try {
                         byte[] imageBytes = System.IO.File.ReadAllBytes(adPath);
 
+                        if (cachedSprite != null) { Destroy(cachedSprite.texture); Destroy(cachedSprite); }
                         Texture2D texture = new Texture2D(2, 2, TextureFormat.RGB24, false);
                         texture.LoadImage(imageBytes);
                         cachedSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));

@@ -241,7 +241,7 @@ public class OGStats : BasePlugin, IOGStats
     {
         float UserSamplingProbability = UnityEngine.Random.Range(0f, 100f);
 
-        if (UserSamplingProbability <= TechMgr.Remote.Config.OGAnalyticsSamplingProbability)
+        if (!_db.isUserAlreadyBeSampled && UserSamplingProbability <= TechMgr.Remote.Config.OGAnalyticsSamplingProbability)
         {
             _db.isUserInSampleRange = true;
         }

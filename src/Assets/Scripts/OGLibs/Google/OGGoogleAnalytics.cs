@@ -43,12 +43,15 @@ public class OGGoogleAnalytics : BasePlugin, IOGGoogleAnalytics
                 }
 
                 // log The first time open app.
-                if (LogEnabled)
-                    Debug.Log("First App Open");
-                FirebaseAnalytics.LogEvent(
-                  "App_First_Open",
-                  "DateTime",
-                  TechMgr.Stats.db.dateTimeFirstActive.ToLongDateString());
+                if (TechMgr.Stats.db.numOfSessions == 1)
+                {
+                    if (LogEnabled)
+                        Debug.Log("First App Open");
+                    FirebaseAnalytics.LogEvent(
+                      "App_First_Open",
+                      "DateTime",
+                      TechMgr.Stats.db.dateTimeFirstActive.ToLongDateString());
+                }
             }
             else
             {
