@@ -82,18 +82,44 @@ public class GameplayTests : IDisposable
         var stuck = GameScene.view.targetGroup.rotateTransform.Cast<Transform>().Select(t => t.gameObject).Where(k => k.name == "Player Static").ToList();
         Assert.Single(stuck); // the stage's static knife; the knives of the failed try are gone
         Assert.Contains(stuck[0], GameScene.model.newKnifeList);
+
+        Play.FailAndRetry(4); // from the fifth fail the fruit turns slower, and so do its speed limits
+        Assert.Equal(Play.Stage.rotateSpeedMax * 0.98f, GameStatus.nowRotateMaxSpeed, 3);
+        Assert.Equal(Play.Stage.rotateSpeedMin * 0.98f, GameStatus.nowRotateMinSpeed, 3);
     }
 
     [Fact]
     public void KnifeHittingAStaticKnifeFailsTheStage()
     {
         Play.StartPlay(3); // stage 4: one static knife placed on the fruit
+        GameScene.view.playerKnife.layer = 9; // the knife's physics layer
         Play.Throw();
+        var first = GameScene.model.lastUsedKnife;
+        Play.Throw(); // a second knife flies beside the first
 
         Play.Do("trigger \"" + Play.Thrown + "\" \"Player Static\"");
 
         Play.Until(StayInScene.Fail);
         Assert.Equal(1, GameStatus.stageDataList[3].failCount);
+        Play.Do("frames 30"); // every knife in flight freezes on the fruit
+        foreach (var knife in new[] { first, GameScene.model.lastUsedKnife })
+            Assert.True(knife != null && knife.transform.parent == GameScene.view.targetGroup.rotateTransform);
+    }
+
+    [Fact]
+    public void ATopKnifeClearsItsOwnColliderOffsetWhenItArrives()
+    {
+        Play.StartPlay(60); // stage 61: each throw also sends a knife down from the top
+        GameScene.view.playerKnife.GetComponent<PolygonCollider2D>().offset = new Vector2(0f, 1f); // the knife's collider leads it in flight
+        Play.Do("send GameScene TapScreen", "frames 7");
+        var first = GameScene.main.extraKnife;
+
+        Play.Do("send GameScene TapScreen");
+        var second = GameScene.main.extraKnife;
+        Play.Until(() => !LeanTween.isTweening(first));
+
+        Assert.Equal(Vector2.zero, first.GetComponent<PolygonCollider2D>().offset);
+        Assert.Equal(new Vector2(0f, 1f), second.GetComponent<PolygonCollider2D>().offset);
     }
 
     [Fact]
@@ -117,13 +143,18 @@ public class GameplayTests : IDisposable
     public void LastKnifeFailOffersARevive(bool watchVideo)
     {
         Play.StartPlay(6); // stage 7: from stage 7 the last knife's fail offers a revive
-        while (GameStatus.nowKnifeLeft > 1) Play.ThrowIntoFruit();
-        var first = GameScene.view.targetGroup.rotateTransform.Cast<Transform>().First(t => t.name == "Player Static").gameObject;
-        Play.Throw();
-        var last = GameScene.model.lastUsedKnife;
-        // the physics step reports the last knife entering the fruit and touching the first stuck knife
-        Play.Do("trigger \"" + Play.Thrown + "\" Target", "trigger \"Player Static\" \"Player Static\"");
-        Play.Until(StayInScene.Revive);
+        GameObject first = null, last = null;
+        void FailTheLastKnife()
+        {
+            while (GameStatus.nowKnifeLeft > 1) Play.ThrowIntoFruit();
+            first = GameScene.view.targetGroup.rotateTransform.Cast<Transform>().First(t => t.name == "Player Static").gameObject;
+            Play.Throw();
+            last = GameScene.model.lastUsedKnife;
+            // the physics step reports the last knife entering the fruit and touching the first stuck knife
+            Play.Do("trigger \"" + Play.Thrown + "\" Target", "trigger \"Player Static\" \"Player Static\"");
+            Play.Until(StayInScene.Revive);
+        }
+        FailTheLastKnife();
         Assert.True(GameScene.view.revivePanel.self.activeSelf);
         Assert.Single(Play.Db.reviveSessionList);
         if (!watchVideo) // the offer's countdown runs out: the fail stands
@@ -143,6 +174,12 @@ public class GameplayTests : IDisposable
         Assert.False(first == null);
         Play.Do("key Escape"); // the back key pauses the second chance
         Play.Until(StayInScene.Menu);
+
+        Play.Do("send Menu OnCancel true");
+        Play.ClearStage();
+        FailTheLastKnife(); // the next offer runs its own countdown and leaves nothing for the one after
+        Play.Until(() => GameStatus.stayInScene == StayInScene.Fail && !GameScene.view.revivePanel.self.activeSelf, 900);
+        Assert.False(GameScene.model.canRevivePass);
     }
 
     [Fact]

@@ -82,6 +82,8 @@ public class MenuTests
                 "send Menu OnOptionBtnDown 3", "send Menu OnOptionBtnUp 3");
         Assert.False(Audio.isBgmEnabled() || Play.Db.enableBgm);
         Assert.False(Audio.isSfxEnabled() || Play.Db.enableSfx);
+        Play.Do("send GameMgr PauseAll", "send GameMgr ResumeAll");
+        Assert.DoesNotContain(Audio.AudioSources, s => s.isPlaying); // what is switched off stays off
         Assert.StartsWith("https://market.android.com/details?id=", Application.lastOpenedURL);
 
         int coins = Play.Db.coinHoldCount;

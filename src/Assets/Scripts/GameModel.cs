@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -16,6 +17,7 @@ public partial class GameModel : MonoBehaviour
         if (getCoinWaitCount >= OGTuner.globalParam.IapCoinPackCoinsList[0])
         {
             addCoinCount = 10;
+            coinHoldCount += getCoinWaitCount % 10;
             getCoinWaitCount = (int)(getCoinWaitCount * 0.1f);
 
         }
@@ -268,7 +270,7 @@ public partial class GameModel : MonoBehaviour
         clockGroup.speedObj.SetActive(false);
         clockGroup.speedBaseObj.SetActive(false);
 
-        foreach (Transform item in GameScene.view.tempGroup)
+        foreach (Transform item in GameScene.view.tempGroup.Cast<Transform>().ToList())
         {
             LeanTween.cancel(item.gameObject);
 

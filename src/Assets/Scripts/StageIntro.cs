@@ -641,7 +641,7 @@ public class StageIntro : MonoBehaviour
                 LeanTween.cancel(knifeTop1);
                 knifeTop0.SetActive(false);
                 knifeTop1.SetActive(false);
-                knifeTopEffect1.SetActive(false);
+                knifeTopEffect0.SetActive(false);
                 knifeTopEffect1.SetActive(false);
                 targetObj.transform.localPosition = orgTargetPos;
                 break;

@@ -551,7 +551,7 @@ public class StoreModel : MonoBehaviour
         switch (nowTag)
         {
             case NowStoreTag.Knife:
-                LeanTween.rotateZ(selectedItem, selectedItemQ.z + 15, 0.5f).setEase(LeanTweenType.easeInOutSine).setLoopPingPong(-1);
+                LeanTween.rotateZ(selectedItem, selectedItemQ.eulerAngles.z + 15, 0.5f).setEase(LeanTweenType.easeInOutSine).setLoopPingPong(-1);
                 break;
             default:
                 LeanTween.scale(selectedItem, selectedItem.transform.localScale * 1.2f, 0.5f).setEase(LeanTweenType.easeInOutSine).setLoopPingPong(-1);
@@ -628,7 +628,7 @@ public class StoreModel : MonoBehaviour
         }, 600, origOffY1, 0.25f);
         LeanTween.value(obj.itemObj, (value4) => {
             objRectTransform.offsetMax = new Vector2(objRectTransform.offsetMax.x, value4);
-        }, -400, origOffY2, 0.25f);
+        }, -510, origOffY2, 0.25f);
         StopCoroutine("LightRotate");
         foreach (Transform child in View.newItemAnime.groupObj.transform)
         {

@@ -84,6 +84,15 @@ namespace UnityEngine
             m_State = State.Paused;
         }
 
+        // UnPause resumes a paused source only.
+        public void UnPause()
+        {
+            if (m_State != State.Paused)
+                return;
+            m_ResumedAt = Time.realtimeSinceStartup;
+            m_State = State.Playing;
+        }
+
         public void Stop()
         {
             m_State = State.Stopped;

@@ -1,4 +1,5 @@
 // Plain stand-in for Unity's runtime services: Time, Debug, Application, PlayerPrefs, Screen, Input, Resources, Camera.
+// A TextAsset under Resources is read from the game's Assets/Resources folder, which the build copies beside the program.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -180,9 +181,21 @@ namespace UnityEngine
                 if (typeof(Component).IsAssignableFrom(systemTypeInstance)) asset = go.GetComponent(systemTypeInstance);
             }
             else if (systemTypeInstance.IsAbstract) return null;
+            else if (systemTypeInstance == typeof(TextAsset))
+            {
+                var dir = Path.Combine(AppContext.BaseDirectory, "Assets", "Resources", Path.GetDirectoryName(path));
+                var file = Directory.Exists(dir) ? Directory.GetFiles(dir, name + ".*").FirstOrDefault() : null;
+                if (file == null) return null;
+                asset = new TextAsset { text = File.ReadAllText(file), m_name = name };
+            }
             else { asset = (Object)Serialization.NewInstance(systemTypeInstance); asset.m_name = name; }
             return s_loaded[key] = asset;
         }
+    }
+
+    public class TextAsset : Object
+    {
+        public string text { get; internal set; }
     }
 
     public sealed class Camera : Behaviour

@@ -607,7 +607,7 @@ public partial class GameModel : MonoBehaviour
                 GameScene.view.stickerArray[0].Item[2].SetActive(false);
                 GameScene.view.stickerArray[0].Item[3].SetActive(false);
                 LeanTween.cancel(GameScene.view.stickerArray[0].Item[0]);
-                GameScene.view.stickerArray[0].Item[0].transform.rotation = new Quaternion(0f, 0f, 0f, 0f);
+                GameScene.view.stickerArray[0].Item[0].transform.rotation = Quaternion.identity;
                 GameScene.view.stickerArray[0].Item[1].transform.localPosition = Vector3.zero;
                 GameScene.view.stickerArray[0].Item[2].transform.localPosition = Vector3.zero;
                 GameScene.view.stickerArray[0].Item[3].transform.localPosition = Vector3.zero;
@@ -817,7 +817,7 @@ public partial class GameModel : MonoBehaviour
             StartCoroutine(nameof(OnCoinAddLife));
 
         GameObject lastSpeedItem = null;
-        for (int i = 0; i < (isStageCoin ? GameStatus.stageDataList[nowStageOrder].coinLeft : 1); i++)
+        for (int i = 0, n = (isStageCoin ? GameStatus.stageDataList[nowStageOrder].coinLeft : 1); i < n; i++)
         {
             GameObject randomSpeedItem = null;
             if (UnityEngine.Random.Range(1, 200) <= 1 
@@ -1020,7 +1020,7 @@ public partial class GameModel : MonoBehaviour
         TechMgr.Datastore.GameDb.todayVideoShowCount++;
 
         if ( TechMgr.Datastore.GameDb.todayVideoShowCount == TechMgr.Remote.Config.AdVideoWatchLimitPerDay )
-            TechMgr.Datastore.GameDb.videoLimitDateTimeDay = DateTime.UtcNow.Year * 365 + DateTime.UtcNow.Month * 30 + DateTime.UtcNow.Day;
+            TechMgr.Datastore.GameDb.videoLimitDateTimeDay = DateTime.UtcNow.Year * 372 + DateTime.UtcNow.Month * 31 + DateTime.UtcNow.Day;
     }
 
     IEnumerator VideoRewarded_Revive()
@@ -1104,7 +1104,7 @@ public partial class GameModel : MonoBehaviour
         yield return WaitFor.s1;
         SoundController.Instance.PlayBonusSound("ClearCoinTotal");
 
-        TechMgr.Datastore.GameDb.goldCount += freeCoin;
+        TechMgr.Datastore.GameDb.goldCount += freeCoin - (freeCoin + addCoinCount - 1) / addCoinCount; // the rest: the loop counted one coin a step
         yield return WaitFor.s1;
 
         GameScene.view.stageButton.interactable = true;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using LitJson;
 using UnityEngine;
 
@@ -17,15 +16,8 @@ public class OGTuner : BasePlugin, IOGTuner
 
     public OGTunerDelegate OnTunerLoadedDelegate { get; set; }
 
-    // The stage table shipped with the game (Assets/Resources/StageParameters.json, beside the game's assembly).
-    public static string StageParametersFilePath
-    {
-        get
-        {
-            string dir = Path.GetDirectoryName(typeof(OGTuner).Assembly.Location);
-            return Path.Combine(Path.Combine(Path.Combine(dir, "Assets"), "Resources"), "StageParameters.json");
-        }
-    }
+    // The stage table shipped with the game (Assets/Resources/StageParameters.json).
+    const string StageParametersResource = "StageParameters";
 
     public override void Init()
     {
@@ -43,13 +35,13 @@ public class OGTuner : BasePlugin, IOGTuner
     {
         try
         {
-            List<StageParameters> list = JsonMapper.ToObject<List<StageParameters>>(File.ReadAllText(StageParametersFilePath));
+            List<StageParameters> list = JsonMapper.ToObject<List<StageParameters>>(Resources.Load<TextAsset>(StageParametersResource).text);
             if (list != null)
                 return list;
         }
         catch (Exception e)
         {
-            Debug.LogError("[OGTuner] :: Unable to load stage parameters from [ " + StageParametersFilePath + " ], error=" + e.Message);
+            Debug.LogError("[OGTuner] :: Unable to load stage parameters from Resources [ " + StageParametersResource + " ], error=" + e.Message);
         }
 
         return new List<StageParameters>();

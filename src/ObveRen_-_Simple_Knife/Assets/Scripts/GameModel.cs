@@ -285,6 +285,7 @@ public partial class GameModel : MonoBehaviour
         GameStatus.isRevive = true;
 
         StopCoroutine("ShowRevivePanel");
+        StopCoroutine("RevivePanel_EatFruitAnimation");
 
         LeanTween.cancel(GameScene.view.revivePanel.clock);
 
@@ -306,7 +307,8 @@ public partial class GameModel : MonoBehaviour
         GameStatus.nowKnifePoked--;
 
         riskyCount = 0;
-        GameScene.view.ActiveStoreUI(true);
+        if (TechMgr.Datastore.GameDb.highestStageOrderStay > 0)
+            GameScene.view.ActiveStoreUI(true);
         if (nowParam.reverseTime != 0)
             GameScene.main.StartCoroutine("RotateReverse");
         if (nowParam.speedSwitchTime != 0)

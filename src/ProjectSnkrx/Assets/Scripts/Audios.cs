@@ -177,7 +177,7 @@ public class Audios : MonoBehaviour {
 	public void ResumeAll(AudioClip audio) {
 		for (int i = 0; i < AudioSources.Length; ++i) {
 			AudioSource audioSource = AudioSources[i];
-			audioSource.Play();
+			audioSource.UnPause();
 		}
 	}
 	

@@ -320,8 +320,8 @@ public class HomeScene : BaseScene
         LeanTween.moveLocalY(titleFruit, titleFruit.transform.localPosition.y - 30, 0.2f).setEase(LeanTweenType.easeOutSine).setOnComplete(() =>
         {
             LeanTween.moveLocalY(titleKnife, titleKnife.transform.localPosition.y + 800, 0.35f).setEase(LeanTweenType.easeInSine);
-            LeanTween.moveLocalY(titleFruit, titleKnife.transform.localPosition.y + 800, 0.4f).setEase(LeanTweenType.easeInSine);
-            LeanTween.moveLocalY(titleVS, titleKnife.transform.localPosition.y + 800, 0.4f).setEase(LeanTweenType.easeInSine);
+            LeanTween.moveLocalY(titleFruit, titleFruit.transform.localPosition.y + 800, 0.4f).setEase(LeanTweenType.easeInSine);
+            LeanTween.moveLocalY(titleVS, titleVS.transform.localPosition.y + 800, 0.4f).setEase(LeanTweenType.easeInSine);
         });
 
         GameScene.model.SetShotStaticKnife();

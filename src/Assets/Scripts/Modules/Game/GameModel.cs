@@ -32,6 +32,7 @@ public partial class GameModel : MonoBehaviour
 		screenShotTexture.ReadPixels(new Rect(offset.x, offset.y, w * ratio, h * ratio), 0, 0);
 		screenShotTexture.Apply();
 		byte[] byteScreenshot = screenShotTexture.EncodeToPNG();
+		Destroy(screenShotTexture);
 		File.WriteAllBytes(Application.persistentDataPath + "/Screenshot.png", byteScreenshot);
 		yield return WaitFor.EndOfFrame;
 		yield return new WaitForSeconds(1.0f);
@@ -84,7 +85,7 @@ public partial class GameModel : MonoBehaviour
 		yield return new WaitForSeconds(0.33f);
 		GameScene.view.shareGroup.panel.transform.localPosition = Vector2.zero;
 		LeanTween.cancel(GameScene.view.shareGroup.photoGroup);
-		GameScene.view.shareGroup.photoGroup.transform.rotation = new Quaternion(0f, 0f, 0f, 0f);
+		GameScene.view.shareGroup.photoGroup.transform.rotation = Quaternion.identity;
 		canCloseSharePanel = false;
 		Destroy(_fruitCloneObj);
 		GameScene.view.shareGroup.panel.SetActive(false);

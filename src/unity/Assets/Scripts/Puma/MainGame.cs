@@ -58,10 +58,10 @@ public class MainGame : MonoBehaviour {
         if (GameStatus.startInCW) {
             GameStatus.nowRotateSpeed *= -1f;
         }
-        if (nowParam.extraKnife == 0) RubberBanding();
         rotateSpeedCount = 0.01f * (Math.Abs(nowParam.rotateSpeedMax) + Math.Abs(nowParam.rotateSpeedMin)) / 8f;
         maxRotateSpeed = nowParam.rotateSpeedMax;
         minRotateSpeed = nowParam.rotateSpeedMin;
+        if (nowParam.extraKnife == 0) RubberBanding();
 
         //反轉
         StopCoroutine("RotateReverse");
@@ -266,8 +266,9 @@ public class MainGame : MonoBehaviour {
         rb.simulated = true;
         rb.bodyType = RigidbodyType2D.Dynamic;
         leanTweenObjList.Add(extraKnife);
+        GameObject topKnife = extraKnife;
         LeanTween.moveLocalY(extraKnife, 475f + 170 * nowParam.targetSize, flyTime).setOnComplete(() => {
-            extraKnife.GetComponent<PolygonCollider2D>().offset = Vector2.zero;
+            topKnife.GetComponent<PolygonCollider2D>().offset = Vector2.zero;
         });
     }
 

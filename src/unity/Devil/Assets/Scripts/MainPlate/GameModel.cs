@@ -292,9 +292,9 @@ public partial class GameModel : MonoBehaviour
         }
 
         GameStatus.lastInterstitialShowTime = (int)TechMgr.Stats.AppTimeInSeconds;
-        if (System.DateTime.UtcNow.Year * 365 + System.DateTime.UtcNow.Month * 30 + System.DateTime.UtcNow.Day > TechMgr.Datastore.GameDb.videoLimitDateTimeDay)
+        if (System.DateTime.UtcNow.Year * 372 + System.DateTime.UtcNow.Month * 31 + System.DateTime.UtcNow.Day > TechMgr.Datastore.GameDb.videoLimitDateTimeDay)
         {
-            TechMgr.Datastore.GameDb.videoLimitDateTimeDay = System.DateTime.UtcNow.Year * 365 + System.DateTime.UtcNow.Month * 30 + System.DateTime.UtcNow.Day;
+            TechMgr.Datastore.GameDb.videoLimitDateTimeDay = System.DateTime.UtcNow.Year * 372 + System.DateTime.UtcNow.Month * 31 + System.DateTime.UtcNow.Day;
             TechMgr.Datastore.GameDb.todayVideoShowCount = 0;
         }
         foreach (int shl in OGTechUtil.ConvertStringtoIntArray(TechMgr.Remote.Config.AdInterstitialShowLogic))
@@ -387,9 +387,9 @@ public partial class GameModel : MonoBehaviour
         {
             yield return waitWhilePause;
 
-            if (System.DateTime.UtcNow.Year * 365 + System.DateTime.UtcNow.Month * 30 + System.DateTime.UtcNow.Day > TechMgr.Datastore.GameDb.videoLimitDateTimeDay)
+            if (System.DateTime.UtcNow.Year * 372 + System.DateTime.UtcNow.Month * 31 + System.DateTime.UtcNow.Day > TechMgr.Datastore.GameDb.videoLimitDateTimeDay)
             {
-                TechMgr.Datastore.GameDb.videoLimitDateTimeDay = System.DateTime.UtcNow.Year * 365 + System.DateTime.UtcNow.Month * 30 + System.DateTime.UtcNow.Day;
+                TechMgr.Datastore.GameDb.videoLimitDateTimeDay = System.DateTime.UtcNow.Year * 372 + System.DateTime.UtcNow.Month * 31 + System.DateTime.UtcNow.Day;
                 TechMgr.Datastore.GameDb.todayVideoShowCount = 0;
             }
 
@@ -535,11 +535,11 @@ public partial class GameModel : MonoBehaviour
                     newShadow[newKnifeCounter].SetActive(true);
                     if (nowParam.type == (int)StageType.time)
                     {
-                        leftKnifeObjList[(nowStageOrder - TechMgr.Datastore.GameDb.highestStageOrderStay) * 8 + newKnifeCounter].GetComponent<SpriteRenderer>().color = new Color(241, 193, 219, 77);
+                        leftKnifeObjList[(nowStageOrder - TechMgr.Datastore.GameDb.highestStageOrderStay) * 8 + newKnifeCounter].GetComponent<SpriteRenderer>().color = new Color(241 / 255f, 193 / 255f, 219 / 255f, 77 / 255f);
                     }
                     else
                     {
-                        leftKnifeObjList[(nowStageOrder - TechMgr.Datastore.GameDb.highestStageOrderStay) * 8 + newKnifeCounter].GetComponent<SpriteRenderer>().color = new Color(241, 193, 219, 200);
+                        leftKnifeObjList[(nowStageOrder - TechMgr.Datastore.GameDb.highestStageOrderStay) * 8 + newKnifeCounter].GetComponent<SpriteRenderer>().color = new Color(241 / 255f, 193 / 255f, 219 / 255f, 200 / 255f);
                     }
 
                     if (nowParam.type == (int)StageType.time)
