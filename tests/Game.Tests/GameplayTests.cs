@@ -89,6 +89,19 @@ public class GameplayTests : IDisposable
     }
 
     [Fact]
+    public void TheStageAfterAHardOneTurnsTheFruitAroundOnTime()
+    {
+        Play.StartPlay(18); // stage 19 turns the fruit around every 4 s; stage 20 every 3.5 s
+        Play.FailAndRetry(5); // stage 19's turns now come later
+        Play.ClearStage();
+
+        int sign = Math.Sign(GameStatus.nowRotateSpeed), frames = 0;
+        Play.Until(() => Math.Sign(GameStatus.nowRotateSpeed) != sign, 400);
+        for (sign = -sign; Math.Sign(GameStatus.nowRotateSpeed) == sign; frames++) EngineLoop.Frame();
+        Assert.InRange(frames, 205, 212); // 3.5 s
+    }
+
+    [Fact]
     public void KnifeHittingAStaticKnifeFailsTheStage()
     {
         Play.StartPlay(3); // stage 4: one static knife placed on the fruit
@@ -104,6 +117,23 @@ public class GameplayTests : IDisposable
         Play.Do("frames 30"); // every knife in flight freezes on the fruit
         foreach (var knife in new[] { first, GameScene.model.lastUsedKnife })
             Assert.True(knife != null && knife.transform.parent == GameScene.view.targetGroup.rotateTransform);
+    }
+
+    [Fact]
+    public void TopKnivesLandingAfterTheThrownOnesClearTheStageOnce()
+    {
+        Play.StartPlay(60); // stage 61: each throw also sends a knife down from the top
+        var target = GameObject.Find("Target");
+        while (GameStatus.nowKnifeLeft > 0)
+        {
+            Play.Throw();
+            EngineLoop.Trigger(GameScene.model.lastUsedKnife, target);
+            EngineLoop.Trigger(GameScene.main.extraKnife, target);
+        }
+
+        Play.Until(() => Play.Db.nowStageOrder == 61, 1200);
+        Play.Do("frames 600");
+        Assert.Equal(61, Play.Db.nowStageOrder);
     }
 
     [Fact]

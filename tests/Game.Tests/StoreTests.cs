@@ -262,8 +262,10 @@ public class StoreTests
         Play.StartPlay(1, 500);
         OpenStore();
 
-        Play.Do("send StoreCanvas OnTagDown 1", "send StoreCanvas OnFrameDown 3");
+        Play.Do("send StoreCanvas OnTagDown 1", "send StoreCanvas OnFrameDown 2", "frames 30"); // a knife for coins: its price and Buy show
+        Play.Do("send StoreCanvas OnFrameDown 3", "frames 30");
 
+        Assert.Equal(-560f, GameScene.storeView.BuyBtnGroupObj.transform.localPosition.y, 1); // Buy is gone, not left for the boss knife
         Assert.Equal("Locked", Play.AlertTitle);
         Assert.Equal("Clear level " + OGTuner.globalParam.BossShowInStageNumList[0] + " (Special Level 1) to unlock this knife for free!", Alert.instance.messageText.text);
         Assert.Equal(500, Play.Db.coinHoldCount);

@@ -94,7 +94,7 @@ public class Target : MonoBehaviour
 
             GameScene.model.SetKnifeShadow(knife);
 
-            if (GameStatus.nowKnifePoked == nowParam.knifeLeft)
+            if (GameStatus.nowKnifePoked == nowParam.knifeLeft && !knife.GetComponent<Knife>().isTopKnife)
             {
                 GameScene.model.StartCoroutine("SuccessIE", true);
             }

@@ -167,6 +167,7 @@ public class MainGame : MonoBehaviour {
             }
         } else {
             damperRate *= 100f;
+            rubberBandingTime = 1f;
         }
         if (nowStageOrder > 200)
             damperRate *= (1 + Mathf.Floor((nowStageOrder - 200) / 100f) * 0.1f);

@@ -226,6 +226,7 @@ public class StoreController : MonoBehaviour {
             {
 				if(Model.nowTag == NowStoreTag.Knife && clickedFrameOrder % 3 == 0)
 				{
+					Model.HideBtn();
 					switch (clickedFrameOrder)
                     {
                         case 3:
