@@ -112,8 +112,7 @@ public class OGDatastore : BasePlugin, IOGDatastore
 
         if (datamodels.ContainsKey(name))
         {
-            var datamodel = (T) datamodels[name];
-            return datamodel;
+            return (T) datamodels[name];
         }
         return (T) LoadModelFromDisk<T>();
     }
@@ -559,8 +558,7 @@ public class OGDatastore : BasePlugin, IOGDatastore
 
         if (File.Exists(filepath))
         {
-            var fileText = File.ReadAllText(filepath);
-            return fileText;
+            return File.ReadAllText(filepath);
         }
         return null;
     }
