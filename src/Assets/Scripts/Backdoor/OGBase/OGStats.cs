@@ -170,8 +170,8 @@ public class OGStats : BasePlugin, IOGStats
             sessionTimeInSeconds = 0f;
             if (_db != null)
             {
-                var yesterdayIsGreaterThanLastActive = System.DateTime.UtcNow.Date > _db.dateTimeLastActive.Date;
-                if (yesterdayIsGreaterThanLastActive)
+                var isNewActiveDay = System.DateTime.UtcNow.Date > _db.dateTimeLastActive.Date;
+                if (isNewActiveDay)
                     _db.numOfDaysActive++;
             }
         }
@@ -239,16 +239,16 @@ public class OGStats : BasePlugin, IOGStats
 
     public void OGStats_onRemoteConfigRefreshedDelegate(bool isNewVersion)
     {
-        float UserSamplingProbability = UnityEngine.Random.Range(0f, 100f);
+        float samplingNumber = UnityEngine.Random.Range(0f, 100f);
 
-        if (!_db.isUserAlreadyBeSampled && UserSamplingProbability <= TechMgr.Remote.Config.OGAnalyticsSamplingProbability)
+        if (!_db.isUserAlreadyBeSampled && samplingNumber <= TechMgr.Remote.Config.OGAnalyticsSamplingProbability)
         {
             _db.isUserInSampleRange = true;
         }
 
         if (OGKey.EnableTechLogs)
         {
-            Debug.Log("samplingNumber : " + UserSamplingProbability
+            Debug.Log("samplingNumber : " + samplingNumber
                 + "\nOGAnalyticsSamplingProbability : " + TechMgr.Remote.Config.OGAnalyticsSamplingProbability
                 + "\nisSamplingUserWhenFullLaunch : " + _db.isUserInSampleRange);
         }
