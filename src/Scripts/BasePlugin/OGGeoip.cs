@@ -28,8 +28,8 @@ public class GeoipDb
         }
         else
         {
-            var tempString = (string)body["country"]["iso_code"];
-            if(string.IsNullOrEmpty(tempString))
+            var isoCode = (string)body["country"]["iso_code"];
+            if(string.IsNullOrEmpty(isoCode))
             {
                 isDetectSuccess = false;
             }
