@@ -122,7 +122,7 @@ public partial class OGRemote : BasePlugin, IOGRemote
 
     private RemoteConfig DeserializeXmlToConfig(string xmlStr)
     {
-        RemoteConfig map = null;
+        RemoteConfig config = null;
 
         if (xmlStr != null)
         {
@@ -130,7 +130,7 @@ public partial class OGRemote : BasePlugin, IOGRemote
             {
                 var serializer = new XmlSerializer(typeof(RemoteConfig));
                 var reader = System.Xml.XmlReader.Create(new StringReader(xmlStr));
-                map = (RemoteConfig)serializer.Deserialize(reader);
+                config = (RemoteConfig)serializer.Deserialize(reader);
             }
             catch (Exception ex)
             {
@@ -138,7 +138,7 @@ public partial class OGRemote : BasePlugin, IOGRemote
             }
         }
 
-        return map;
+        return config;
     }
     //========== Disk Access End ==============
 
@@ -237,8 +237,8 @@ public partial class OGRemote : BasePlugin, IOGRemote
     {
         try
         {
-            RemoteConfig t = new RemoteConfig();
-            string xml = OGTechUtil.ConvertObjectToXmlString<RemoteConfig>(t);
+            RemoteConfig config = new RemoteConfig();
+            string xml = OGTechUtil.ConvertObjectToXmlString<RemoteConfig>(config);
 
             Debug.LogFormat("[OGRemote] Copy and Paste following Remote Config XML to OGServer AddConfig:\n==================================\n{0}\n\n==================================\n\n", xml);
 
