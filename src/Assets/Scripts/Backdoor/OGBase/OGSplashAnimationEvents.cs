@@ -25,7 +25,7 @@ public class OGSplashAnimationEvents : MonoBehaviour
 
     public void Init()
     {
-        Application.targetFrameRate = 60;
+        Application.targetFrameRate = OGKey.GameFps;
         DontDestroyOnLoad(OGSplash);
         StartCoroutine(WaitOneSecond());
     }
