@@ -135,12 +135,7 @@ public class GameMgr : Singleton<GameMgr>
 
 		public void OnTunerLoadedDelegate ()
 		{
-				OGNativeHelper nativeHelper = TechMgr.NativeHelper;
-				string title = "tuner load completed";
-				string message = "tuner load completed";
-				string btnTitle = "ok";
-				OnAlertDismissedDelegate dismissDelegate = null;
-				nativeHelper.ShowAlert (title, message, btnTitle, dismissDelegate);
+				TechMgr.NativeHelper.ShowAlert ("tuner load completed", "tuner load completed", "ok", null);
 		}
 		
 		
