@@ -204,13 +204,13 @@ public class GameStatus : MonoBehaviour {
 				int knifeCount = OGTuner.stageParam[GameScene.model.nowStageOrder].staticKnifeCount >= 7 ? 6 : OGTuner.stageParam[GameScene.model.nowStageOrder].staticKnifeCount;
 				knifeCount = knifeCount >= OGTuner.stageParam[GameScene.model.nowStageOrder].knifeLeft ? OGTuner.stageParam[GameScene.model.nowStageOrder].knifeLeft : knifeCount;
 				
-				int nowKnifeLeftBackUp = knifeCount >= 3 ? (knifeCount >=4 ? 1: 2) : 3;
+				int coinsPerKnife = knifeCount >= 3 ? (knifeCount >=4 ? 1: 2) : 3;
 				
 				TechMgr.Datastore.GameDb.stageDataList.Add(new StageData
 				                                           {
 					stageTimer = 0,
 					failCount = 0,
-					coinLeft = knifeCount * nowKnifeLeftBackUp,
+					coinLeft = knifeCount * coinsPerKnife,
 					coinEarned = 0,
 					storeEnterCount = 0
 				});
@@ -229,13 +229,13 @@ public class GameStatus : MonoBehaviour {
 				int knifeCount = OGTuner.stageParam[GameScene.model.nowStageOrder].staticKnifeCount >= 7 ? 6 : OGTuner.stageParam[GameScene.model.nowStageOrder].staticKnifeCount;
 				knifeCount = knifeCount >= OGTuner.stageParam[GameScene.model.nowStageOrder].knifeLeft ? OGTuner.stageParam[GameScene.model.nowStageOrder].knifeLeft : knifeCount;
 				
-				int nowKnifeLeftBackUp = knifeCount >= 3 ? (knifeCount >=4 ? 1: 2) : 3;
+				int coinsPerKnife = knifeCount >= 3 ? (knifeCount >=4 ? 1: 2) : 3;
 				
 				TechMgr.Datastore.GameDb.stageDataList.Add(new StageData
 				                                           {
 					stageTimer = 0,
 					failCount = 0,
-					coinLeft = knifeCount * nowKnifeLeftBackUp,
+					coinLeft = knifeCount * coinsPerKnife,
 					coinEarned = 0,
 					storeEnterCount = 0
 				});
