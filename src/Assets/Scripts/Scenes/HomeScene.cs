@@ -56,9 +56,9 @@ public class HomeScene : BaseScene
 
     private float rotateValue = 50f;
 
-    private float tmpY;
+    private float stageTextY;
 
-    private float tmpY2;
+    private float stageNumberY;
 
     private void Awake()
     {
@@ -336,19 +336,19 @@ public class HomeScene : BaseScene
         });
 
         LeanTween.alpha(tapPanel.GetComponent<RectTransform>(), 0, 0.5f);
-        tmpY = GameScene.view.stageTextObj.transform.localPosition.y;
-        tmpY2 = GameScene.view.stageNumber.transform.localPosition.y;
+        stageTextY = GameScene.view.stageTextObj.transform.localPosition.y;
+        stageNumberY = GameScene.view.stageNumber.transform.localPosition.y;
 
-        GameScene.view.stageTextObj.transform.localPosition = new Vector3(0, tmpY + 500, 0);
-        GameScene.view.stageNumber.transform.localPosition = new Vector3(0, tmpY2 + 500, 0);
+        GameScene.view.stageTextObj.transform.localPosition = new Vector3(0, stageTextY + 500, 0);
+        GameScene.view.stageNumber.transform.localPosition = new Vector3(0, stageNumberY + 500, 0);
 
         LeanTween.alpha(melon.GetComponent<RectTransform>(), 0, 0.5f);
         LeanTween.alpha(melon.transform.GetChild(0).GetComponent<RectTransform>(), 0, 0.5f);
 
         yield return new WaitForSeconds(0.5f);
 
-        LeanTween.moveLocalY(GameScene.view.stageTextObj, tmpY, 0.4f).setEase(LeanTweenType.easeOutSine);
-        LeanTween.moveLocalY(GameScene.view.stageNumber, tmpY2, 0.4f).setEase(LeanTweenType.easeOutSine);
+        LeanTween.moveLocalY(GameScene.view.stageTextObj, stageTextY, 0.4f).setEase(LeanTweenType.easeOutSine);
+        LeanTween.moveLocalY(GameScene.view.stageNumber, stageNumberY, 0.4f).setEase(LeanTweenType.easeOutSine);
 
         Vector3 targetFirstV3 = GameScene.view.targetGroup.imgGroup.transform.position;
 
