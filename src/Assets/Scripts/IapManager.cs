@@ -58,8 +58,8 @@ public class IapManager : MonoBehaviour
         itemTextList[3].text = OGTuner.globalParam.IapCoinPackCoinsList[2].ToString();
 
         //免費領取金幣後會隨機出現訊息的項目
-        videoItemList[2].GetComponent<Text>().text = ((int)(OGTuner.globalParam.VideoRewardCoins / 10)).ToString();
-        videoItemList[3].GetComponent<Text>().text = ((int)(OGTuner.globalParam.VideoRewardCoins % 10)).ToString();
+        videoItemList[2].GetComponent<Text>().text = (OGTuner.globalParam.VideoRewardCoins / 10).ToString();
+        videoItemList[3].GetComponent<Text>().text = (OGTuner.globalParam.VideoRewardCoins % 10).ToString();
 
         //記錄免費金幣後會隨機出現訊息的項目物件初始位置
         foreach (GameObject o in videoItemList)

@@ -88,7 +88,7 @@ public class Scenes : MonoBehaviour
 
     public void CloseScene<T>() where T : BaseScene
     {
-        var comp = (BaseScene)FindObjectOfType<T>();
+        var comp = FindObjectOfType<T>();
         if (comp != null)
         {
             comp.SetViewActive(false);
@@ -117,7 +117,7 @@ public class Scenes : MonoBehaviour
 
     private void ShowScene<T>() where T : BaseScene
     {
-        var scene = (BaseScene)FindObjectOfType<T>();
+        var scene = FindObjectOfType<T>();
         if (scene == null)
         {
             GameObject prefab;
