@@ -277,7 +277,7 @@ public class StoreView : MonoBehaviour
             if (i > 2) SetNewFrameBox(i);
             if (i != 0)
             {
-                SetFrame01(i);// Frame Base Set; button, Price Group
+                SetFrameBase(i);// Frame Base Set; button, Price Group
                 fruitFrameList[i].itemObj = Instantiate(fruitItemDefaultObj, fruitFrameList[i].self.transform).gameObject;
                 fruitFrameList[i].itemObj.transform.GetChild(1).GetComponent<Image>().sprite = GameScene.view.targetSetList[i - 1].mainSprite;
                 fruitFrameList[i].itemObj.transform.GetChild(1).name = GameScene.view.targetSetList[i - 1].mainSprite.name;
@@ -307,7 +307,7 @@ public class StoreView : MonoBehaviour
             if (i != 0)
             {
                 #region Set Frames(self, itemObj, color order)
-                SetFrame01(i);// Frame Base Set; button, Price Group
+                SetFrameBase(i);// Frame Base Set; button, Price Group
                 knifeFrameList[i].itemObj = Instantiate(knifeItemDefaultObj, knifeFrameList[i].self.transform).gameObject;
                 knifeFrameList[i].itemObj.transform.GetChild(1).GetComponent<Image>().sprite = GameScene.view.knifeSetList[sId].color[cId].GetComponent<SpriteRenderer>().sprite;
                 knifeFrameList[i].itemObj.transform.GetChild(1).name = knifeFrameList[i].sku;
@@ -339,7 +339,7 @@ public class StoreView : MonoBehaviour
             if (i > 2) SetNewFrameBox(i);
             if (i != 0)
             {
-                SetFrame01(i);// Frame Base Set; button, Price Group
+                SetFrameBase(i);// Frame Base Set; button, Price Group
                 wallFrameList[i].itemObj = Instantiate(wallItemDefaultObj, wallFrameList[i].self.transform).gameObject;
                 wallFrameList[i].itemObj.GetComponent<Image>().sprite = wallItemSetList[i - 1];
                 wallFrameList[i].itemObj.name = wallItemSetList[i-1].name;
@@ -455,7 +455,7 @@ public class StoreView : MonoBehaviour
         #endregion
     }
 
-    private void SetFrame01(int i)
+    private void SetFrameBase(int i)
     {
         #region Button Add Listener
         int triggerInt = i;
@@ -477,10 +477,10 @@ public class StoreView : MonoBehaviour
         if (nowTag == NowStoreTag.Knife && i % 3 == 0)
         {
             Model.nowFrameList[i].isSold = false;
-            List<int> pass = new List<int>() { 3, 9, 12, 21, 27, 6, 24, 18, 15, 30 };
-            for (int j = 0; j < pass.Count; j++)
+            List<int> bossKnifeOrders = new List<int>() { 3, 9, 12, 21, 27, 6, 24, 18, 15, 30 };
+            for (int j = 0; j < bossKnifeOrders.Count; j++)
             {
-                if (i == pass[j])
+                if (i == bossKnifeOrders[j])
                 {
                     Model.nowFrameList[i].isSold = TechMgr.Datastore.GameDb.bossRewardUnlockList[j];
                     break;

@@ -589,8 +589,8 @@ public class StoreModel : MonoBehaviour
         }
         StartCoroutine("LightRotate", View.newItemAnime.lightObj.transform);
         
-        Transform itemParent = obj.itemObj.transform;
-        Transform parent = itemParent.parent;
+        Transform itemTransform = obj.itemObj.transform;
+        Transform parent = itemTransform.parent;
         obj.itemObj.transform.SetParent(View.newItemAnime.groupObj.transform);
         RectTransform objRectTransform = obj.itemObj.GetComponent<RectTransform>();
         Vector2 origOffsetMin = objRectTransform.offsetMin;
