@@ -481,8 +481,8 @@ public class StoreModel : MonoBehaviour
                     }
                     else
                     {
-                        View.newTag.transform.position = new Vector3((3.5f * ((float)Screen.width / ((float)Screen.height / GameStatus.canvasDefaultHeight))) / (float)GameStatus.canvasDefaultWidth, newTagPos.y, 0);
-                        View.newTagShadow.transform.position = new Vector3((3.5f * ((float)Screen.width / ((float)Screen.height / GameStatus.canvasDefaultHeight))) / (float)GameStatus.canvasDefaultWidth, newTagShadowPos.y, 0);
+                        View.newTag.transform.position = new Vector3((3.5f * ((float)Screen.width / ((float)Screen.height / GameStatus.canvasDefaultHeight))) / GameStatus.canvasDefaultWidth, newTagPos.y, 0);
+                        View.newTagShadow.transform.position = new Vector3((3.5f * ((float)Screen.width / ((float)Screen.height / GameStatus.canvasDefaultHeight))) / GameStatus.canvasDefaultWidth, newTagShadowPos.y, 0);
                         View.newTag.SetActive(true);
                         View.newTagShadow.SetActive(true);
                     }

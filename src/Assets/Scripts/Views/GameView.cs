@@ -561,7 +561,7 @@ public class GameView : MonoBehaviour
 		// 벽 오브젝트 생성
 		for (int i = 1; i < wallSetList.Count; i++)
 		{
-			wallObj.Add(Instantiate (wallDefaultObj, wallCanvasTransform) as GameObject);
+			wallObj.Add(Instantiate (wallDefaultObj, wallCanvasTransform));
             wallObj[i].GetComponent<Image>().sprite = wallSetList[i];
             wallObj[i].name = wallSetList[i].name;
             wallObj[i].SetActive(i == TechMgr.Datastore.GameDb.nowWallOrder);
