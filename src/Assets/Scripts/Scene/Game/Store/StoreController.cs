@@ -80,7 +80,7 @@ public class StoreController : MonoBehaviour {
 			View.enterBtn.GetComponent<RectTransform>().offsetMax = new Vector2(229f, 222f);
 			View.enterBtn.GetComponent<RectTransform>().offsetMin = new Vector2(-5f, 0f);
 
-			Model.OpenStore(0);
+			Model.OpenStore((int)Entry.StoreBtn);
 			GameStatus.isStoreShowing = true;
 		}
 	}
