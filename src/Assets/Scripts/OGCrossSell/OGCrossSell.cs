@@ -970,7 +970,7 @@ public class OGCrossSell : BasePlugin, IOGCrossSell
             if (crossableCsApps != null)
             {
                 // First, get sum of remaining impression count to be served from all available apps
-                int totalApps = 0;
+                int remainingImpressions = 0;
                 foreach (CsApp csApp in crossableCsApps)
                 {
                     if (csApp.appData.status == CsAppStatus.Installed)
@@ -979,11 +979,11 @@ public class OGCrossSell : BasePlugin, IOGCrossSell
                     int delta = (csApp.appData.currentRotationLimit - csApp.appData.impressionCount);
                     if (delta < 0) delta = 0;
 
-                    totalApps += delta;
+                    remainingImpressions += delta;
                 }
 
                 // Second, if nothing remains to be served, extend the rotation limits and serve limit-reached apps again
-                if (totalApps <= 0)
+                if (remainingImpressions <= 0)
                 {
                     foreach (CsApp csApp in crossableCsApps)
                     {
