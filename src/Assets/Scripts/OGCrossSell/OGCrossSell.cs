@@ -629,8 +629,7 @@ public class OGCrossSell : BasePlugin, IOGCrossSell
 
             config = ogConfig;
 
-            String configXmlData = www.text;
-            System.IO.File.WriteAllText(ConfigFilePath, configXmlData);
+            System.IO.File.WriteAllText(ConfigFilePath, www.text);
         }
 
         if (config != null && m_logEnabled) {
