@@ -31,7 +31,7 @@ public partial class OGRateUs : BasePlugin, IOGRateUs
     string androidPackageName;
     string askTitleNon5Star;
     string askMessageNon5Star;
-    string thankTitleInNon5Star;
+    string thankTitleNon5Star;
     string thankMessageNon5Star;
     string askTitleNonIncent;
     string askMessageNonIncent;
@@ -105,7 +105,7 @@ public partial class OGRateUs : BasePlugin, IOGRateUs
         this.thankMessageNonIncent = thankMessageNonIncent;
         this.askTitleNon5Star = askTitleNon5Star;
         this.askMessageNon5Star = askMessageNon5Star;
-        this.thankTitleInNon5Star = thankTitleNon5Star;
+        this.thankTitleNon5Star = thankTitleNon5Star;
         this.thankMessageNon5Star = thankMessageNon5Star;
 
         db = LoadDb();
@@ -408,7 +408,7 @@ public partial class OGRateUs : BasePlugin, IOGRateUs
             }
             else
             {
-                Alert.instance.Show(thankTitleInNon5Star,
+                Alert.instance.Show(thankTitleNon5Star,
                         thankMessageNon5Star, "Got it!",
                          null);
             }
