@@ -113,7 +113,7 @@ public partial class OGRateUs : BasePlugin, IOGRateUs
         if (this.tutorialController == null)
         {
             GameObject tempPrefab = Resources.Load<GameObject>("OGRateUsTutorialPrefab");
-            this.tutorialPrefab = Instantiate(tempPrefab) as GameObject;
+            this.tutorialPrefab = Instantiate(tempPrefab);
             tutorialPrefab.transform.SetParent(transform, false);
             tutorialPrefab.SetActive(true);
 
