@@ -89,10 +89,10 @@ public class OGPromotion : BasePlugin, IOGPromotion
 			}
 			return;
 		}
-		bool flag = false;
+		bool isSuccess = false;
 		try
 		{
-			flag = Convert.ToBoolean(dictionary["isSuceess"]);
+			isSuccess = Convert.ToBoolean(dictionary["isSuceess"]);
 		}
 		catch (KeyNotFoundException ex)
 		{
@@ -106,12 +106,12 @@ public class OGPromotion : BasePlugin, IOGPromotion
 		{
 			Debug.LogWarning(ex3.ToString());
 		}
-		if (!flag)
+		if (!isSuccess)
 		{
-			bool flag2 = false;
+			bool isDifferentSku = false;
 			try
 			{
-				flag2 = Convert.ToBoolean(dictionary["isDifferentSku"]);
+				isDifferentSku = Convert.ToBoolean(dictionary["isDifferentSku"]);
 			}
 			catch (KeyNotFoundException ex4)
 			{
@@ -125,7 +125,7 @@ public class OGPromotion : BasePlugin, IOGPromotion
 			{
 				Debug.LogWarning(ex6.ToString());
 			}
-			if (flag2)
+			if (isDifferentSku)
 			{
 				if (this.m_callback != null)
 				{
@@ -134,10 +134,10 @@ public class OGPromotion : BasePlugin, IOGPromotion
 			}
 			else
 			{
-				bool flag4 = false;
+				bool isDisableCode = false;
 				try
 				{
-					flag4 = Convert.ToBoolean(dictionary["isDisableCode"]);
+					isDisableCode = Convert.ToBoolean(dictionary["isDisableCode"]);
 				}
 				catch (KeyNotFoundException ex7)
 				{
@@ -151,7 +151,7 @@ public class OGPromotion : BasePlugin, IOGPromotion
 				{
 					Debug.LogWarning(ex9.ToString());
 				}
-				if (flag4)
+				if (isDisableCode)
 				{
 					if (this.m_callback != null)
 					{
@@ -160,10 +160,10 @@ public class OGPromotion : BasePlugin, IOGPromotion
 				}
 				else
 				{
-					bool flag5 = false;
+					bool isExceed = false;
 					try
 					{
-						flag5 = Convert.ToBoolean(dictionary["isExceed"]);
+						isExceed = Convert.ToBoolean(dictionary["isExceed"]);
 					}
 					catch (KeyNotFoundException ex10)
 					{
@@ -177,12 +177,12 @@ public class OGPromotion : BasePlugin, IOGPromotion
 					{
 						Debug.LogWarning(ex12.ToString());
 					}
-					if (flag5)
+					if (isExceed)
 					{
-						int num2 = 0;
+						int codeRedemptionQuantity = 0;
 						try
 						{
-							num2 = Convert.ToInt32(dictionary["code_redemption_quantity"]);
+							codeRedemptionQuantity = Convert.ToInt32(dictionary["code_redemption_quantity"]);
 						}
 						catch (KeyNotFoundException ex13)
 						{
@@ -198,7 +198,7 @@ public class OGPromotion : BasePlugin, IOGPromotion
 						}
 						if (this.m_callback != null)
 						{
-							this.m_callback(promotion_code, false, false, false, false, true, num2, false, string.Empty, 1, "coin");
+							this.m_callback(promotion_code, false, false, false, false, true, codeRedemptionQuantity, false, string.Empty, 1, "coin");
 						}
 					}
 					else
@@ -254,10 +254,10 @@ public class OGPromotion : BasePlugin, IOGPromotion
 		}
 		else
 		{
-			int num3 = 1;
+			int rewardQuantity = 1;
 			try
 			{
-				num3 = Convert.ToInt32(dictionary["reward_quantity"]);
+				rewardQuantity = Convert.ToInt32(dictionary["reward_quantity"]);
 			}
 			catch (KeyNotFoundException ex22)
 			{
@@ -271,10 +271,10 @@ public class OGPromotion : BasePlugin, IOGPromotion
 			{
 				Debug.LogWarning(ex24.ToString());
 			}
-			string value = "coin";
+			string rewardCurrency = "coin";
 			try
 			{
-				value = Convert.ToString(dictionary["reward_currency"]);
+				rewardCurrency = Convert.ToString(dictionary["reward_currency"]);
 			}
 			catch (KeyNotFoundException ex25)
 			{
@@ -290,7 +290,7 @@ public class OGPromotion : BasePlugin, IOGPromotion
 			}
 			if (this.m_callback != null)
 			{
-				this.m_callback(promotion_code, true, false, false, false, false, 0, false, string.Empty, num3, value);
+				this.m_callback(promotion_code, true, false, false, false, false, 0, false, string.Empty, rewardQuantity, rewardCurrency);
 			}
 			PlayerPrefs.SetInt(promotion_code, 1);
 		}
