@@ -98,13 +98,13 @@ public class OGPromotion : BasePlugin, IOGPromotion
 		{
 			Debug.LogWarning(ex.ToString());
 		}
-		catch (NullReferenceException ex2)
+		catch (NullReferenceException ex)
 		{
-			Debug.LogWarning(ex2.ToString());
+			Debug.LogWarning(ex.ToString());
 		}
-		catch (FormatException ex3)
+		catch (FormatException ex)
 		{
-			Debug.LogWarning(ex3.ToString());
+			Debug.LogWarning(ex.ToString());
 		}
 		if (!isSuccess)
 		{
@@ -113,17 +113,17 @@ public class OGPromotion : BasePlugin, IOGPromotion
 			{
 				isDifferentSku = Convert.ToBoolean(dictionary["isDifferentSku"]);
 			}
-			catch (KeyNotFoundException ex4)
+			catch (KeyNotFoundException ex)
 			{
-				Debug.LogWarning(ex4.ToString());
+				Debug.LogWarning(ex.ToString());
 			}
-			catch (NullReferenceException ex5)
+			catch (NullReferenceException ex)
 			{
-				Debug.LogWarning(ex5.ToString());
+				Debug.LogWarning(ex.ToString());
 			}
-			catch (FormatException ex6)
+			catch (FormatException ex)
 			{
-				Debug.LogWarning(ex6.ToString());
+				Debug.LogWarning(ex.ToString());
 			}
 			if (isDifferentSku)
 			{
@@ -139,17 +139,17 @@ public class OGPromotion : BasePlugin, IOGPromotion
 				{
 					isDisableCode = Convert.ToBoolean(dictionary["isDisableCode"]);
 				}
-				catch (KeyNotFoundException ex7)
+				catch (KeyNotFoundException ex)
 				{
-					Debug.LogWarning(ex7.ToString());
+					Debug.LogWarning(ex.ToString());
 				}
-				catch (NullReferenceException ex8)
+				catch (NullReferenceException ex)
 				{
-					Debug.LogWarning(ex8.ToString());
+					Debug.LogWarning(ex.ToString());
 				}
-				catch (FormatException ex9)
+				catch (FormatException ex)
 				{
-					Debug.LogWarning(ex9.ToString());
+					Debug.LogWarning(ex.ToString());
 				}
 				if (isDisableCode)
 				{
@@ -165,17 +165,17 @@ public class OGPromotion : BasePlugin, IOGPromotion
 					{
 						isExceed = Convert.ToBoolean(dictionary["isExceed"]);
 					}
-					catch (KeyNotFoundException ex10)
+					catch (KeyNotFoundException ex)
 					{
-						Debug.LogWarning(ex10.ToString());
+						Debug.LogWarning(ex.ToString());
 					}
-					catch (NullReferenceException ex11)
+					catch (NullReferenceException ex)
 					{
-						Debug.LogWarning(ex11.ToString());
+						Debug.LogWarning(ex.ToString());
 					}
-					catch (FormatException ex12)
+					catch (FormatException ex)
 					{
-						Debug.LogWarning(ex12.ToString());
+						Debug.LogWarning(ex.ToString());
 					}
 					if (isExceed)
 					{
@@ -184,17 +184,17 @@ public class OGPromotion : BasePlugin, IOGPromotion
 						{
 							codeRedemptionQuantity = Convert.ToInt32(dictionary["code_redemption_quantity"]);
 						}
-						catch (KeyNotFoundException ex13)
+						catch (KeyNotFoundException ex)
 						{
-							Debug.LogWarning(ex13.ToString());
+							Debug.LogWarning(ex.ToString());
 						}
-						catch (NullReferenceException ex14)
+						catch (NullReferenceException ex)
 						{
-							Debug.LogWarning(ex14.ToString());
+							Debug.LogWarning(ex.ToString());
 						}
-						catch (FormatException ex15)
+						catch (FormatException ex)
 						{
-							Debug.LogWarning(ex15.ToString());
+							Debug.LogWarning(ex.ToString());
 						}
 						if (this.m_callback != null)
 						{
@@ -259,34 +259,34 @@ public class OGPromotion : BasePlugin, IOGPromotion
 			{
 				rewardQuantity = Convert.ToInt32(dictionary["reward_quantity"]);
 			}
-			catch (KeyNotFoundException ex22)
+			catch (KeyNotFoundException ex)
 			{
-				Debug.LogWarning(ex22.ToString());
+				Debug.LogWarning(ex.ToString());
 			}
-			catch (NullReferenceException ex23)
+			catch (NullReferenceException ex)
 			{
-				Debug.LogWarning(ex23.ToString());
+				Debug.LogWarning(ex.ToString());
 			}
-			catch (FormatException ex24)
+			catch (FormatException ex)
 			{
-				Debug.LogWarning(ex24.ToString());
+				Debug.LogWarning(ex.ToString());
 			}
 			string rewardCurrency = "coin";
 			try
 			{
 				rewardCurrency = Convert.ToString(dictionary["reward_currency"]);
 			}
-			catch (KeyNotFoundException ex25)
+			catch (KeyNotFoundException ex)
 			{
-				Debug.LogWarning(ex25.ToString());
+				Debug.LogWarning(ex.ToString());
 			}
-			catch (NullReferenceException ex26)
+			catch (NullReferenceException ex)
 			{
-				Debug.LogWarning(ex26.ToString());
+				Debug.LogWarning(ex.ToString());
 			}
-			catch (FormatException ex27)
+			catch (FormatException ex)
 			{
-				Debug.LogWarning(ex27.ToString());
+				Debug.LogWarning(ex.ToString());
 			}
 			if (this.m_callback != null)
 			{
