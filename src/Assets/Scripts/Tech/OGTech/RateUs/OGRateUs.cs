@@ -426,7 +426,7 @@ public partial class OGRateUs : BasePlugin, IOGRateUs
                 case 0:
                     break;
                 default:
-                    tempDb.OGRateUsDbDsVersion = 1;
+                    tempDb.OGRateUsDbDsVersion = OGRateUsAppDsVersion;
                     break;
             }
             tempDb.OGRateUsDbDsVersion++;
