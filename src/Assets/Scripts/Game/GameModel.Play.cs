@@ -606,7 +606,7 @@ public partial class GameModel : MonoBehaviour
 
         if (isClearStage && nowParam.sweepCount > 0)
         {
-            ReplacePlayerTransment(true);
+            ReplacePlayerTransform(true);
             LeanTween.delayedCall(0.5f, () =>
             {
                 GameScene.main.crateGun.GetComponent<CrateGunController>().DebutPlayGun();
@@ -785,7 +785,7 @@ public partial class GameModel : MonoBehaviour
         }
     }
 
-    private void ReplacePlayerTransment(bool isAnimate)
+    private void ReplacePlayerTransform(bool isAnimate)
     {
         float knifeY = -500 - (nowParam.targetSize * 100);
         float shadowY = -510 - (nowParam.targetSize * 100);

@@ -35,8 +35,8 @@ public partial class GameModel : MonoBehaviour
     private bool adHasReward;
     private bool canShowTutorial;
     private Sequence tutorialSeq;
-    private bool[] fistTutorialKnifeFlySucess = new bool[StringConst.FirstTutorialText.Length - 1];
-    private bool avaialblekinfe;
+    private bool[] firstTutorialKnifeFlySuccess = new bool[StringConst.FirstTutorialText.Length - 1];
+    private bool availableKnife;
     private bool canPressNextSwing;
     private float shareTimeCounter = 1f;
     private void SetStageStaticObj(int max)
@@ -406,7 +406,7 @@ public partial class GameModel : MonoBehaviour
             tutorialSeq = DOTween.Sequence();
             GameScene.view.tutorialGroup.self.SetActive(true);
             GameScene.view.tutorialText.text = Data.Load("isFinishedFirstCoinTutorial") == 1 ?
-                 Data.Load_encryptDecrypt("x_OG_StartUpCount-").AsInt > fistTutorialKnifeFlySucess.Length - 1 ? StringConst.FirstTutorialText[StringConst.FirstTutorialText.Length - 1] : StringConst.FirstTutorialText[Data.Load_encryptDecrypt("x_OG_StartUpCount-").AsInt]
+                 Data.Load_encryptDecrypt("x_OG_StartUpCount-").AsInt > firstTutorialKnifeFlySuccess.Length - 1 ? StringConst.FirstTutorialText[StringConst.FirstTutorialText.Length - 1] : StringConst.FirstTutorialText[Data.Load_encryptDecrypt("x_OG_StartUpCount-").AsInt]
                 : StringConst.TutorialText[0];
 
             GameScene.view.tutorialText.DOFade(1, 0.3f).SetEase(Ease.OutSine);
@@ -418,12 +418,12 @@ public partial class GameModel : MonoBehaviour
 
             while (true)
             {
-                avaialblekinfe = false;
+                availableKnife = false;
                 yield return new WaitWhile(() => GameStatus.isPause);
                 yield return WaitFor.s1;
                 if (knifeSetList[GameStatus.nowKnifeType].group.transform.localPosition.y <= knifeSetList[GameStatus.nowKnifeType].knifeForwardMax) //Is past the plot
                 {
-                    avaialblekinfe = true;
+                    availableKnife = true;
                     GameStatus.isShowFirstTutorialOnEnterFrame = false;
                     break;
                 }
@@ -433,7 +433,7 @@ public partial class GameModel : MonoBehaviour
             tutorialSeq.OnComplete(() => GameScene.view.tutorialFinger.SetActive(true));
 
             GameScene.view.tutorialText.text = Data.Load("isFinishedFirstCoinTutorial") == 1 ?
-                Data.Load_encryptDecrypt("x_OG_StartUpCount-").AsInt > fistTutorialKnifeFlySucess.Length - 1 ? StringConst.FirstTutorialText[StringConst.FirstTutorialText.Length - 2] : StringConst.FirstTutorialText[Data.Load_encryptDecrypt("x_OG_StartUpCount-").AsInt]
+                Data.Load_encryptDecrypt("x_OG_StartUpCount-").AsInt > firstTutorialKnifeFlySuccess.Length - 1 ? StringConst.FirstTutorialText[StringConst.FirstTutorialText.Length - 2] : StringConst.FirstTutorialText[Data.Load_encryptDecrypt("x_OG_StartUpCount-").AsInt]
                 : StringConst.TutorialText[1];
 
             tutorialSeq.Append(GameScene.view.tutorialText.DOFade(1, 0.3f).SetEase(Ease.InOutSine));
@@ -449,7 +449,7 @@ public partial class GameModel : MonoBehaviour
             tutorialSeq.JoinCallback(() => GameScene.view.tutorialFinger.GetRectTransform().anchoredPosition = new Vector2(0f, -700f));
 
             GameScene.view.tutorialText.text = Data.Load("isFinishedFirstCoinTutorial") == 1 ?
-            Data.Load_encryptDecrypt("x_OG_StartUpCount-").AsInt > fistTutorialKnifeFlySucess.Length - 1 ? StringConst.FirstTutorialText[StringConst.FirstTutorialText.Length - 2] : StringConst.FirstTutorialText[Data.Load_encryptDecrypt("x_OG_StartUpCount-").AsInt]
+            Data.Load_encryptDecrypt("x_OG_StartUpCount-").AsInt > firstTutorialKnifeFlySuccess.Length - 1 ? StringConst.FirstTutorialText[StringConst.FirstTutorialText.Length - 2] : StringConst.FirstTutorialText[Data.Load_encryptDecrypt("x_OG_StartUpCount-").AsInt]
             : StringConst.TutorialText[2];
         }
         else
@@ -457,7 +457,7 @@ public partial class GameModel : MonoBehaviour
             GameScene.view.tutorialText.text = StringConst.TutorialText[3];
         }
 
-        if (nowStageOrder != 2) avaialblekinfe = true;
+        if (nowStageOrder != 2) availableKnife = true;
 
         targetGroup.self.transform.DOMove(Vector3.zero, 0.3f);
         targetGroup.self.transform.DORotate(new Vector3(0, 0, GameStatus.stageDataList[nowStageOrder].space - 450), 0.3f);
@@ -466,13 +466,13 @@ public partial class GameModel : MonoBehaviour
             if (nowStageOrder == 2 || nowStageOrder == 3)
             {
                 GameScene.view.tutorialText.text = Data.Load("isFinishedFirstCoinTutorial") == 1 ?
-                Data.Load_encryptDecrypt("x_OG_StartUpCount-").AsInt > fistTutorialKnifeFlySucess.Length - 1 ? StringConst.FirstTutorialText[StringConst.FirstTutorialText.Length - 2] : StringConst.FirstTutorialText[Data.Load_encryptDecrypt("x_OG_StartUpCount-").AsInt]
+                Data.Load_encryptDecrypt("x_OG_StartUpCount-").AsInt > firstTutorialKnifeFlySuccess.Length - 1 ? StringConst.FirstTutorialText[StringConst.FirstTutorialText.Length - 2] : StringConst.FirstTutorialText[Data.Load_encryptDecrypt("x_OG_StartUpCount-").AsInt]
                 : StringConst.TutorialText[4];
             }
 
             if (nowStageOrder != 2)
             {
-                avaialblekinfe = false;
+                availableKnife = false;
             }
 
             GameScene.view.playerKnife.transform.localPosition = new Vector2(0f, -500f - nowParam.targetSize * 100);
@@ -503,7 +503,7 @@ public partial class GameModel : MonoBehaviour
             canPressNextSwing = true;
             GameScene.view.playerKnife.GetComponent<RectTransform>().DOAnchorPos(knifeUpPos, 0.2f).SetEase(Ease.OutExpo);
 
-            if ((nowStageOrder == 2 || nowStageOrder == 3) && Data.Load("isFinishedFirstCoinTutorial") != 1 && Data.Load_encryptDecrypt("x_OG_StartUpCount-").AsInt < fistTutorialKnifeFlySucess.Length)
+            if ((nowStageOrder == 2 || nowStageOrder == 3) && Data.Load("isFinishedFirstCoinTutorial") != 1 && Data.Load_encryptDecrypt("x_OG_StartUpCount-").AsInt < firstTutorialKnifeFlySuccess.Length)
             {
                 StartCoroutine(firstKnifeFlyActions());
                 StartCoroutine(SetAfterFirstKnifeFly());
@@ -1113,7 +1113,7 @@ public partial class GameModel : MonoBehaviour
         GameScene.view.fruitPanel.gameObject.SetActive(false);
         GameScene.view.replayPanel.gameObject.SetActive(false);
 
-        updaBorakGodDoor();
+        UpdateGoldBoard();
 
         if (TechMgr.Datastore.GameDb.isShowShieldPanelById < 0)
         {
@@ -1134,7 +1134,7 @@ public partial class GameModel : MonoBehaviour
         if ( isIncent ) StartCoroutine(nameof(ShowVideoCoin), TechMgr.Remote.Config.OGRateUsIncentCoins);       
     }
 
-    void updaBorakGodDoor()
+    void UpdateGoldBoard()
     {
         GameScene.view.GoldBoard.text = TechMgr.Datastore.GameDb.goldCount.ToString();
         Save();
@@ -1159,7 +1159,7 @@ public partial class GameModel : MonoBehaviour
 
         LeanTween.cancel(GameScene.view.tutorialFinger);
         GameScene.view.tutorialFinger.SetActive(false);
-        fistTutorialKnifeFlySucess[startUpCount] = true;
+        firstTutorialKnifeFlySuccess[startUpCount] = true;
     }
 
     IEnumerator SetAfterFirstKnifeFly()
@@ -1167,11 +1167,11 @@ public partial class GameModel : MonoBehaviour
         yield return new WaitWhile(() => GameScene.view.playerKnifeIsFireing);
 
         canPressNextSwing = false;
-        avaialblekinfe = true;
+        availableKnife = true;
 
-        foreach (var flySucess in fistTutorialKnifeFlySucess)
+        foreach (var flySuccess in firstTutorialKnifeFlySuccess)
         {
-            if (flySucess == false) yield break;
+            if (flySuccess == false) yield break;
         }
         PlayerPrefs.SetInt("isFinishedFirstCoinTutorial", 1);
         GameScene.view.tutorialText.text = string.Empty;
