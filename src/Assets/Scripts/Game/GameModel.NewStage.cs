@@ -152,8 +152,7 @@ public partial class GameModel: MonoBehaviour {
 					List<int> intList = new List<int> ();
 					int[] intArray = OGTechUtil.ConvertStringtoIntArray(TechMgr.Remote.Config.OGRateUsShowInAppTimeMinuteList);
 					for (int i = 0; i < intArray.Length; i++) {
-						int eachInt = intArray [i];
-						intList.Add (eachInt);
+						intList.Add (intArray [i]);
 					}
 					TechMgr.RateUs.ShowRateUsIfConditionOk (intList);
 

@@ -224,7 +224,7 @@ public partial class GameModel : MonoBehaviour
         GameScene.view.bossRewardItem.transform.localScale = new Vector3(2,2,1);
 
         GameScene.view.bossRewardItem.GetComponent<Image>().color = Color.white;
-        GameScene.view.bossRewardItem.GetComponent<Image>().sprite = GameScene.view.knifeSetList[(int)(rewardList[nowBossOrder]/3 - 1)].color[2].GetComponent<SpriteRenderer>().sprite;
+        GameScene.view.bossRewardItem.GetComponent<Image>().sprite = GameScene.view.knifeSetList[rewardList[nowBossOrder]/3 - 1].color[2].GetComponent<SpriteRenderer>().sprite;
 
         GameScene.view.StartCoroutine("LightRotate", GameScene.view.bossRewardLight.transform);
 
@@ -233,7 +233,7 @@ public partial class GameModel : MonoBehaviour
         LeanTween.scale(GameScene.view.bossRewardTapToUseTextObj, new Vector3(1.1f,1.1f,1f), .25f).setEase(LeanTweenType.easeInOutSine).setLoopPingPong(-1);
         LeanTween.scale(GameScene.view.bossRewardItem, new Vector3(1.9f,1.9f,1f), .25f).setEase(LeanTweenType.easeInOutSine).setLoopPingPong(-1);
 
-        GameScene.storeView.itemBossViewList[(int)(rewardList[nowBossOrder]/3 - 1)].SetActive(false);
+        GameScene.storeView.itemBossViewList[rewardList[nowBossOrder]/3 - 1].SetActive(false);
 
         GameStatus.stayInScene = StayInScene.BossReward;
 
@@ -342,7 +342,7 @@ public partial class GameModel : MonoBehaviour
         else
             Destroy(touchPlayer[1]);
 
-        GameScene.view.targetGroup.self.transform.localScale = (Vector2)Vector2.one;
+        GameScene.view.targetGroup.self.transform.localScale = Vector2.one;
 
         targetGroup.self.transform.localPosition = new Vector3(targetGroup.self.transform.localPosition.x, 300, 0);
 

@@ -170,7 +170,7 @@ public partial class GameModel : MonoBehaviour
             else
                 ienumeratorShowBanner = ShowBanner();
             // coin conversition rate 5:1.
-            stageCoin = Mathf.RoundToInt(Mathf.RoundToInt((GameStatus.stageDataList[nowStageOrder].coinLeft + 5) / 5));
+            stageCoin = Mathf.RoundToInt((GameStatus.stageDataList[nowStageOrder].coinLeft + 5) / 5);
             PlayerStatus.eventCoinPt = PlayerStatus.eventCoinPt + stageCoin;
             if (TechMgr.Datastore.GameDb.nowWallOrder == 6)
             {
@@ -1063,15 +1063,14 @@ public partial class GameModel : MonoBehaviour
 
         GameObject replayGemObj = GameScene.view.replayGemObj;
 
-        int freeCoins = freeCoin;
         int addCoinCount;
-        if (freeCoins <= 3) addCoinCount = 1;
-        else if (freeCoins <= 10) addCoinCount = 2;
+        if (freeCoin <= 3) addCoinCount = 1;
+        else if (freeCoin <= 10) addCoinCount = 2;
         else addCoinCount = 5;
 
-        for (int i = 0; i < freeCoins; i++)
+        for (int i = 0; i < freeCoin; i++)
         {
-            GameObject coinObj = Instantiate(replayGemObj, panel.transform) as GameObject;
+            GameObject coinObj = Instantiate(replayGemObj, panel.transform);
             coinObj.SetActive(true);
 
             Vector2 fruitGroupPos = GameScene.view.replayPanel.gameObject.transform.position;
