@@ -76,7 +76,7 @@ public partial class GameModel: MonoBehaviour {
 		
 		clockGroup.rotateImg.fillAmount = 0f;
 		clockGroup.speedObj1Img.fillAmount = 0f;
-		GameScene.view.closeObj.transform.localPosition = _closeObjVector3;
+		GameScene.view.closeObj.transform.localPosition = _closeObjLPos;
 		GameScene.view.closeObj.transform.localScale = Vector3.zero;
 
 		TechMgr.Datastore.GameDb.nowBgColorOrder = GameStatus.nowBgColorOrder;

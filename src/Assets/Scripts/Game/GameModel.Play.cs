@@ -565,7 +565,7 @@ public partial class GameModel : MonoBehaviour
         }
     }
 
-    private Vector2 _closeObjVector3 = new Vector3(0, 300, 0);
+    private Vector2 _closeObjLPos = new Vector3(0, 300, 0);
     private bool isReadyForShotStaticKnife = false;
     private bool isShottingStaticKnife = false;
     private WaitUntil waitUntilMenuNotShowing = new WaitUntil(() => !GameStatus.isMenuShowing);

@@ -957,8 +957,8 @@ public partial class GameModel : MonoBehaviour
             .SetDelay(0.3f)
             .SetEase(Ease.OutBack);
 
-        var rewordCardBackground = GameScene.view.rewardPanel.transform.GetChild(0);
-        rewordCardBackground.GetChild(0).GetComponent<RawImage>().texture
+        var rewardCardBackground = GameScene.view.rewardPanel.transform.GetChild(0);
+        rewardCardBackground.GetChild(0).GetComponent<RawImage>().texture
             = GameView.PhotoMgr.intervalTexture;
 
         shareButton.GetChild(0).GetComponent<Image>().DOFillAmount(1.0f, 4.3f)
@@ -970,8 +970,8 @@ public partial class GameModel : MonoBehaviour
             for (var i = 0; i < 43; i++)
             {
                 yield return WaitFor.s0_1;
-                rewordCardBackground.GetChild(3).GetComponent<RectTransform>().rotation
-                    = Quaternion.Euler(0, 0, rewordCardBackground.GetChild(3).GetComponent<RectTransform>().rotation.eulerAngles.z + 0.5f);
+                rewardCardBackground.GetChild(3).GetComponent<RectTransform>().rotation
+                    = Quaternion.Euler(0, 0, rewardCardBackground.GetChild(3).GetComponent<RectTransform>().rotation.eulerAngles.z + 0.5f);
 
             }
             if (shareTimeCounter <= 0)
