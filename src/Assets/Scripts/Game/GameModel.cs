@@ -7,7 +7,6 @@ using UnityEngine;
 using DG.Tweening;
 using Facebook.Unity;
 
-using ZenraliaBigExtension;
 using Firebase.Analytics;
 public partial class GameModel : MonoBehaviour
 {
