@@ -22,8 +22,8 @@ public class GameMgr : Singleton<GameMgr>
 		{
 				Audios.Init ();
 
-				TechMgr.Tuner.OnTunerLoadedDelegate = (OGTunerDelegate)Delegate.Remove (TechMgr.Tuner.OnTunerLoadedDelegate, new OGTunerDelegate (OnTunerLoadedDelegate));
-				TechMgr.Tuner.OnTunerLoadedDelegate = (OGTunerDelegate)Delegate.Combine (TechMgr.Tuner.OnTunerLoadedDelegate, new OGTunerDelegate (OnTunerLoadedDelegate));
+				TechMgr.Tuner.OnTunerLoadedDelegate -= OnTunerLoadedDelegate;
+				TechMgr.Tuner.OnTunerLoadedDelegate += OnTunerLoadedDelegate;
 
 				TechMgr.Billing.OnPurchaseProductFailedDelegate = (OGBillingPurchaseFailedDelegate)Delegate.Remove (TechMgr.Billing.OnPurchaseProductFailedDelegate, new OGBillingPurchaseFailedDelegate (OnPurchaseProductFailedDelegate));
 				TechMgr.Billing.OnPurchaseProductFailedDelegate = (OGBillingPurchaseFailedDelegate)Delegate.Combine (TechMgr.Billing.OnPurchaseProductFailedDelegate, new OGBillingPurchaseFailedDelegate (OnPurchaseProductFailedDelegate));
@@ -34,17 +34,17 @@ public class GameMgr : Singleton<GameMgr>
 				TechMgr.Billing.OnRestoreCompletedDelegate = (OGBillingRestoreCompletedDelegate)Delegate.Remove (TechMgr.Billing.OnRestoreCompletedDelegate, new OGBillingRestoreCompletedDelegate (OnRestoreCompletedDelegate));
 				TechMgr.Billing.OnRestoreCompletedDelegate = (OGBillingRestoreCompletedDelegate)Delegate.Combine (TechMgr.Billing.OnRestoreCompletedDelegate, new OGBillingRestoreCompletedDelegate (OnRestoreCompletedDelegate));
 
-				TechMgr.CrossSell.onAdPopupDelegate = (OGCrossSell.OnAdPopupDelegate)Delegate.Remove (TechMgr.CrossSell.onAdPopupDelegate, new OGCrossSell.OnAdPopupDelegate (OnAdPopupDelegate));
-				TechMgr.CrossSell.onAdPopupDelegate = (OGCrossSell.OnAdPopupDelegate)Delegate.Combine (TechMgr.CrossSell.onAdPopupDelegate, new OGCrossSell.OnAdPopupDelegate (OnAdPopupDelegate));         //CrossSell 팝업(YES or NO)이 뜨면 호출
+				TechMgr.CrossSell.onAdPopupDelegate -= OnAdPopupDelegate;
+				TechMgr.CrossSell.onAdPopupDelegate += OnAdPopupDelegate;         //CrossSell 팝업(YES or NO)이 뜨면 호출
 
-				TechMgr.CrossSell.onCrossButtonClickedDelegate = (OGCrossSell.OnCrossButtonClickedDelegate)Delegate.Remove (TechMgr.CrossSell.onCrossButtonClickedDelegate, new OGCrossSell.OnCrossButtonClickedDelegate (OnCrossButtonClickedDelegate));
-				TechMgr.CrossSell.onCrossButtonClickedDelegate = (OGCrossSell.OnCrossButtonClickedDelegate)Delegate.Combine (TechMgr.CrossSell.onCrossButtonClickedDelegate, new OGCrossSell.OnCrossButtonClickedDelegate (OnCrossButtonClickedDelegate));   //CrossSell 팝업에서 No 누르면 호출
+				TechMgr.CrossSell.onCrossButtonClickedDelegate -= OnCrossButtonClickedDelegate;
+				TechMgr.CrossSell.onCrossButtonClickedDelegate += OnCrossButtonClickedDelegate;   //CrossSell 팝업에서 No 누르면 호출
 				
-				TechMgr.CrossSell.onTickButtonClickedDelegate = (OGCrossSell.OnTickButtonClickedDelegate)Delegate.Remove (TechMgr.CrossSell.onTickButtonClickedDelegate, new OGCrossSell.OnTickButtonClickedDelegate (OnTickButtonClickedDelegate));
-				TechMgr.CrossSell.onTickButtonClickedDelegate = (OGCrossSell.OnTickButtonClickedDelegate)Delegate.Combine (TechMgr.CrossSell.onTickButtonClickedDelegate, new OGCrossSell.OnTickButtonClickedDelegate (OnTickButtonClickedDelegate));     //CrossSell 팝업에서 Yes 누르면 호출
+				TechMgr.CrossSell.onTickButtonClickedDelegate -= OnTickButtonClickedDelegate;
+				TechMgr.CrossSell.onTickButtonClickedDelegate += OnTickButtonClickedDelegate;     //CrossSell 팝업에서 Yes 누르면 호출
 
-				TechMgr.CrossSell.onAppInstalledDelegate = (OGCrossSell.OnAppInstalledDelegate)Delegate.Remove (TechMgr.CrossSell.onAppInstalledDelegate, new OGCrossSell.OnAppInstalledDelegate (OnAppInstalledDelegate));
-				TechMgr.CrossSell.onAppInstalledDelegate = (OGCrossSell.OnAppInstalledDelegate)Delegate.Combine (TechMgr.CrossSell.onAppInstalledDelegate, new OGCrossSell.OnAppInstalledDelegate (OnAppInstalledDelegate));
+				TechMgr.CrossSell.onAppInstalledDelegate -= OnAppInstalledDelegate;
+				TechMgr.CrossSell.onAppInstalledDelegate += OnAppInstalledDelegate;
 
 				
 				if(TechMgr.Datastore.GameDb.ShareShowFailCount == -1)
