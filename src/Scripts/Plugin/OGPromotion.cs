@@ -353,14 +353,7 @@ public class OGPromotion : BasePlugin, IOGPromotion
 		}
 		else
 		{
-			TechMgr.NativeHelper.ShowAlert("Code Redemption Successful", string.Concat(new object[]
-			{
-				"Your promotion code is redeemed successfully. We have added ",
-				reward_quantity,
-				" ",
-				reward_currency,
-				" for you! Enjoy and share this game!"
-			}), "OK", null);
+			TechMgr.NativeHelper.ShowAlert("Code Redemption Successful", "Your promotion code is redeemed successfully. We have added " + reward_quantity + " " + reward_currency + " for you! Enjoy and share this game!", "OK", null);
 		}
 	}
 }
